@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Circus.Popups
+{
+    public class GUIItemElement : MonoBehaviour
+    {
+        public UILabel LblAmount;
+
+        public UISprite SprItemIcon;
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Circus.Player.Relations.Service;
+using GUI.Windows;
+using LocaLisation;
+
+public class GUIFriendRequestSent : GUIBase
+{
+    [SerializeField]
+    private UILabel labelDescription;
+    public override void Open()
+    {
+        base.Open();
+        // Uses the chosen player name, as the send request window does.
+        this.labelDescription.text = TranslationManager.GetTranslation("relations_sentFriendRequest_desc").Replace("%%VARIABLE%%", RelationsManager.ActualChosenPlayerName);
+    }
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+#pragma warning disable 612
+[System.Obsolete]
+public class PaymentManager : MonoBehaviour {
+    
+}
+#pragma warning restore 612
