@@ -1,0 +1,606 @@
+// Stand-in for the Unity engine (UnityEngine): Time, Debug, Application, Screen, SystemInfo, Input,
+// Physics, PlayerPrefs (a key-value file under Application.persistentDataPath), Resources (blank
+// placeholders) and JsonUtility (handed on to Newtonsoft.Json).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		private static float unscaledFrameTime;
+
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get { return unscaledFrameTime; } }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return time; } }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static int frameCount { get; private set; }
+		public static float timeSinceLevelLoad { get { return time; } }
+
+		/// <summary>Seconds since start, driven by the frame loop (unscaled), so runs repeat exactly.</summary>
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+
+		internal static void Advance(float step)
+		{
+			frameCount++;
+			unscaledFrameTime = step;
+			unscaledTime += step;
+			deltaTime = step * timeScale;
+			time += deltaTime;
+		}
+
+		internal static void Reset()
+		{
+			time = 0f;
+			unscaledTime = 0f;
+			deltaTime = 0f;
+			frameCount = 0;
+			timeScale = 1f;
+		}
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		private static void Write(LogType type, object message, Object context)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			string prefix = type == LogType.Log ? string.Empty : type + ": ";
+			Console.WriteLine(prefix + text);
+			Application.RaiseLog(text, type == LogType.Log ? string.Empty : new StackTrace(2, false).ToString(), type);
+		}
+
+		public static void Log(object message) { Write(LogType.Log, message, null); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, context); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+		public static void LogError(object message) { Write(LogType.Error, message, null); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception, null); }
+		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception, context); }
+
+		public static void Assert(bool condition)
+		{
+			if (!condition)
+			{
+				Write(LogType.Assert, "Assertion failed", null);
+			}
+		}
+
+		public static void Assert(bool condition, object message)
+		{
+			if (!condition)
+			{
+				Write(LogType.Assert, message, null);
+			}
+		}
+
+		public static void Break()
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+	}
+
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
+		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian,
+		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
+		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
+		ChineseTraditional, Unknown, Hungarian = Hugarian
+	}
+
+	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		private static string dataFolder;
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			LogCallback handler = logMessageReceived;
+			if (handler != null)
+			{
+				handler(condition, stackTrace, type);
+			}
+		}
+
+		/// <summary>The host runs as a Linux player; it sets this to try another platform's branch.</summary>
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isFocused { get { return true; } }
+		public static string version { get; set; } = "1.0";
+		public static string identifier { get; set; } = "game";
+		public static string bundleIdentifier { get { return identifier; } }
+		public static string productName { get; set; } = "game";
+		public static string unityVersion { get { return "stand-in"; } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static string absoluteURL { get { return string.Empty; } }
+
+		/// <summary>Folder for files the game keeps (PlayerPrefs among them); the host names it.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				if (dataFolder == null)
+				{
+					dataFolder = Path.Combine(Path.GetTempPath(), "unity-stand-in");
+				}
+				Directory.CreateDirectory(dataFolder);
+				return dataFolder;
+			}
+			set
+			{
+				dataFolder = value;
+				PlayerPrefs.Reload();
+			}
+		}
+
+		public static string temporaryCachePath { get { return persistentDataPath; } }
+		public static string dataPath { get { return persistentDataPath; } }
+		public static string streamingAssetsPath { get { return persistentDataPath; } }
+
+		/// <summary>URLs the game asked to open; nothing is opened.</summary>
+		public static readonly List<string> OpenedURLs = new List<string>();
+
+		public static bool QuitRequested { get; private set; }
+
+		public static void OpenURL(string url)
+		{
+			OpenedURLs.Add(url);
+		}
+
+		public static void Quit()
+		{
+			QuitRequested = true;
+		}
+
+		public static void ExternalCall(string functionName, params object[] args)
+		{
+		}
+
+		public static void ExternalEval(string script)
+		{
+		}
+	}
+
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static float dpi { get; set; } = 96f;
+		public static bool fullScreen { get; set; }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static int sleepTimeout { get; set; }
+		public static bool autorotateToPortrait { get; set; }
+		public static bool autorotateToPortraitUpsideDown { get; set; }
+		public static bool autorotateToLandscapeLeft { get; set; }
+		public static bool autorotateToLandscapeRight { get; set; }
+	}
+
+	public static class SystemInfo
+	{
+		public static int systemMemorySize { get { return 8192; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+		public static string processorType { get { return "x86_64"; } }
+		public static string deviceModel { get { return "Stand-in host"; } }
+		public static string deviceName { get { return Environment.MachineName; } }
+		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+		public static int graphicsMemorySize { get { return 0; } }
+
+		/// <summary>A fixed id for this machine, kept in the data folder once made.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				string file = Path.Combine(Application.persistentDataPath, "device-id");
+				if (!File.Exists(file))
+				{
+					File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				}
+				return File.ReadAllText(file).Trim();
+			}
+		}
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
+		Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	/// <summary>No device is attached: nothing is pressed or touched unless a test sets it here.</summary>
+	public static class Input
+	{
+		public static readonly List<Touch> Touches = new List<Touch>();
+		public static readonly HashSet<int> HeldMouseButtons = new HashSet<int>();
+		public static readonly HashSet<KeyCode> HeldKeys = new HashSet<KeyCode>();
+
+		public static Vector3 mousePosition { get; set; }
+		public static bool touchSupported { get; set; }
+		public static bool multiTouchEnabled { get; set; }
+		public static bool anyKey { get { return HeldKeys.Count > 0 || HeldMouseButtons.Count > 0; } }
+		public static bool anyKeyDown { get { return false; } }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+
+		public static int touchCount
+		{
+			get { return Touches.Count; }
+		}
+
+		public static Touch GetTouch(int index)
+		{
+			return Touches[index];
+		}
+
+		public static bool GetMouseButton(int button)
+		{
+			return HeldMouseButtons.Contains(button);
+		}
+
+		public static bool GetMouseButtonDown(int button)
+		{
+			return false;
+		}
+
+		public static bool GetMouseButtonUp(int button)
+		{
+			return false;
+		}
+
+		public static bool GetKey(KeyCode key)
+		{
+			return HeldKeys.Contains(key);
+		}
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return false;
+		}
+
+		public static bool GetKeyDown(string name)
+		{
+			return false;
+		}
+
+		public static bool GetKeyUp(KeyCode key)
+		{
+			return false;
+		}
+
+		public static float GetAxis(string axisName)
+		{
+			return 0f;
+		}
+
+		public static bool GetButton(string buttonName)
+		{
+			return false;
+		}
+
+		public static bool GetButtonDown(string buttonName)
+		{
+			return false;
+		}
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+
+		public Transform transform
+		{
+			get { return collider != null ? collider.transform : null; }
+		}
+
+		public Rigidbody rigidbody
+		{
+			get { return collider != null ? collider.GetComponent<Rigidbody>() : null; }
+		}
+	}
+
+	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+	/// <summary>There is no physics scene: a ray hits nothing unless a test sets HitTest.</summary>
+	public static class Physics
+	{
+		/// <summary>Set by a test to answer rays; the layer mask is passed on.</summary>
+		public static Func<Ray, int, RaycastHit[]> HitTest;
+
+		public const int DefaultRaycastLayers = -5;
+
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+		public static RaycastHit[] RaycastAll(Ray ray)
+		{
+			return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers);
+		}
+
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
+		{
+			return RaycastAll(ray, maxDistance, DefaultRaycastLayers);
+		}
+
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+		{
+			if (HitTest == null)
+			{
+				return new RaycastHit[0];
+			}
+			return HitTest(ray, layerMask).Where(h => h.distance <= maxDistance).OrderBy(h => h.distance).ToArray();
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+		{
+			return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : default(RaycastHit);
+			return hits.Length > 0;
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+		{
+			return Raycast(ray, out hitInfo, maxDistance, layerMask);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
+		{
+			RaycastHit hit;
+			return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask);
+		}
+
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask)
+		{
+			RaycastHit hit;
+			return Raycast(ray, out hit, maxDistance, layerMask);
+		}
+	}
+
+	/// <summary>A key-value store kept as JSON in Application.persistentDataPath/PlayerPrefs.json.</summary>
+	public static class PlayerPrefs
+	{
+		private static Dictionary<string, object> values;
+
+		private static string FilePath
+		{
+			get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
+		}
+
+		private static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (values == null)
+				{
+					values = new Dictionary<string, object>();
+					if (File.Exists(FilePath))
+					{
+						Dictionary<string, object> loaded = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath));
+						foreach (KeyValuePair<string, object> pair in loaded)
+						{
+							object v = pair.Value;
+							if (v is long)
+							{
+								v = (int)(long)v;
+							}
+							else if (v is double)
+							{
+								v = (float)(double)v;
+							}
+							values[pair.Key] = v;
+						}
+					}
+				}
+				return values;
+			}
+		}
+
+		internal static void Reload()
+		{
+			values = null;
+		}
+
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { Values.Remove(key); }
+		public static void DeleteAll() { Values.Clear(); }
+		public static void SetInt(string key, int value) { Values[key] = value; }
+		public static void SetFloat(string key, float value) { Values[key] = value; }
+		public static void SetString(string key, string value) { Values[key] = value; }
+
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static string GetString(string key) { return GetString(key, string.Empty); }
+
+		public static int GetInt(string key, int defaultValue)
+		{
+			object v;
+			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
+		}
+
+		public static float GetFloat(string key, float defaultValue)
+		{
+			object v;
+			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
+		}
+
+		public static string GetString(string key, string defaultValue)
+		{
+			object v;
+			return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
+		}
+
+		public static void Save()
+		{
+			File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented));
+		}
+	}
+
+	/// <summary>There are no asset files: Load gives a blank placeholder of the asked type.</summary>
+	public static class Resources
+	{
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(GameObject));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return (T)Load(path, typeof(T));
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string name = Path.GetFileName(path);
+			if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
+			{
+				GameObject prefab = new GameObject(name);
+				prefab.SetActive(false);
+				return prefab;
+			}
+			if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+			{
+				GameObject prefab = new GameObject(name);
+				prefab.SetActive(false);
+				return prefab.GetComponent(systemTypeInstance) ?? prefab.AddComponent(systemTypeInstance);
+			}
+			if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
+			{
+				ScriptableObject so = ScriptableObject.CreateInstance(systemTypeInstance);
+				so.name = name;
+				return so;
+			}
+			Object asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
+			asset.name = name;
+			return asset;
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			return new T[0];
+		}
+
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object
+		{
+			return Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation();
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+		}
+	}
+
+	public static class JsonUtility
+	{
+		public static string ToJson(object obj)
+		{
+			return ToJson(obj, false);
+		}
+
+		public static string ToJson(object obj, bool prettyPrint)
+		{
+			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None);
+		}
+
+		public static T FromJson<T>(string json)
+		{
+			return JsonConvert.DeserializeObject<T>(json);
+		}
+
+		public static object FromJson(string json, Type type)
+		{
+			return JsonConvert.DeserializeObject(json, type);
+		}
+
+		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		{
+			JsonConvert.PopulateObject(json, objectToOverwrite);
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		public string text { get; set; } = string.Empty;
+		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+	}
+}
