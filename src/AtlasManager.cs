@@ -1,5 +1,4 @@
 using UnityEngine;
-using CircusScripts.UI;
 
 /// <summary>
 /// Finds which icon atlas holds a sprite name and points a UISprite at it.

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 
-using Achievements;
 
 using UnityEngine;
 

@@ -1,11 +1,6 @@
 using System;
-using Assets.Scripts.Managers;
-using Assets.Scripts.Tutorial;
-using Zirkus.Data;
-using Zirkus.Tools;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Assets.Scripts.Managers.Data.Sharing;
 
 /// <summary>
 /// Circus building script

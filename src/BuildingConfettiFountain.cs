@@ -1,10 +1,4 @@
 using System;
-using BRARANIX.Event;
-using Assets.Scripts.Managers.Data.Sharing;
-using Assets.Scripts.Tutorial;
-using Zirkus.Data;
-using Zirkus.Tools;
-using Assets.Scripts.Tutorial.Views;
 using UnityEngine;
 using UnityEngine.Serialization;
 

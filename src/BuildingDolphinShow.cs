@@ -1,8 +1,4 @@
 using System;
-using Assets.Scripts.Managers.Data.Sharing;
-using Assets.Scripts.Tutorial;
-using Zirkus.Data;
-using Zirkus.Tools;
 using UnityEngine;
 using Assets.Scripts.Objects.Zirkus.Buildings;
 using System.Collections.Generic;

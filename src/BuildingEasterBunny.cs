@@ -1,4 +1,3 @@
-using com.talvatia.ZBay.Scripts;
 using UnityEngine;
 
 /// <summary>

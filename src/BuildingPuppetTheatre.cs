@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.talvatia.ZBay.Scripts;
 
 /// <summary>
 /// Script for puppet theatre decoration

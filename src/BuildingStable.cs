@@ -1,13 +1,7 @@
-using BRARANIX.Game;
 using System.Security.Authentication.ExtendedProtection;
-using Assets.Scripts.Tutorial;
-using Zirkus.Attraction;
 using Characters.Animals;
-using Zirkus.Tools;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Zirkus.Characters.Artists;
-using Zirkus.Tutorial;
 
 /// <summary>
 /// Script for building stable

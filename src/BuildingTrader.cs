@@ -1,12 +1,5 @@
-using BRARANIX.Event;
 using System;
 using System.Security.Authentication.ExtendedProtection;
-using Assets.Scripts.Managers.Data.Sharing;
-using Assets.Scripts.Tutorial;
-using Assets.Scripts.Tutorial.Views;
-using Zirkus.Attraction;
-using Zirkus.Data;
-using Zirkus.Tools;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using BRARANIX.Game;
 using Characters.Artists;
-using Zirkus.Attraction;
-using Zirkus.Characters.Artists;
-using Zirkus.Tools;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Circus.Actions.ClickActions;
 using Circus.Tutorials;
 using JsonWorkaround;
 using UnityEngine;

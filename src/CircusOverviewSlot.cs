@@ -2,7 +2,6 @@ using System.Collections;
 using Characters;
 using Characters.Animals;
 using Characters.Artists;
-using UI.ShopFavorites;
 using UnityEngine;
 
 public class CircusOverviewSlot : MonoBehaviour

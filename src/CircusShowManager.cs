@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Characters;
 using Circus.Tutorials;
-using Characters.Boost;
 using System;
 
 /// <summary>

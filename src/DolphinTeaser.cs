@@ -1,5 +1,3 @@
-using Assets.Scripts.Managers.Data.Sharing;
-using Zirkus.Tools;
 using UnityEngine;
 using UnityEngine.Analytics;
 using System;

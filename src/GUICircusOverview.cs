@@ -3,9 +3,7 @@ using System.Linq;
 using Characters;
 using Characters.Animals;
 using Circus.Dialogs;
-using Circus.Rewards;
 using Circus.Tutorials;
-using UI.ShopFavorites;
 using UnityEngine;
 
 public class GUICircusOverview : GUIBase {

@@ -1,9 +1,4 @@
 using UnityEngine;
-using Circus.Others;
-using LocaLisation;
-using GUI.Windows;
-using Global.Manger;
-using Circus.Player.Relations.Service;
 
 public class GUIFinishAllVisits : GUIBase
 {

@@ -1,10 +1,6 @@
-using Circus.Properties;
-using Circus.Others;
-using Global.Manger;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GUI.Windows;
 
 /// <summary>
 /// Lists the money, experience and item rewards from finishing all visits, one display row per

@@ -1,10 +1,4 @@
-using Circus.Properties;
-using Circus.Others;
-using GUI.Element;
-using Circus.Characters;
 using UnityEngine;
-using GUI.Windows;
-using Global.Manger;
 
 /// <summary>
 /// Pays coins to finish something at once: a production, a tree decoration, or a caller-supplied

@@ -1,7 +1,3 @@
-using Circus.Others;
-using Global.Manger;
-using LocaLisation;
-using GUI.Windows;
 
 /// <summary>
 /// Pays coins to clear an obstacle or ruin at once; cost is checked against the player's coins

@@ -1,14 +1,8 @@
-using Circus.Properties;
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using JsonWorkaround;
-using Global.Manger;
-using ApplicationInformation.Localization;
-using ApplicationInformation.Textures;
 using Alvario.Modules.Payment;
-using User.Object;
-using GUI.Windows;
 
 
 /// <summary>

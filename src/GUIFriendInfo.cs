@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Circus.Others;
-using Circus.Player.Relations.Service;
-using GUI.Windows;
-using LocaLisation;
-using Global.Manger;
 
 public class GUIFriendInfo : GUIBase
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using GUI.Windows;
-using LocaLisation;
-using Circus.Player.Relations.Service;
 
 public class GUIFriendRequest : GUIBase
 {

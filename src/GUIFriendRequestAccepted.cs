@@ -1,7 +1,4 @@
 using UnityEngine;
-using Circus.Player.Relations.Service;
-using GUI.Windows;
-using LocaLisation;
 
 public class GUIFriendRequestAccepted : GUIBase
 {

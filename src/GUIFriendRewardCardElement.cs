@@ -1,8 +1,5 @@
 using System.Collections;
-using Circus.Friend.Reward.Services;
-using Global.Manger;
 using UnityEngine;
-using Audio;
 
 /// <summary>
 /// One face-down reward card; clicking it asks the manager to turn it.

@@ -1,10 +1,4 @@
-using Audio;
-using Circus.Friend.Reward.Services;
-using GUI.Windows;
 using System.Collections.Generic;
-using Circus.Others;
-using Circus.Properties;
-using Global.Manger;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,6 +1,3 @@
-using Circus.Others;
-using Global.Manger;
-using GUI.Windows;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,3 @@
-using Circus.Buildings.Storage;
-using Circus.Buildings.Storage.Service;
-using Circus.Others;
-using Global.Manger;
-using GUI.Windows;
 using UnityEngine;
 
 /// <summary>

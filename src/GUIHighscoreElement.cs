@@ -1,6 +1,3 @@
-using Circus.Others;
-using Circus.Player.Relations.Service;
-using Global.Manger;
 using UnityEngine;
 
 /// <summary>

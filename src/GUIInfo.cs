@@ -1,7 +1,4 @@
 using UnityEngine;
-using Global.Manger;
-using GUI.Windows;
-using Alvario.Modules.Network;
 
 public class GUIInfo : GUIBase
 {

@@ -1,6 +1,4 @@
 using Circus;
-using Circus.Backend;
-using Circus.ObjectAccess;
 using Circus.Tutorials;
 using SRF.UI;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Circus.Backend;
 using Alvario.Crypto;
 
 public class GUIMigrateAccount : GUIBase

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Circus.ToolsAndHelper;
-using Circus.Stats;
-using Circus.SoundManager;
 using Circus.Dialogs;
 using UnityEngine.Events;
 using UnityEngine.Serialization;

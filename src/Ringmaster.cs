@@ -1,5 +1,3 @@
-using Circus.ToolsAndHelper;
-using Circus.SoundManager;
 using Circus.Dialogs;
 using Circus.Tutorials;
 using UnityEngine;

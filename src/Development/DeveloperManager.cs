@@ -1,8 +1,5 @@
 using System;
 using AppodealAds.Unity.Android;
-using Assets.Development;
-using Assets.Scripts.Development;
-using D2D3;
 using SocialNetworks;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -876,12 +876,15 @@ namespace UnityEngine
 			}
 		}
 
+		[Serializable]
 		internal sealed class Settings
 		{
 			public bool EmissionEnabled = true;
 			public MinMaxCurve RateOverTime = new MinMaxCurve(10f);
 			public bool ShapeEnabled = true;
 			public float Radius = 1f;
+			public Vector3 Box = Vector3.one;
+			public float StartDelay;
 			public MinMaxGradient StartColor = new MinMaxGradient(Color.white);
 			public MinMaxCurve StartSize = new MinMaxCurve(1f);
 			public MinMaxCurve StartLifetime = new MinMaxCurve(5f);
@@ -908,6 +911,7 @@ namespace UnityEngine
 
 			public bool enabled { get { return Owner.ShapeEnabled; } set { Owner.ShapeEnabled = value; } }
 			public float radius { get { return Owner.Radius; } set { Owner.Radius = value; } }
+			public Vector3 box { get { return Owner.Box; } set { Owner.Box = value; } }
 		}
 
 		public struct MainModule
@@ -952,6 +956,30 @@ namespace UnityEngine
 		{
 			get { return settings.StartColor.color; }
 			set { settings.StartColor = new MinMaxGradient(value); }
+		}
+
+		public float startDelay
+		{
+			get { return settings.StartDelay; }
+			set { settings.StartDelay = value; }
+		}
+
+		public float startLifetime
+		{
+			get { return settings.StartLifetime.constant; }
+			set { settings.StartLifetime = new MinMaxCurve(value); }
+		}
+
+		public int maxParticles
+		{
+			get { return settings.MaxParticles; }
+			set { settings.MaxParticles = value; }
+		}
+
+		public bool loop
+		{
+			get { return settings.Loop; }
+			set { settings.Loop = value; }
 		}
 
 		public float startSize

@@ -761,14 +761,38 @@ namespace UnityEngine
 				}
 				return;
 			}
-			foreach (FieldInfo field in SerializedFields(source.GetType()))
+			// The engine's own components keep all their state; scripts keep their serialized fields.
+			IEnumerable<FieldInfo> fields = source is MonoBehaviour ? SerializedFields(source.GetType()) : AllFields(source.GetType());
+			foreach (FieldInfo field in fields)
 			{
-				field.SetValue(target, CopyValue(field.GetValue(source), map));
+				field.SetValue(target, CopyValue(field.GetValue(source), map, 0));
 			}
 		}
 
-		private static object CopyValue(object value, Dictionary<Object, Object> map)
+		private static IEnumerable<FieldInfo> AllFields(Type type)
 		{
+			for (Type t = type; t != null && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (FieldInfo field in t.GetFields(AnyInstance))
+				{
+					if (!field.IsStatic && !field.IsLiteral)
+					{
+						yield return field;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Serialized values are copied, not shared: lists, arrays and serializable objects are
+		/// new, and references into the copied hierarchy point at the copies.
+		/// </summary>
+		private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+		{
+			if (value == null)
+			{
+				return null;
+			}
 			Object obj = value as Object;
 			if (obj != null)
 			{
@@ -781,17 +805,54 @@ namespace UnityEngine
 				Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
 				for (int i = 0; i < array.Length; i++)
 				{
-					copy.SetValue(CopyValue(array.GetValue(i), map), i);
+					copy.SetValue(CopyValue(array.GetValue(i), map, depth + 1), i);
 				}
 				return copy;
 			}
-			IList list = value as IList;
-			if (list != null && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>))
+			Type type = value.GetType();
+			Delegate handler = value as Delegate;
+			if (handler != null)
 			{
-				IList copy = (IList)Activator.CreateInstance(value.GetType());
+				Object target = handler.Target as Object;
+				Object mapped;
+				return target != null && map.TryGetValue(target, out mapped) ? Delegate.CreateDelegate(type, mapped, handler.Method) : value;
+			}
+			IList list = value as IList;
+			if (list != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList copy = (IList)Activator.CreateInstance(type);
 				foreach (object item in list)
 				{
-					copy.Add(CopyValue(item, map));
+					copy.Add(CopyValue(item, map, depth + 1));
+				}
+				return copy;
+			}
+			IDictionary dictionary = value as IDictionary;
+			if (dictionary != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			{
+				IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+				foreach (DictionaryEntry entry in dictionary)
+				{
+					copy[entry.Key] = CopyValue(entry.Value, map, depth + 1);
+				}
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(HashSet<>))
+			{
+				return Activator.CreateInstance(type, value);
+			}
+			if (type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && depth < 7)
+			{
+				object copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (FieldInfo field in t.GetFields(AnyInstance))
+					{
+						if (!field.IsStatic && !field.IsLiteral)
+						{
+							field.SetValue(copy, CopyValue(field.GetValue(value), map, depth + 1));
+						}
+					}
 				}
 				return copy;
 			}

@@ -570,8 +570,41 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>
+	/// Handed on to Newtonsoft.Json with the engine's rules: public fields and [SerializeField]
+	/// fields are written and read; properties are not.
+	/// </summary>
 	public static class JsonUtility
 	{
+		private sealed class FieldsOnly : Newtonsoft.Json.Serialization.DefaultContractResolver
+		{
+			protected override List<System.Reflection.MemberInfo> GetSerializableMembers(Type objectType)
+			{
+				List<System.Reflection.MemberInfo> members = new List<System.Reflection.MemberInfo>();
+				for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
+				{
+					foreach (System.Reflection.FieldInfo field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					{
+						if (!field.IsNotSerialized && !field.IsInitOnly && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
+						{
+							members.Add(field);
+						}
+					}
+				}
+				return members;
+			}
+
+			protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo member, MemberSerialization memberSerialization)
+			{
+				Newtonsoft.Json.Serialization.JsonProperty property = base.CreateProperty(member, memberSerialization);
+				property.Readable = true;
+				property.Writable = true;
+				return property;
+			}
+		}
+
+		private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
+
 		public static string ToJson(object obj)
 		{
 			return ToJson(obj, false);
@@ -579,22 +612,22 @@ namespace UnityEngine
 
 		public static string ToJson(object obj, bool prettyPrint)
 		{
-			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None);
+			return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
 		}
 
 		public static T FromJson<T>(string json)
 		{
-			return JsonConvert.DeserializeObject<T>(json);
+			return JsonConvert.DeserializeObject<T>(json, Settings);
 		}
 
 		public static object FromJson(string json, Type type)
 		{
-			return JsonConvert.DeserializeObject(json, type);
+			return JsonConvert.DeserializeObject(json, type, Settings);
 		}
 
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
-			JsonConvert.PopulateObject(json, objectToOverwrite);
+			JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
 		}
 	}
 

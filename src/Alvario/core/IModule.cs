@@ -1,4 +1,4 @@
-namespace alvario.core
+namespace Alvario.Modules.Core
 {
     /// <summary>
     /// Interface IModule

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace alvario.crypto
+namespace Alvario.Crypto
 {
     /// <summary>
     /// Class for encrypting.

@@ -2,7 +2,6 @@ namespace Characters.Animals
 {
     using System.Collections.Generic;
     using UnityEngine;
-    using Zoo;
 
     /// <summary>
     /// Singleton manager for animal figures in stables; static members reach the instance through

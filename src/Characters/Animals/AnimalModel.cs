@@ -1,18 +1,8 @@
-using BRARANIX.Game;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Managers.Data.Sharing;
-using Assets.Scripts.Tutorial;
-using Zirkus.Attraction;
-using Zirkus.Characters.Animals;
-using Zirkus.Data;
-using Zirkus.Tools;
 using UnityEngine;
-using Assets.Scripts.Tutorial.Constants;
-using Assets.Scripts.Tutorial.Views;
 using MoreLinq;
-using Zirkus.Characters;
 
 namespace Characters.Animals
 {

@@ -1,13 +1,5 @@
-using BRARANIX.Game;
 using System;
-using Assets.Scripts.Tutorial;
-using Zirkus.Attraction;
-using Zirkus.Characters;
-using Zirkus.Tools;
-using OldConversationSystem.Assets.Scripts.Chat.ChatData;
-using Zirkus.Tutorial;
 using UnityEngine;
-using BRARANIX;
 
 namespace Characters.Animals
 {

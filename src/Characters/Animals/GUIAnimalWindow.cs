@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Entities.Habitats;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Entities.Booths;
 
 namespace Characters.Artists
 {

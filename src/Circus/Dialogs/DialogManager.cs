@@ -1,4 +1,3 @@
-using Circus.Actions.ClickActions;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using Circus.Payment.GooglePlay;
 using UnityEngine.Purchasing;
 
 namespace Circus.Payment

@@ -1,5 +1,4 @@
 using System;
-using Circus.Characters;
 using UnityEngine;
 #pragma warning disable 168
 #pragma warning disable 219

@@ -6,7 +6,6 @@ namespace Circus.Tutorials
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
-    using Dialogs;
 
     /// <summary>
     /// Drives the tutorials in list order; all progress state is static, so only one tutorial and

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Circus.Cutscenes;
 using Circus.Dialogs;
 using UnityEngine;
-using Circus.Characters;
 
 namespace Circus.Tutorials
 {

@@ -1,8 +1,8 @@
 using System;
 
-using alvario.core;
+using Alvario.Modules.Core;
 
-namespace alvario.modules.notifications
+namespace Alvario.Modules.Notifications
 {
     /// <summary>
     /// Interface for NotificationModule

@@ -38,6 +38,8 @@ namespace Alvario.Modules.Payment
 
         protected int ServerId = 1;
 
+        protected string PaymentUrl;
+
 
         public PaymentModule() { }
 
@@ -260,6 +262,20 @@ namespace Alvario.Modules.Payment
             PlayerPrefs.SetInt("Payment_PlayerId", PlayerId);
         }
 
+        public virtual void SetPlayerId(ulong playerId)
+        {
+            SetPlayerId(checked((int)playerId));
+        }
+
+        /// <summary>
+        /// Replaces the payment server's address for the purchase validation; empty keeps the
+        /// test or productive server that SetPaymentType picks.
+        /// </summary>
+        public virtual void SetPaymentUrl(string url)
+        {
+            PaymentUrl = url;
+        }
+
         /// <summary>
         /// The given bool statement dictates which server is used: true = testserver, false = productive server
         /// </summary>
@@ -477,7 +493,7 @@ namespace Alvario.Modules.Payment
 
             Debug.Log("Contacting Alvario payment server...try #1");
 
-            WWW www = new WWW(IsDevPayment
+            WWW www = new WWW(!string.IsNullOrEmpty(PaymentUrl) ? PaymentUrl : IsDevPayment
                 ? "https://test.payment-server.example/mobile/mobilepay.php"
                 : "https://www.payment-server.example/mobile/mobilepay.php", form);
             yield return www;
@@ -489,7 +505,7 @@ namespace Alvario.Modules.Payment
                 currentTry++;
                 Debug.LogError("Got a WWW error (" + www.error + ") when contacting Alvario payment server. Package for player " + PlayerId + " was " + packageId + ". Requested URL was \"" + www.url + "\" . Data: user=\"" + PlayerId + "\", game=\"" + GameId + "\", server=\"" + ServerId + "\", payart=\"" + PaymentMethod + "\", packid=\"" + packageId + "\", hash=\"" + hash + "\", receipt_id=\"" + randomString + "\", request=\"" + shopReceipt + "\". Will wait for 5 seconds and try again...next try is #" + currentTry);
                 yield return new WaitForSeconds(5.0f);
-                www = new WWW(IsDevPayment
+                www = new WWW(!string.IsNullOrEmpty(PaymentUrl) ? PaymentUrl : IsDevPayment
                     ? "https://test.payment-server.example/mobile/mobilepay.php"
                     : "https://www.payment-server.example/mobile/mobilepay.php", form);
                 yield return www;
