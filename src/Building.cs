@@ -160,7 +160,7 @@ public abstract class Building : MonoBehaviour
         ClickAction(true);
     }
 
-    public virtual void ClickAction(bool overPin)
+    public virtual void ClickAction(bool overPin = false)
     {
         // In a tutorial the click is reported to the tutorial and the OnClicked listeners are not
         // run.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Shows whether this booth has running, finished or no productions, refreshed on start, after
-/// construction and on population change.
+/// construction and on each production change.
 /// </summary>
 public class BuildingBooth : Building {
 	public List<ParticleSystem> ProductionParticles;
@@ -47,7 +47,7 @@ public class BuildingBooth : Building {
 	}
 
 	public override void ChangeState (BuildingActionState buildingState) {
-		if(buildingState == BuildingActionState.PopulationChange)
+		if(buildingState == BuildingActionState.Production)
 			ChangeProductionState ();
 	}
 

@@ -210,7 +210,7 @@ public class BuildingCharacter : Building
 	}
 
 	public void Initialize(int characterID, ProductionManager.Item itemNeed, ProductionManager.Item toppingItemNeed,
-		bool alreadyInCircus, bool goesToCircus, bool exitCircus, int textureIndex = 0)
+		bool alreadyInCircus, bool goesToCircus = false, bool exitCircus = false, int textureIndex = 0)
 	{
 		CharacterID = characterID;
 		ItemNeeded = itemNeed;

@@ -409,7 +409,7 @@ public class BuildingManager : MonoBehaviour
         bd.Type = newType;
         InstantiateBuildings(bd);
 
-        if (GameManager.ActualGameState != GameManager.GameState.Normal)
+        if (GameManager.ActualGameState != GameManager.GameState.Overview)
         {
             GameManager.CloseOpenWindow();
         }

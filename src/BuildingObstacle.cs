@@ -18,7 +18,7 @@ public class BuildingObstacle : Building
 	{
 		if (buildingState == Building.BuildingActionState.Extend)
 			ChangeActiveState();
-		else if (buildingState == Building.BuildingActionState.Obstacle)
+		else if (buildingState == Building.BuildingActionState.Production)
 			ChangeObjectInfoDisplay();
 	}
 

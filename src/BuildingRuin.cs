@@ -10,7 +10,7 @@ public class BuildingRuin : Building
 
 	public override void ChangeState(Building.BuildingActionState buildingState)
 	{
-		if (buildingState == Building.BuildingActionState.Obstacle)
+		if (buildingState == Building.BuildingActionState.Production)
 			ChangeObjectInfoDisplay();
 	}
 

@@ -135,7 +135,7 @@ public class CameraController : MonoBehaviour
         Instance.isActive = state;
     }
 
-    public static void MoveToPoint(Vector3? position, Quaternion? rotation, float timeInSeconds, bool easeInOut = true)
+    public static void MoveToPoint(Vector3? position, Quaternion? rotation, float timeInSeconds = 1f, bool easeInOut = true)
     {
         StopFollowing();
         // A time of zero or less snaps straight to the target with no coroutine, input toggling or
@@ -191,7 +191,7 @@ public class CameraController : MonoBehaviour
         return Vector3.zero;
     }
 
-    public static void CenterOnPoint(Vector2 position, float time)
+    public static void CenterOnPoint(Vector2 position, float time = 1f)
     {
         StopFollowing();
         CenterOnPoint(position, time, Instance.transform.position.y);
@@ -203,7 +203,7 @@ public class CameraController : MonoBehaviour
         Instance.storedRotation = Instance.transform.rotation;
     }
 
-    public static void MoveToStoredPosition(float time)
+    public static void MoveToStoredPosition(float time = 1f)
     {
         StopFollowing();
         if (Instance.storedPosition.HasValue)

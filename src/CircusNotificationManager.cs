@@ -162,7 +162,7 @@ public class CircusNotificationManager : MonoBehaviour
     /// </summary>
     private void UpdateNotifications()
     {
-        if(TutorialManager.InTutorial || !GameManager.GameInitialized)
+        if(Circus.Tutorials.TutorialManager.InTutorial || !GameManager.GameInitialized)
             return;
 
         UpdateBuildingNotifications();

@@ -5,6 +5,7 @@ using System.Collections;
 using Characters;
 using Circus.Tutorials;
 using System;
+using JsonWorkaround;
 
 /// <summary>
 /// The manager for the circus show
@@ -123,7 +124,8 @@ public class CircusShowManager : MonoBehaviour
 	/// <summary>
 	/// Skips the show countdown
 	/// </summary>
-	public static void SkipShowCooldown(int priceForSkip)
+	/// <param name="startShowAfterSkip">Start the show with the selected protagonists once the server has skipped the countdown.</param>
+	public static void SkipShowCooldown(int priceForSkip, bool startShowAfterSkip = false)
 	{
 		// With too few coins, all popups close and the missing-currency dialog opens; no skip
 		// request is sent.
@@ -134,8 +136,40 @@ public class CircusShowManager : MonoBehaviour
 		}
 		else
 		{
+			Instance.startShowAfterCooldownSkip = startShowAfterSkip;
 			NetworkRequests.CircusShowSkipCooldown();
 		}
+	}
+
+	/// <summary>
+	/// The skip show cooldown call back: the countdown is over, so the show can start at once.
+	/// </summary>
+	/// <param name="data">The server reply; its "cooldown" (seconds) replaces the countdown if sent, otherwise the countdown is 0. The other overview keys are applied as well.</param>
+	public static void SkipShowCooldownCallback(JsonObject data)
+	{
+		Instance.ShowCooldownTimer = 0f;
+		UpdateShowOverview(data);
+
+		// FixedUpdate only does this when the countdown runs out by itself.
+		if(NoticeManager.GetCooldown(NoticeManager.Notice.Showtime) < 120f)
+		{
+			NoticeManager.SetCooldown(NoticeManager.Notice.Showtime, 0f);
+		}
+		NoticeManager.Instance.UpdateTimer = 0f;
+
+		var skipCooldownWindow = GameManager.GetGUIElement<GUISkipShowCooldown>();
+		if(skipCooldownWindow != null && skipCooldownWindow.IsOpen)
+			skipCooldownWindow.Close();
+
+		// The skip was bought from the start button: the show menu starts the show as if the
+		// button had been pressed without a countdown.
+		if(Instance.startShowAfterCooldownSkip && Instance.ShowCooldownTimer <= 0f
+			&& GUICircusShowNew.Instance != null && GUICircusShowNew.Instance.IsOpen
+			&& Instance.SelectedCharsForShow.Count > 0)
+		{
+			GUICircusShowNew.Instance.OnClickStartShow();
+		}
+		Instance.startShowAfterCooldownSkip = false;
 	}
 
 	/// <summary>
@@ -155,10 +189,116 @@ public class CircusShowManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Start the show of the round with the given id: the protagonists the show asks for are
+	/// picked from the player's own and perform it.
+	/// </summary>
+	/// <param name="circusShowID">The show's ID in ActualCircusShows.</param>
+	public static void StartShow(int circusShowID)
+	{
+		var circusShow = ActualCircusShows.Find(obj => obj.ID == circusShowID);
+		if(circusShow == null)
+			return;
+
+		SelectProtagonistsForShow(circusShow);
+		Instance.startedCircusShowID = circusShowID;
+		StartShow();
+	}
+
+	/// <summary>
+	/// Start the show of the round with the given id for premium: it starts even though
+	/// protagonists are missing; the owned ones perform it.
+	/// </summary>
+	/// <param name="circusShowID">The show's ID in ActualCircusShows.</param>
+	public static void StartShowForPremium(int circusShowID)
+	{
+		var circusShow = ActualCircusShows.Find(obj => obj.ID == circusShowID);
+		if(circusShow == null)
+			return;
+
+		SelectProtagonistsForShow(circusShow);
+		Instance.startedCircusShowID = circusShowID;
+
+		var characterIds = new int[Instance.SelectedCharsForShow.Count];
+		for(int i = 0; i < Instance.SelectedCharsForShow.Count; i++)
+		{
+			characterIds[i] = Instance.SelectedCharsForShow[i].Id;
+		}
+
+		CircusShowNetworkRequests.StartCircusShowForCoins(circusShowID, characterIds);
+	}
+
+	/// <summary>
+	/// Replaces the selection with the protagonists a show of the round asks for: for each element
+	/// the highest-level owned ones of its building type that reach the needed level, as many as
+	/// the element needs, four at most (the cutscene has four spawn layouts).
+	/// </summary>
+	private static void SelectProtagonistsForShow(CircusShow circusShow)
+	{
+		Instance.SelectedCharsForShow.Clear();
+
+		foreach(var element in circusShow.Elements)
+		{
+			if(element == null || element.BuildingID <= 0)
+				continue;
+
+			var protagonists = CircusCharacterManager.AllModels.FindAll(obj => obj.Building != null
+				&& obj.Building.Data.Type == element.BuildingID
+				&& obj.Level >= element.LevelNeeded
+				&& !Instance.SelectedCharsForShow.Contains(obj))
+				.OrderByDescending(obj => obj.Level).Take(element.AmountNeeded).ToList();
+
+			// The element points at the building of its first protagonist, so the camera can move
+			// there.
+			element.BuildingReference = protagonists.Count > 0 ? protagonists[0].Building : null;
+
+			foreach(var protagonist in protagonists)
+			{
+				if(Instance.SelectedCharsForShow.Count < 4)
+					Instance.SelectedCharsForShow.Add(protagonist);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The start show call back with the server reply: the overview keys it holds (the next show
+	/// cooldown, the protagonists' records) are applied before the show starts.
+	/// </summary>
+	public static void StartShowCallback(JsonObject data)
+	{
+		UpdateShowOverview(data);
+		StartShowCallback();
+	}
+
+	/// <summary>
+	/// The call back of a show started for premium: the player's coins are set from "coins", then
+	/// the show starts like any other.
+	/// </summary>
+	public static void StartShowForPremiumCallback(IJsonResult response)
+	{
+		var data = response.ToObject();
+		if(data == null)
+			return;
+
+		if(data.ContainsKey("coins"))
+			GameManager.SetCoins(data.GetInt("coins").Value);
+
+		StartShowCallback(data);
+	}
+
+	/// <summary>
 	/// The start show call back.
 	/// </summary>
 	public static void StartShowCallback()
 	{
+		// A show of the round counts as started (unlocked) once the server has accepted it.
+		if(Instance.startedCircusShowID >= 0)
+		{
+			var startedShow = ActualCircusShows.Find(obj => obj.ID == Instance.startedCircusShowID);
+			if(startedShow != null)
+				startedShow.Unlocked = true;
+			Instance.startedCircusShowID = -1;
+		}
+
 		// Runs once the server has accepted the show start; the menu closes before the cutscene
 		// takes over the screen.
 		GameManager.CloseOpenWindow();
@@ -213,8 +353,260 @@ public class CircusShowManager : MonoBehaviour
 	/// </summary>
 	/// <value><c>true</c> if show is playing; otherwise, <c>false</c>.</value>
 	public static bool ShowIsPlaying {get;private set;}
-	
 
+	/// <summary>
+	/// The warnings GUICircusShowWarning can show
+	/// </summary>
+	public enum ShowWarningCodes
+	{
+		NoDiamonds = 1
+	}
+
+	/// <summary>
+	/// The shows of the current round, as the server sent them
+	/// </summary>
+	public static List<CircusShow> ActualCircusShows = new List<CircusShow>();
+
+	/// <summary>
+	/// Seconds until the current round ends and new shows come; negative once it has ended
+	/// </summary>
+	public static double TimeLeft
+	{
+		get { return roundEndTime - Time.realtimeSinceStartup; }
+	}
+
+	/// <summary>
+	/// The whole hours left in the current round, e.g. 2 for 2.5 hours
+	/// </summary>
+	public static int HoursLeft
+	{
+		get { return TimeLeft > 0.0 ? (int)Math.Floor(TimeLeft / 3600.0) : 0; }
+	}
+
+	/// <summary>
+	/// The premium prices to get new shows at once, to extend the round and to switch a show
+	/// </summary>
+	public static int RequestNewShowsPrice {get;private set;}
+	public static int ShowExtraTimePrice {get;private set;}
+	public static int ShowSwitchPrice {get;private set;}
+
+	/// <summary>
+	/// The state of the current round: finished, and its rewards collected
+	/// </summary>
+	public static bool CurrentRoundFinished {get;private set;}
+	public static bool CurrentRoundRewarded {get;private set;}
+
+	/// <summary>
+	/// The reward for starting every show of the round: a structure (building ID), premium or money
+	/// </summary>
+	public static int CurrentRoundStructureReward {get;private set;}
+	public static int CurrentRoundPremiumReward {get;private set;}
+	public static int CurrentRoundMoneyReward {get;private set;}
+
+	/// <summary>
+	/// The realtime at which the current round ends
+	/// </summary>
+	private static float roundEndTime;
+
+	/// <summary>
+	/// Set while the round rewards are being collected, so the reward reply opens the well-done popup
+	/// </summary>
+	private static bool roundRewardsRequested;
+
+	/// <summary>
+	/// Offers the start button for every locked show of the round, ready or not (for testing in the
+	/// editor)
+	/// </summary>
+	public bool FakeStart;
+
+	/// <summary>
+	/// Set while new shows have been asked for; the overview bringing them opens the new-shows popup
+	/// </summary>
+	public bool NewShowsRequested {get;set;}
+
+	/// <summary>
+	/// The round show whose start is waiting for the server, -1 for none
+	/// </summary>
+	private int startedCircusShowID = -1;
+
+	/// <summary>
+	/// Set when the cooldown skip was bought from the start button
+	/// </summary>
+	private bool startShowAfterCooldownSkip;
+
+	/// <summary>
+	/// Determines if every show of the round has been started
+	/// </summary>
+	/// <returns><c>true</c> if all shows are unlocked; otherwise, <c>false</c>.</returns>
+	public static bool CheckAllShowsStarted()
+	{
+		return ActualCircusShows.TrueForAll(obj => obj.Unlocked);
+	}
+
+	/// <summary>
+	/// Collect the reward for starting every show of the round
+	/// </summary>
+	public static void CollectRoundRewards()
+	{
+		roundRewardsRequested = true;
+		NetworkRequests.CircusShowCollectReward();
+	}
+
+	/// <summary>
+	/// The collect rewards call back (the reply to circusshow__getShowRewards, after a show and for
+	/// the round). The overview keys it holds are applied; a round collection marks the round as
+	/// rewarded and opens the well-done popup.
+	/// </summary>
+	public static void CollectRoundRewardsCallback(JsonObject data)
+	{
+		UpdateShowOverview(data);
+
+		if(roundRewardsRequested)
+		{
+			roundRewardsRequested = false;
+			CurrentRoundRewarded = true;
+			GameManager.GetGUIElement<GUIShowPopup>().Initialize(GUIShowPopup.ShowPremiumPopupState.CollectedShowRewards);
+		}
+	}
+
+	/// <summary>
+	/// Get new shows at once for premium instead of waiting for the round to end
+	/// </summary>
+	public static void RequestNewShowsForPremium()
+	{
+		if(RequestNewShowsPrice > GameManager.Player.Coins)
+		{
+			GameManager.ForceCloseAllPopups();
+			GameManager.GetGUIElement<GUINotEnoughCurrency>().Open();
+		}
+		else
+		{
+			Instance.NewShowsRequested = true;
+			CircusShowNetworkRequests.RequestNewShows();
+		}
+	}
+
+	/// <summary>
+	/// Extend the time of the current round for premium
+	/// </summary>
+	public static void ExtendTimeRequest()
+	{
+		if(ShowExtraTimePrice > GameManager.Player.Coins)
+		{
+			GameManager.ForceCloseAllPopups();
+			GameManager.GetGUIElement<GUINotEnoughCurrency>().Open();
+		}
+		else
+		{
+			CircusShowNetworkRequests.ExtendShowTime();
+		}
+	}
+
+	/// <summary>
+	/// Switch a show of the round for another one for premium
+	/// </summary>
+	/// <param name="circusShowID">The ID of the show to replace.</param>
+	public static void SwitchShowRequest(int circusShowID)
+	{
+		if(ShowSwitchPrice > GameManager.Player.Coins)
+		{
+			GameManager.ForceCloseAllPopups();
+			GameManager.GetGUIElement<GUINotEnoughCurrency>().Open();
+		}
+		else
+		{
+			CircusShowNetworkRequests.SwitchShow(circusShowID);
+		}
+	}
+
+	/// <summary>
+	/// The call back of the premium round requests (new shows, extra time, switched show): the
+	/// player's coins are set from "coins" and the round from the overview keys. New shows open the
+	/// new-shows popup; otherwise the show window opens again on the changed round.
+	/// </summary>
+	public static void RoundChangedCallback(IJsonResult response)
+	{
+		var data = response.ToObject();
+		if(data == null)
+			return;
+
+		if(data.ContainsKey("coins"))
+			GameManager.SetCoins(data.GetInt("coins").Value);
+
+		var newShowsRequested = Instance.NewShowsRequested;
+		UpdateShowOverview(data);
+
+		if(!newShowsRequested)
+			GameManager.GetGUIElement<GUICircusShow>().Open();
+	}
+
+	/// <summary>
+	/// Applies the show overview (the reply to circusshow__getAvailableInhabitants; the other show
+	/// replies hold parts of it). Only the keys sent are applied:
+	/// "cooldown" seconds until the next show may start, "happinessBonusFactor", "inhabitants" the
+	/// protagonists' records, and the round: "shows", "timeLeft" (seconds), "newShowsPrice",
+	/// "extraTimePrice", "switchPrice", "roundFinished", "roundRewarded" and "roundReward" with
+	/// "structure", "premium" and "money".
+	/// </summary>
+	public static void UpdateShowOverview(JsonObject data)
+	{
+		if(data == null)
+			return;
+
+		if(data.ContainsKey("cooldown"))
+			Instance.ShowCooldownTimer = data.GetFloat("cooldown").Value;
+
+		if(data.ContainsKey("happinessBonusFactor"))
+			Instance.HappinessBonusFactor = data.GetFloat("happinessBonusFactor").Value;
+
+		var inhabitants = data.GetArray("inhabitants");
+		if(inhabitants != null)
+		{
+			foreach(JsonObject inhabitant in inhabitants)
+			{
+				CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
+			}
+		}
+
+		var shows = data.GetArray("shows");
+		if(shows != null)
+		{
+			// The list is refilled, not replaced, because the show window may hold it.
+			ActualCircusShows.Clear();
+			foreach(JsonObject show in shows)
+			{
+				ActualCircusShows.Add(CircusShow.FromJson(show));
+			}
+		}
+
+		if(data.ContainsKey("timeLeft"))
+			roundEndTime = Time.realtimeSinceStartup + data.GetFloat("timeLeft").Value;
+		if(data.ContainsKey("newShowsPrice"))
+			RequestNewShowsPrice = data.GetInt("newShowsPrice").Value;
+		if(data.ContainsKey("extraTimePrice"))
+			ShowExtraTimePrice = data.GetInt("extraTimePrice").Value;
+		if(data.ContainsKey("switchPrice"))
+			ShowSwitchPrice = data.GetInt("switchPrice").Value;
+		if(data.ContainsKey("roundFinished"))
+			CurrentRoundFinished = data.GetBool("roundFinished").Value;
+		if(data.ContainsKey("roundRewarded"))
+			CurrentRoundRewarded = data.GetBool("roundRewarded").Value;
+
+		var roundReward = data.GetObject("roundReward");
+		if(roundReward != null)
+		{
+			CurrentRoundStructureReward = roundReward.GetInt("structure") ?? 0;
+			CurrentRoundPremiumReward = roundReward.GetInt("premium") ?? 0;
+			CurrentRoundMoneyReward = roundReward.GetInt("money") ?? 0;
+		}
+
+		// New shows were asked for (the round ran out or they were bought) and have come.
+		if(Instance.NewShowsRequested && shows != null && ActualCircusShows.Count > 0)
+		{
+			Instance.NewShowsRequested = false;
+			GameManager.GetGUIElement<GUIShowPopup>().Initialize(GUIShowPopup.ShowPremiumPopupState.NewShowsGenerated);
+		}
+	}
 	
 
 	/// <summary>
@@ -631,6 +1023,11 @@ public class CircusShowManager : MonoBehaviour
 			Destroy(protagonist.gameObject);
 		}
 
+		// The protagonists have performed; the next show starts with a new selection. This is done
+		// here and not in EndShowCutscene, because a skip ends the show while the spawn loop above
+		// still walks the list.
+		SelectedCharsForShow.Clear();
+
 		// Clear the remaining empty Click Block button
         if (clickBlocker != null && clickBlocker.GetComponent<UIButton>() != null)
         {
@@ -648,5 +1045,138 @@ public class CircusShowManager : MonoBehaviour
 		ObjectInfoDisplayManager.UpdateAllDisplays();
 		
 		yield return null;
+	}
+
+	/// <summary>
+	/// One show of the round: the protagonists it needs, its rewards and its state
+	/// </summary>
+	public class CircusShow
+	{
+		public int ID;
+
+		/// <summary>
+		/// The show has been started in this round
+		/// </summary>
+		public bool Unlocked;
+
+		/// <summary>
+		/// The show may be switched for another one for premium
+		/// </summary>
+		public bool Switchable;
+
+		public int MinimumLevel;
+
+		/// <summary>
+		/// The premium price to start the show with protagonists missing
+		/// </summary>
+		public int PriceCoins;
+
+		public int RewardVisitors;
+		public int RewardCoins;
+		public int RewardMoney;
+		public int RewardPoints;
+		public ProductionManager.Item RewardItem;
+
+		public List<CircusShowElement> Elements = new List<CircusShowElement>();
+
+		/// <summary>
+		/// The player has every protagonist the show needs and the level it asks for
+		/// </summary>
+		public bool ReadyToUnlock
+		{
+			get
+			{
+				return GameManager.Player.Level >= MinimumLevel
+					&& Elements.TrueForAll(obj => obj == null || obj.BuildingID <= 0 || obj.ProtagonistExistsInAccount);
+			}
+		}
+
+		/// <summary>
+		/// A show from the server's record: "id", "unlocked", "switchable", "minLevel",
+		/// "priceCoins", "visitors", "coins", "money", "points", "item" with "id" and "amount",
+		/// and "elements", each with "buildingID", "levelNeeded" and "amountNeeded".
+		/// </summary>
+		public static CircusShow FromJson(JsonObject data)
+		{
+			var circusShow = new CircusShow
+			{
+				ID = data.GetInt("id").Value,
+				Unlocked = data.GetBool("unlocked") ?? false,
+				Switchable = data.GetBool("switchable") ?? false,
+				MinimumLevel = data.GetInt("minLevel") ?? 0,
+				PriceCoins = data.GetInt("priceCoins") ?? 0,
+				RewardVisitors = data.GetInt("visitors") ?? 0,
+				RewardCoins = data.GetInt("coins") ?? 0,
+				RewardMoney = data.GetInt("money") ?? 0,
+				RewardPoints = data.GetInt("points") ?? 0
+			};
+
+			var item = data.GetObject("item");
+			if (item != null)
+			{
+				circusShow.RewardItem = new ProductionManager.Item
+				{
+					ID = item.GetInt("id") ?? 0,
+					Amount = item.GetInt("amount") ?? 0
+				};
+			}
+
+			var elements = data.GetArray("elements");
+			if (elements != null)
+			{
+				foreach (JsonObject element in elements)
+				{
+					circusShow.Elements.Add(new CircusShowElement
+					{
+						BuildingID = element.GetInt("buildingID") ?? 0,
+						LevelNeeded = element.GetInt("levelNeeded") ?? 0,
+						AmountNeeded = element.GetInt("amountNeeded") ?? 1
+					});
+				}
+			}
+
+			return circusShow;
+		}
+	}
+
+	/// <summary>
+	/// One protagonist a show needs: its building type, level and count
+	/// </summary>
+	public class CircusShowElement
+	{
+		/// <summary>
+		/// The building type of the protagonist; 0 or less for an empty element
+		/// </summary>
+		public int BuildingID;
+		public int LevelNeeded;
+		public int AmountNeeded;
+
+		/// <summary>
+		/// The building of the protagonist picked for the show, if any
+		/// </summary>
+		public Building BuildingReference;
+
+		/// <summary>
+		/// The player owns a protagonist of this building type with the needed level
+		/// </summary>
+		public bool ProtagonistExistsInAccount
+		{
+			get
+			{
+				return CircusCharacterManager.AllModels != null
+					&& CircusCharacterManager.AllModels.Exists(obj => obj.Building != null
+						&& obj.Building.Data.Type == BuildingID
+						&& obj.Level >= LevelNeeded);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A building together with the level of its protagonist
+	/// </summary>
+	public class BuildingWithLevel
+	{
+		public Building TheBuilding;
+		public int ProtagonistLevel;
 	}
 }

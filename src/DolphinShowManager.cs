@@ -549,7 +549,7 @@ public class DolphinShowManager : MonoBehaviour
         // teaser.
         BuildingDolphinShow.Instance.SetBuildingRenovated(RenovationFinished
             ? BuildingDolphinShow.BuildingStatus.Finished
-            : (Unlocked ? BuildingDolphinShow.BuildingStatus.Unlocked : BuildingDolphinShow.BuildingStatus.Teaser));
+            : (Unlocked ? BuildingDolphinShow.BuildingStatus.Unfinished : BuildingDolphinShow.BuildingStatus.Teaser));
 
         if (CurrentShow == null || GameManager.ActualVisitedFriendID.HasValue)
             return;

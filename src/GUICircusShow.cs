@@ -290,7 +290,7 @@ public class GUICircusShow : GUIBase
 		if (!circusShow.Unlocked)
 		{
 			// FakeStart offers the start button even for shows that are not ready to unlock.
-			if (circusShow.ReadyToUnlock || CircusShowManager.instance.FakeStart)
+			if (circusShow.ReadyToUnlock || CircusShowManager.Instance.FakeStart)
 			{
 				buttonStartShow.gameObject.SetActive(value: true);
 				buttonStartShowForCoins.gameObject.SetActive(value: false);
@@ -389,7 +389,7 @@ public class GUICircusShow : GUIBase
 		// request is sent and the window closes; clearing the list keeps this from running again.
 		if (CircusShowManager.TimeLeft <= -3.0 && CircusShowManager.ActualCircusShows.Count > 0 && !CircusShowManager.CurrentRoundFinished)
 		{
-			CircusShowManager.instance.NewShowsRequested = true;
+			CircusShowManager.Instance.NewShowsRequested = true;
 			CircusShowManager.ActualCircusShows.Clear();
 			NetworkRequests.GetCircusShowOverview();
 			OnClickClose();

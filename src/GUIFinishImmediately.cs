@@ -163,7 +163,7 @@ public class GUIFinishImmediately : GUIBase
     public void OnClickClose()
     {
         Close();
-        CircusCharacterManager.CheckForCameraMovementBackToCircus();
+        Characters.CircusCharacterManager.CheckForCameraMovementBackToCircus();
     }
 
     private void OnApplicationPause(bool pauseStatus)

@@ -288,6 +288,16 @@ public class GUIPlayerData : GUIBase
         gridSpecialOffers.gameObject.SetActive(show);
     }
 
+    /// <summary>
+    /// Puts a button made elsewhere, such as the advent calendar button, into the offer grid.
+    /// </summary>
+    public void AddButtonToOfferGrid(Transform button)
+    {
+        button.parent = gridSpecialOffers.transform;
+        button.localScale = Vector3.one;
+        gridSpecialOffers.repositionNow = true;
+    }
+
     #region UNITY METHODS
     void Awake()
     {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TranslationManager = Languages.TranslationManager;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using TranslationManager = Languages.TranslationManager;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

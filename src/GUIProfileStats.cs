@@ -1,5 +1,4 @@
 using CircusCharacterManager = Characters.CircusCharacterManager;
-using TranslationManager = Languages.TranslationManager;
 using UnityEngine;
 
 /// <summary>

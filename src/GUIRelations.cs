@@ -56,7 +56,7 @@ public class GUIRelations : GUIBase
 
         // The add-slot row always comes last.
         InstantiateElements(GUIRelationsElement.RelationsElementMode.AddSlot);
-        guiBottom.ChangeHeader(Languages.TranslationManager.GetTranslation("relations_head"));
+        guiBottom.ChangeHeader(TranslationManager.GetTranslation("relations_head"));
     }
 
     public void ShowIgnores()
@@ -68,7 +68,7 @@ public class GUIRelations : GUIBase
         TabActiveOverlays[1].gameObject.SetActive(true);
         InstantiateElements(GUIRelationsElement.RelationsElementMode.Ignore, RelationsManager.PlayersBlock);
         InstantiateElements(GUIRelationsElement.RelationsElementMode.AddIgnore);
-        guiBottom.ChangeHeader(Languages.TranslationManager.GetTranslation("relations_headIgnores"));
+        guiBottom.ChangeHeader(TranslationManager.GetTranslation("relations_headIgnores"));
     }
 
     public void ShowPlayersInvite()
@@ -79,11 +79,11 @@ public class GUIRelations : GUIBase
         DeactivateAllTabOverlays();
         TabActiveOverlays[2].gameObject.SetActive(true);
         InstantiateElements(GUIRelationsElement.RelationsElementMode.Invite, RelationsManager.PlayersInvite);
-        guiBottom.ChangeHeader(Languages.TranslationManager.GetTranslation("relations_headInbox"));
+        guiBottom.ChangeHeader(TranslationManager.GetTranslation("relations_headInbox"));
 
         if (RelationsManager.PlayersInvite.Count <= 0)
         {
-            guiBottom.ChangeWarning(Languages.TranslationManager.GetTranslation("relations_noInbox"));
+            guiBottom.ChangeWarning(TranslationManager.GetTranslation("relations_noInbox"));
         }
     }
 
@@ -95,11 +95,11 @@ public class GUIRelations : GUIBase
         DeactivateAllTabOverlays();
         TabActiveOverlays[3].gameObject.SetActive(true);
         InstantiateElements(GUIRelationsElement.RelationsElementMode.OwnInvite, RelationsManager.PlayersOwnInvite);
-        guiBottom.ChangeHeader(Languages.TranslationManager.GetTranslation("relations_headOutbox"));
+        guiBottom.ChangeHeader(TranslationManager.GetTranslation("relations_headOutbox"));
 
         if (RelationsManager.PlayersOwnInvite.Count <= 0)
         {
-            guiBottom.ChangeWarning(Languages.TranslationManager.GetTranslation("relations_noOutbox"));
+            guiBottom.ChangeWarning(TranslationManager.GetTranslation("relations_noOutbox"));
         }
     }
 

@@ -146,7 +146,7 @@ public class GUIRingMenuRecipe : UIDragDropItem
 			{
 				spriteLock.gameObject.SetActive(true);
 				_caster = icon.gameObject.AddComponent<TooltipCaster>();
-				_caster.Text = Circus.Dialogs.TranslationManager.GetTranslation("hint_requiredLevel").Replace("{0}", Data.Level.ToString());
+				_caster.Text = TranslationManager.GetTranslation("hint_requiredLevel").Replace("{0}", Data.Level.ToString());
 				_caster.Direction = GUITooltip.Direction.Center;
 				_caster.Offset = new Vector2(0, -70);
 			}

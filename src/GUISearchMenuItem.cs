@@ -24,9 +24,9 @@ public class GUISearchMenuItem : MonoBehaviour
 		LabelName.text = data.Name;
 		// Rows alternate between NormalColor and OddColor using the flag passed in by the list.
 		SpriteBackground.color = ((!isOdd) ? NormalColor : OddColor);
-		// Blocked and invite icons appear only in UserSearch mode and never together.
-		SpriteBlocked.gameObject.SetActive(SearchManager.ActualSearchMode == SearchManager.SearchMode.UserSearch && data.Blocked);
-		SpriteFriendInvite.gameObject.SetActive(SearchManager.ActualSearchMode == SearchManager.SearchMode.UserSearch && !data.Blocked);
+		// Blocked and invite icons appear only in Friends mode and never together.
+		SpriteBlocked.gameObject.SetActive(SearchManager.ActualSearchMode == SearchManager.SearchMode.Friends && data.Blocked);
+		SpriteFriendInvite.gameObject.SetActive(SearchManager.ActualSearchMode == SearchManager.SearchMode.Friends && !data.Blocked);
 		// Level is hidden when either level or points is zero or below, e.g. level 5 with 0 points
 		// shows nothing.
 		if (data.Level <= 0 || data.Points <= 0)
@@ -42,9 +42,9 @@ public class GUISearchMenuItem : MonoBehaviour
 
 	public void OnClick()
 	{
-		// Clicks on blocked players are ignored only in UserSearch mode; in other modes every row
+		// Clicks on blocked players are ignored only in Friends mode; in other modes every row
 		// is clickable.
-		if (SearchManager.ActualSearchMode != SearchManager.SearchMode.UserSearch || !data.Blocked)
+		if (SearchManager.ActualSearchMode != SearchManager.SearchMode.Friends || !data.Blocked)
 		{
 			SearchManager.ClickPlayer(data);
 		}

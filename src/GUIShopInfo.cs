@@ -290,9 +290,9 @@ public class GUIShopInfo : GUIBase
         // on the same instance.
         DestroyElements();
 
-		// Helper entries take their icons from a separate atlas. All other categories use the
-		// original atlas.
-		if (ShopManager.ActualShopEntry.CategoryID == (int)GUIShop.ShopCategories.Helpers)
+		// Building entries take their icons from the helper atlas, as in the shop list. All other
+		// categories use the original atlas.
+		if (ShopManager.ActualShopEntry.CategoryID == (int)ShopManager.ShopTab.Buildings)
 		{
 			if(_guiShop != null)
 				spriteIcon.atlas = _guiShop.AtlasIconsHelper;

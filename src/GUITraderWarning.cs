@@ -2,6 +2,16 @@ using UnityEngine;
 
 public class GUITraderWarning : GUIBase
 {
+	/// <summary>
+	/// The warning codes Initialize takes.
+	/// </summary>
+	public enum Type
+	{
+		Money = 1,
+		Coins = 2,
+		StorageFull = 3
+	}
+
 	[SerializeField]
 	private GUIOpenJavascriptWindowButton portalPaymentButton;
 
@@ -54,6 +64,11 @@ public class GUITraderWarning : GUIBase
 		// The portal payment button is active only for the diamond warning.
 		portalPaymentButton.enabled = warningCode == 2;
 		Open();
+	}
+
+	public void Initialize(Type warningType)
+	{
+		Initialize((int)warningType);
 	}
 
 	public void OnClickConfirm()

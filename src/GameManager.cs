@@ -2035,7 +2035,10 @@ public class GameManager : MonoBehaviour
 		}
 	}
 
-	public static void HideHUDs(bool hideTopHUD, bool hideLeftHUD, bool hideRightHUD)
+	/// <summary>
+	/// The side HUDs hide unless told otherwise, as for most windows.
+	/// </summary>
+	public static void HideHUDs(bool hideTopHUD, bool hideLeftHUD = true, bool hideRightHUD = true)
 	{
 		if (hideTopHUD)
 		{

@@ -114,7 +114,7 @@ public class NewsManager
         }
 
         // check initial time
-        if (beginNews && !TutorialManager.TutorialActive)
+        if (beginNews && !Circus.Tutorials.TutorialManager.TutorialActive)
         {
             // set next timestamp
             newsEntry.TimestampLastSeen = dateTime;

@@ -1047,7 +1047,7 @@ public class ProductionManager : MonoBehaviour
 			{
 				if (!GameManager.ActualVisitedFriendID.HasValue)
 				{
-					ObjectInfoDisplayManager.CreateFlyingDisplay(tmpObjectToFlyFrom, amount, "Icon_" + itemID, siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.ShowInSiloStorage : ObjectInfoDisplayManager.FlyingDisplayType.ShowInToolchestStorage, new Vector2(70f, 70f));
+					ObjectInfoDisplayManager.CreateFlyingDisplay(tmpObjectToFlyFrom, amount, "Icon_" + itemID, siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.SiloProduct : ObjectInfoDisplayManager.FlyingDisplayType.ShelterProduct, new Vector2(70f, 70f));
 
 					if(siloItem.IsSilo)
 					{
@@ -1094,7 +1094,7 @@ public class ProductionManager : MonoBehaviour
 			{
 				if (!GameManager.ActualVisitedFriendID.HasValue)
 				{
-					var flyingDisplayType = (flyToDisplay != null) ? ObjectInfoDisplayManager.FlyingDisplayType.Building : (siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.ShowInSiloStorage : ObjectInfoDisplayManager.FlyingDisplayType.ShowInToolchestStorage);
+					var flyingDisplayType = (flyToDisplay != null) ? ObjectInfoDisplayManager.FlyingDisplayType.Other : (siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.SiloProduct : ObjectInfoDisplayManager.FlyingDisplayType.ShelterProduct);
 					ObjectInfoDisplayManager.CreateFlyingDisplay(tmpObjectToFlyFrom, amount, "Icon_" + itemId, flyingDisplayType, new Vector2(70f, 70f), flyToDisplay, emittingBuilding);
 				}
 				else
@@ -1120,7 +1120,7 @@ public class ProductionManager : MonoBehaviour
 			{
 				if (!GameManager.ActualVisitedFriendID.HasValue)
 				{
-					var flyingDisplayType = (flyToDisplay != null) ? ObjectInfoDisplayManager.FlyingDisplayType.Building : (siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.ShowInSiloStorage : ObjectInfoDisplayManager.FlyingDisplayType.ShowInToolchestStorage);
+					var flyingDisplayType = (flyToDisplay != null) ? ObjectInfoDisplayManager.FlyingDisplayType.Other : (siloItem.IsSilo ? ObjectInfoDisplayManager.FlyingDisplayType.SiloProduct : ObjectInfoDisplayManager.FlyingDisplayType.ShelterProduct);
 					ObjectInfoDisplayManager.CreateFlyingDisplay(tmpObjectToFlyFrom, amount, "Icon_" + itemID, flyingDisplayType, new Vector2(70f, 70f), flyToDisplay, building);
 
 					if(siloItem.IsSilo)
@@ -1416,8 +1416,9 @@ public class ProductionManager : MonoBehaviour
 	/// <summary>
 	/// True only for a crop whose whole held amount would be used and that has no running
 	/// production of the same item. GetItem must find the item, or Category is read from null.
+	/// The amount defaults to a single item, as a character action uses one.
 	/// </summary>
-	public static bool IsLastAgricultureItem(int itemID, int amount)
+	public static bool IsLastAgricultureItem(int itemID, int amount = 1)
 	{
 		bool isLast = false;
 		var siloItem = GetItem(itemID);
@@ -1503,7 +1504,7 @@ public class ProductionManager : MonoBehaviour
 	/// ends. A root building not in the list has index -1, so a forward search returns the nearest
 	/// one.
 	/// </summary>
-	public static Building GetFreeProductionBuilding(Building rootBuilding, bool SearchForward)
+	public static Building GetFreeProductionBuilding(Building rootBuilding, bool next = true)
 	{
 		if(rootBuilding == null || BuildingManager.Buildings == null || rootBuilding.Data == null || rootBuilding.Data.BaseType == null)
 		{
@@ -1515,7 +1516,7 @@ public class ProductionManager : MonoBehaviour
 
 		int index = buildingsOfSameBaseTypeSorted.IndexOf(rootBuilding);
 
-		if(SearchForward)
+		if(next)
 		{
 			if(index == buildingsOfSameBaseTypeSorted.Count - 1)
 			{

@@ -402,9 +402,9 @@ public class SpecialOfferManager : MonoBehaviour
             return;
         }
         // Only the first bonus in the list is shown. The timestamp is stamped only when the popup
-        // actually opens, so a blocked attempt (low level, game not loaded, or circus show
+        // actually opens, so a blocked attempt (low level, another window open, or circus show
         // running) does not use up the 120-minute window.
-        if (((ActualPaymentBonuses != null) && (ActualPaymentBonuses.Count > 0)) && ((GameManager.Player.Level > 5) && ((GameManager.ActualGameState == GameManager.GameState.GameLoaded) && !CircusShowManager.ShowIsPlaying)))
+        if (((ActualPaymentBonuses != null) && (ActualPaymentBonuses.Count > 0)) && ((GameManager.Player.Level > 5) && ((GameManager.ActualGameState == GameManager.GameState.Overview) && !CircusShowManager.ShowIsPlaying)))
         {
             GameManager.GetGUIElement<GUIPaymentBonus>().Initialze(ActualPaymentBonuses[0]);
             PlayerPrefs.SetString("PaymentBonusTimestamp_" + GameManager.Player.ID, DateTime.Now.ToString());

@@ -16,7 +16,11 @@ public class TimeAddon
 		MinutesSecondsSingleDigits,
 		Minutes,
 		Automatic,
-		AutomaticSingleDigits
+		AutomaticSingleDigits,
+		/// <summary>
+		/// Automatic with every field in full two digits (the counterpart of AutomaticSingleDigits)
+		/// </summary>
+		AutomaticFull
 	}
 
 	public static int GetUnixTimeAfterSeconds(int seconds)
@@ -51,9 +55,10 @@ public class TimeAddon
 	/// <summary>
 	/// Negative input is clamped to 0. Placeholders are {0} whole days, {1} hours, {2} minutes and
 	/// {3} seconds. Automatic adds larger units as the value grows. Example: 3725 s gives
-	/// "01:02:05", or "01h:02m:05s" with tokens; AutomaticSingleDigits gives "1:2:5".
+	/// "01:02:05", or "01h:02m:05s" with tokens; AutomaticSingleDigits gives "1:2:5" and
+	/// AutomaticFull "01:02:05". Without a format, HoursMinutesSeconds is used.
 	/// </summary>
-	public static string ConvertSecondsToTimeString(int seconds, TimeFormatOptions timeFormatOption, bool formatWithTokens = false)
+	public static string ConvertSecondsToTimeString(int seconds, TimeFormatOptions timeFormatOption = TimeFormatOptions.HoursMinutesSeconds, bool formatWithTokens = false)
 	{
 		if (seconds < 0)
 		{
@@ -64,6 +69,7 @@ public class TimeAddon
 		switch (timeFormatOption)
 		{
 		case TimeFormatOptions.Automatic:
+		case TimeFormatOptions.AutomaticFull:
 			if (seconds < 60)
 			{
 				format = (formatWithTokens ? "{3:D2}s" : "{3:D2}");

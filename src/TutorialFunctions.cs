@@ -1,3 +1,4 @@
+using Circus.Tutorials;
 using UnityEngine;
 
 public class TutorialFunctions : MonoBehaviour

@@ -13,7 +13,7 @@ public class UICharacterTrainingDisplay : UIObjectInfoDisplay
 
 	public void EnableCooldown(bool cooldownActive)
 	{
-		spriteTrain.SetActive(true);
-		spriteCooldown.SetActive(false);
+		spriteTrain.SetActive(!cooldownActive);
+		spriteCooldown.SetActive(cooldownActive);
 	}
 }

@@ -263,7 +263,7 @@ public class UIObjectInfoDisplay : MonoBehaviour {
         }
     }
 
-    public void SetMoveAction(Vector3 moveChange, float moveTimer, bool destroyAfterMove) {
+    public void SetMoveAction(Vector3 moveChange, float moveTimer = 1f, bool destroyAfterMove = false) {
         if (FromTransformIsUIElement) {
             // UI element targets use world units on the UI plane, so the move is cut to a fifth.
             moveChange *= 0.2f;

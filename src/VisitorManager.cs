@@ -109,7 +109,7 @@ public class VisitorManager : MonoBehaviour
             modelVariant = 0;
         // Visitors spawned before Initialized or during a tutorial start in the tutorial-locked
         // state.
-        visitor.Initialize(characterID, itemNeed, toppingItemNeed, !Initialized || Circus.Tutorials.TutorialManager.InTutorial, modelVariant : modelVariant);
+        visitor.Initialize(characterID, itemNeed, toppingItemNeed, !Initialized || Circus.Tutorials.TutorialManager.InTutorial, textureIndex: modelVariant);
 
         activeCharacter.Add(visitor);
     }
@@ -191,7 +191,7 @@ public class VisitorManager : MonoBehaviour
                 visitor.GivesEasterEggReward = true;
             }
         }
-        visitor.Initialize(ChildAndParentID, null, null, false, !visitorIsLeaving, visitorIsLeaving, modelVariant: modelVariant);
+        visitor.Initialize(ChildAndParentID, null, null, false, !visitorIsLeaving, visitorIsLeaving, textureIndex: modelVariant);
 
         if (!visitorIsLeaving)
             activeCircusVisitorEntering.Add(visitor);

@@ -148,7 +148,11 @@ public class WholesaleCustomerManager : MonoBehaviour
         GameManager.OpenWholesaleCustomerMenu();
     }
 
-    public static void ServeCustomerRequest(int experienceAmount)
+    /// <summary>
+    /// experienceAmount is the part of the reward taken as experience; without it the whole reward
+    /// is paid as money, the way the customer window shows it.
+    /// </summary>
+    public static void ServeCustomerRequest(int experienceAmount = 0)
     {
         // Serving would use up the last agriculture item, so a warning opens instead, offering the
         // first field with fewer than 4 productions, and nothing is sent.

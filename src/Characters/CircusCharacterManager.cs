@@ -610,7 +610,7 @@ namespace Characters
             {
                 return false;
             }
-            return item.Amount > 0 && !ProductionManager.IsLastAgricultureItem(item.ID) && !(GameManager.Player.Money < action.Money);
+            return item.Amount > 0 && !ProductionManager.IsLastAgricultureItem(item.ID, 1) && !(GameManager.Player.Money < action.Money);
         }
 
         protected static bool CanBuy(int actionId)
@@ -1460,13 +1460,19 @@ namespace Characters
         /// Option to start the training of the model when the camera moves to actor.
         /// </summary>
         /// <param name="triggerCharacterAction">needs to be true to trigger the other parameters</param>
+        /// <param name="force">closes every open popup first, as the show slots do themselves before they call this</param>
         public void MoveCameraToActor(
             CircusCharacterModel model, 
             bool triggerCharacterAction = false, 
             bool forceTriggerTraining = false,
             bool activateCircusShowPopupAfterwards = false,
-            bool activateCircusOverviewPopupAfterwards = false)
+            bool activateCircusOverviewPopupAfterwards = false,
+            bool force = false)
         {
+            if (force)
+            {
+                GameManager.ForceCloseAllPopups();
+            }
             // Runs on GameManager, so the move keeps going even if this manager is disabled.
             GameManager.instance.StartCoroutine(MoveCameraToActorCoroutine(model.Building, triggerCharacterAction, forceTriggerTraining, activateCircusShowPopupAfterwards, activateCircusOverviewPopupAfterwards));
         }

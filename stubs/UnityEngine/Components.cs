@@ -254,6 +254,8 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
+		public int antiAliasing { get; set; } = 1;
+
 		public RenderTexture(int width, int height, int depth)
 		{
 			base.width = width;
@@ -539,6 +541,11 @@ namespace UnityEngine
 		public float scaleFactor { get; set; } = 1f;
 		public float planeDistance { get; set; } = 100f;
 		public bool overrideSorting { get; set; }
+
+		/// <summary>There is no layout to bring up to date.</summary>
+		public static void ForceUpdateCanvases()
+		{
+		}
 	}
 
 	public class CanvasGroup : Behaviour
@@ -1188,6 +1195,17 @@ namespace UnityEngine
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
 			velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
+		}
+
+		/// <summary>A force given in the body's own axes (its transform's rotation about z).</summary>
+		public void AddRelativeForce(Vector2 relativeForce)
+		{
+			AddRelativeForce(relativeForce, ForceMode2D.Force);
+		}
+
+		public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode)
+		{
+			AddForce(transform.rotation * new Vector3(relativeForce.x, relativeForce.y, 0f), mode);
 		}
 
 		public void AddTorque(float torque)

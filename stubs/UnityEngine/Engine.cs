@@ -143,6 +143,34 @@ namespace UnityEngine
 			Objects.Add(go);
 		}
 
+		/// <summary>
+		/// Makes a prefab asset: a game object with the given components that stays outside the
+		/// scene (not found, not updated, its scripts not woken). Instantiate gives live copies.
+		/// </summary>
+		public static GameObject CreateAsset(string name, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			foreach (Type type in components)
+			{
+				go.AddComponent(type);
+			}
+			MakeAsset(go);
+			return go;
+		}
+
+		/// <summary>Turns an inactive object and its children into a prefab asset (see CreateAsset).</summary>
+		public static void MakeAsset(GameObject go)
+		{
+			foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			{
+				t.gameObject.IsAsset = true;
+				Objects.Remove(t.gameObject);
+			}
+			go.IsAsset = true;
+			go.SetActiveSilently(true);
+		}
+
 		internal static IEnumerable<GameObject> AllGameObjects()
 		{
 			return Objects.Where(go => !go.IsDestroyed).ToList();

@@ -35,6 +35,12 @@ namespace UnityEngine.Events
 			return 0;
 		}
 
+		/// <summary>No listeners are set in a scene file here, so every index is out of range.</summary>
+		public Object GetPersistentTarget(int index)
+		{
+			throw new ArgumentOutOfRangeException("index");
+		}
+
 		public void Invoke()
 		{
 			foreach (UnityAction listener in listeners.ToArray())
@@ -187,6 +193,12 @@ namespace UnityEngine.AI
 		}
 
 		public Vector3 velocity { get; set; }
+
+		/// <summary>There are no path corners: the agent steers straight at its destination.</summary>
+		public Vector3 steeringTarget
+		{
+			get { return destination; }
+		}
 
 		public float remainingDistance
 		{

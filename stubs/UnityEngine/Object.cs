@@ -384,6 +384,12 @@ namespace UnityEngine
 		private bool activeState = true;
 		private string tagName = "Untagged";
 
+		/// <summary>
+		/// A prefab or loaded asset: active in itself but outside the scene, so none of its scripts
+		/// run; Instantiate makes a live copy of it.
+		/// </summary>
+		internal bool IsAsset;
+
 		public GameObject() : this("New Game Object")
 		{
 		}
@@ -443,7 +449,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!activeState || IsDestroyed)
+				if (!activeState || IsDestroyed || IsAsset)
 				{
 					return false;
 				}
@@ -455,6 +461,11 @@ namespace UnityEngine
 		public bool CompareTag(string tag)
 		{
 			return tagName == tag;
+		}
+
+		internal void SetActiveSilently(bool value)
+		{
+			activeState = value;
 		}
 
 		public void SetActive(bool value)

@@ -414,6 +414,11 @@ namespace UnityEngine
 			return Raycast(ray, out hitInfo, maxDistance, layerMask);
 		}
 
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
+		}
+
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
@@ -529,14 +534,11 @@ namespace UnityEngine
 			string name = Path.GetFileName(path);
 			if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
 			{
-				GameObject prefab = new GameObject(name);
-				prefab.SetActive(false);
-				return prefab;
+				return Engine.CreateAsset(name);
 			}
 			if (typeof(Component).IsAssignableFrom(systemTypeInstance))
 			{
-				GameObject prefab = new GameObject(name);
-				prefab.SetActive(false);
+				GameObject prefab = Engine.CreateAsset(name);
 				return prefab.GetComponent(systemTypeInstance) ?? prefab.AddComponent(systemTypeInstance);
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))

@@ -182,6 +182,29 @@ namespace UnityEngine.UI
 		{
 			velocity = Vector2.zero;
 		}
+
+		public void OnBeginDrag(EventSystems.PointerEventData eventData)
+		{
+			StopMovement();
+		}
+
+		/// <summary>Moves the view by the drag, measured against the content's size.</summary>
+		public void OnDrag(EventSystems.PointerEventData eventData)
+		{
+			Vector2 size = content != null ? content.sizeDelta : Vector2.zero;
+			if (horizontal && size.x > 0f)
+			{
+				horizontalNormalizedPosition = Mathf.Clamp01(horizontalNormalizedPosition - eventData.delta.x / size.x);
+			}
+			if (vertical && size.y > 0f)
+			{
+				verticalNormalizedPosition = Mathf.Clamp01(verticalNormalizedPosition - eventData.delta.y / size.y);
+			}
+		}
+
+		public void OnEndDrag(EventSystems.PointerEventData eventData)
+		{
+		}
 	}
 
 	public class LayoutGroup : EventSystems.UIBehaviour

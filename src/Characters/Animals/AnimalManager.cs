@@ -143,7 +143,7 @@ namespace Characters.Animals
             if (!GetViewBuilding(view).IsEnabled)
                 return;
             var model = GetAnimalModel(view.ID);
-            if (model.ModelTrainingState == CircusCharacterModel.TrainingState.untrained)
+            if (model.ModelTrainingState == CircusCharacterModel.TrainingState.InTraining)
             {
                 // A training that ends within the next five seconds gets no instant-finish popup
                 // and the click is ignored; only longer remaining times offer it.

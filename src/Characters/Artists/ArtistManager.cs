@@ -57,7 +57,7 @@ namespace Characters.Artists
             if (!GetViewBuilding(view).IsEnabled)
                 return;
             var model = GetArtistModel(view.ID);
-            if (model.ModelTrainingState == CircusCharacterModel.TrainingState.untrained)
+            if (model.ModelTrainingState == CircusCharacterModel.TrainingState.InTraining)
             {
                 // A training that ends within the next five seconds gets no instant-finish popup
                 // and the click is ignored.

@@ -97,11 +97,11 @@ namespace Circus.Dialogs
         {
             if (_actDialog != null && _actDialog.DialogType == Dialog.DialogTypes.SmallRight)
             {
-                Circus.AudioManager.PlaySound(_slideInMonkeySound, 1f, false);
+                AudioManager.PlaySound(_slideInMonkeySound, 1f, false);
             }
             else
             {
-                Circus.AudioManager.PlaySound(_slideInSound, 1f, false);
+                AudioManager.PlaySound(_slideInSound, 1f, false);
             }
         }
 
@@ -109,11 +109,11 @@ namespace Circus.Dialogs
         {
             if (_oldDialog != null && _oldDialog.DialogType == Dialog.DialogTypes.SmallRight)
             {
-                Circus.AudioManager.PlaySound(_slideOutMonkeySound, 1f, false);
+                AudioManager.PlaySound(_slideOutMonkeySound, 1f, false);
             }
             else
             {
-                Circus.AudioManager.PlaySound(_slideOutSound, 1f, false);
+                AudioManager.PlaySound(_slideOutSound, 1f, false);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using Characters;
 using UnityEngine;
 #pragma warning disable 168
 #pragma warning disable 219

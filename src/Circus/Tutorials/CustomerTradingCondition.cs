@@ -52,9 +52,9 @@ namespace Circus.Tutorials
                 case ConditionType.NumberServedCustomerMore:
                     // The comparisons are strict: a Value of 3 needs at least 4 quests for More
                     // and at most 2 for Less.
-                    return Stats.StatsManager.ProfileStats.QuestAmount > Value;
+                    return StatsManager.ProfileStats.QuestAmount > Value;
                 case ConditionType.NumberServedCustomerLess:
-                    return Stats.StatsManager.ProfileStats.QuestAmount < Value;
+                    return StatsManager.ProfileStats.QuestAmount < Value;
                 default:
                     throw new System.ArgumentOutOfRangeException();
             }

@@ -292,7 +292,7 @@ namespace Circus.Tutorials
                 // Centres the camera on the target's ground position, with clicks blocked for the
                 // same 1.4 seconds.
                 CameraController.CenterOnPoint(TrackingObject.transform.position.xz(), 1.4f, 5);
-                InputManager.Instance.BlockClicksAndTouches();
+                InputManager.Instance.BlockClicksAndTouches(true);
                 InputManager.Instance.UnBlockClicksAndTouches(1.4f);
             }
         }
@@ -371,7 +371,7 @@ namespace Circus.Tutorials
                 return;
             }
 
-            var animalView = Circus.Characters.CircusCharacterManager.FindCharacterView(stable.AnimalViewId);
+            var animalView = Characters.CircusCharacterManager.FindCharacterView(stable.AnimalViewId);
 
             if (animalView == null)
             {
@@ -391,7 +391,7 @@ namespace Circus.Tutorials
                 return;
             }
 
-            var animalview = Circus.Characters.CircusCharacterManager.FindCharacterView(stablebuilding.AnimalViewId);
+            var animalview = Characters.CircusCharacterManager.FindCharacterView(stablebuilding.AnimalViewId);
 
             if (animalview == null)
             {

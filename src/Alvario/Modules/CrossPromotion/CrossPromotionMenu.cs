@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Collections;
 
 using TextureActions;
-using Alvario.Languages;  
+using Languages;
 using System.Collections.Generic;
 
 namespace Alvario.Modules.CrossPromotion
@@ -42,7 +42,7 @@ namespace Alvario.Modules.CrossPromotion
         {
             get
             {
-                return AlvarioLanguageHelper.GetLanguageCode(Application.systemLanguage).ToLower();
+                return LanguageHelper.GetLanguageCode(Application.systemLanguage).ToLower();
             }
         }
 

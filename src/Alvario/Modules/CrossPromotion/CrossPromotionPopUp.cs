@@ -4,7 +4,7 @@ namespace Alvario.Modules.CrossPromotion
     using UnityEngine;
     using TMPro;
     using Alvario.Modules.CrossPromotion;
-    using Alvario.Languages;
+    using Languages;
     using UnityEngine.UI;
 
     public class CrossPromotionPopUp : MonoBehaviour

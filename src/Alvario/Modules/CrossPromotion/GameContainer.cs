@@ -172,7 +172,7 @@ namespace Alvario.Modules.CrossPromotion
 
         public string GameIdentifier { get; set; }
 
-        public void _DownloadButtonPressed()
+        public virtual void _DownloadButtonPressed()
         {
             OpenStorePage();
         }

@@ -28,7 +28,7 @@ namespace Alvario.Modules.CrossPromotion
             }
         }
 
-        void Awake()
+        protected virtual void Awake()
         {
             MenuMode = CrossPromotionMenuMode.GamesMenu;
             LandscapeCellSize = new Vector2(260.0f, 260.0f);
@@ -224,6 +224,22 @@ namespace Alvario.Modules.CrossPromotion
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Marks that the player followed the store link of a promoted game, in the form
+        /// CheckForInstalledGamesFromPromo looks for. A game whose install is registered already
+        /// keeps its mark.
+        /// </summary>
+        public void RegisterPromoClick(int targetGameID, string identifier)
+        {
+            if (PlayerPrefs.GetString(identifier) == CalculateHash(PopUp.CrossPromotionModule.UserID.ToString() + PopUp.CrossPromotionModule.GameID.ToString() + targetGameID.ToString() + secretHashKey + "downloaded"))
+            {
+                return;
+            }
+
+            PlayerPrefs.SetString(identifier, CalculateHash((PopUp.CrossPromotionModule.UserID + PopUp.CrossPromotionModule.GameID + targetGameID) + secretHashKey));
+            PlayerPrefs.Save();
         }
 
         public string CalculateHash(string inputString)
