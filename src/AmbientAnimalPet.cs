@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Base for the farm cat and dog: name, sleep display, click handling and coin digging.
 /// </summary>
+[RequireComponent(typeof(Animator))]
 public class AmbientAnimalPet : AmbientAnimal
 {
 	public ParticleSystem GiveMoneyParticlePrefab;

@@ -256,6 +256,15 @@ public class BuildingManager : MonoBehaviour
                 instance._buildings.Add(mainBuilding);
                 break;
             default:
+                // The scene's other single buildings are set up in place as well.
+                var sceneBuilding = GetSceneBuilding(data.Type);
+                if (sceneBuilding != null)
+                {
+                    sceneBuilding.Initialize(data);
+                    instance._buildings.Add(sceneBuilding);
+                    break;
+                }
+
                 instance.InstantiateBuilding(data);
 
                 if (data.UnderConstruction && data.ConstructionTime > 0)
@@ -267,6 +276,29 @@ public class BuildingManager : MonoBehaviour
                 }
 
                 break;
+        }
+    }
+
+    /// <summary>
+    /// The single building of a type that the scene holds (circus, cash desk, trading post,
+    /// trader, wholesale customer); null for the types loaded from a prefab.
+    /// </summary>
+    public static Building GetSceneBuilding(int type)
+    {
+        switch (type)
+        {
+            case BuildingType.Circus:
+                return BuildingCircus.Instance;
+            case BuildingType.CashBox:
+                return BuildingCashBox.Instance;
+            case BuildingType.TradingPost:
+                return BuildingTradingPost.Instance;
+            case BuildingType.Trader:
+                return BuildingTrader.Instance;
+            case BuildingType.WholesaleCustomer:
+                return BuildingWholesaleCustomer.Instance;
+            default:
+                return null;
         }
     }
 

@@ -271,7 +271,7 @@ public class CircusShowManager : MonoBehaviour
 
 	/// <summary>
 	/// The call back of a show started for premium: the player's coins are set from "coins", then
-	/// the show starts like any other.
+	/// the show starts like any other. A refusal ("warning") starts nothing.
 	/// </summary>
 	public static void StartShowForPremiumCallback(IJsonResult response)
 	{
@@ -282,7 +282,40 @@ public class CircusShowManager : MonoBehaviour
 		if(data.ContainsKey("coins"))
 			GameManager.SetCoins(data.GetInt("coins").Value);
 
+		if(data.ContainsKey("warning"))
+		{
+			ShowRefusal(data.GetString("warning"));
+			StartShowRefused(data);
+			return;
+		}
+
 		StartShowCallback(data);
+	}
+
+	/// <summary>
+	/// The server refused to start a show: none starts, the round show that waited for the start
+	/// stays as it is, and the overview keys of the reply are applied.
+	/// </summary>
+	public static void StartShowRefused(JsonObject data)
+	{
+		Instance.startedCircusShowID = -1;
+		UpdateShowOverview(data);
+	}
+
+	/// <summary>
+	/// Tells the player why the server refused a show request: missing coins with the show's
+	/// own warning window, anything else in a popup.
+	/// </summary>
+	private static void ShowRefusal(string warning)
+	{
+		if(warning == "notEnoughCoins")
+		{
+			GameManager.GetGUIElement<GUICircusShowWarning>().Initialize((int)ShowWarningCodes.NoDiamonds);
+		}
+		else
+		{
+			PopupManager.NewPopup(TranslationManager.GetTranslation("warning_" + warning), TranslationManager.GetTranslation("Okay"));
+		}
 	}
 
 	/// <summary>
@@ -470,6 +503,16 @@ public class CircusShowManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The server had no rewards to give: a round collection that was asked for ends without the
+	/// well-done popup, and the overview keys of the reply are applied.
+	/// </summary>
+	public static void CollectRoundRewardsRefused(JsonObject data)
+	{
+		roundRewardsRequested = false;
+		UpdateShowOverview(data);
+	}
+
+	/// <summary>
 	/// Get new shows at once for premium instead of waiting for the round to end
 	/// </summary>
 	public static void RequestNewShowsForPremium()
@@ -522,7 +565,8 @@ public class CircusShowManager : MonoBehaviour
 	/// <summary>
 	/// The call back of the premium round requests (new shows, extra time, switched show): the
 	/// player's coins are set from "coins" and the round from the overview keys. New shows open the
-	/// new-shows popup; otherwise the show window opens again on the changed round.
+	/// new-shows popup; otherwise the show window opens again on the changed round. A refusal
+	/// (a "warning") is shown and changes nothing.
 	/// </summary>
 	public static void RoundChangedCallback(IJsonResult response)
 	{
@@ -532,6 +576,16 @@ public class CircusShowManager : MonoBehaviour
 
 		if(data.ContainsKey("coins"))
 			GameManager.SetCoins(data.GetInt("coins").Value);
+
+		// A refused request (a "warning") leaves the round as the reply shows it; no new shows
+		// are on their way.
+		if(data.ContainsKey("warning"))
+		{
+			Instance.NewShowsRequested = false;
+			ShowRefusal(data.GetString("warning"));
+			UpdateShowOverview(data);
+			return;
+		}
 
 		var newShowsRequested = Instance.NewShowsRequested;
 		UpdateShowOverview(data);

@@ -62,6 +62,27 @@ public class ConfettiManager : MonoBehaviourSingleton<ConfettiManager>
 		}
 	}
 
+	/// <summary>
+	/// The server's next chest: the confetti collected and needed and what the chest holds. The
+	/// fountain shows the new fill only while it is enabled; during the treasure animation the
+	/// end of the animation refreshes it.
+	/// </summary>
+	public void SetTreasure(int chestId, int confettiHave, int confettiNeed, int money, int premium, int experience, int itemId, int buildingId)
+	{
+		CurrentChestId = chestId;
+		_confettiHave = confettiHave;
+		_confettiNeed = confettiNeed;
+		RewardMoney = money;
+		RewardPremium = premium;
+		RewardExperience = experience;
+		RewardIemId = itemId;
+		RewardBuildingId = buildingId;
+		if (BuildingConfettiFountain.Instance != null && BuildingConfettiFountain.Instance.IsEnabled)
+		{
+			UpdateFountain();
+		}
+	}
+
 	public void OnOpenChest(JsonObject data)
 	{
 		CameraController.CenterOnPoint(((Component)BuildingConfettiFountain.Instance).transform.position.xz(), 1f);

@@ -813,6 +813,110 @@ public class DolphinShowManager : MonoBehaviour
 
     #endregion
 
+    #region Server replies
+
+    private int _offeredPremiumPrice;
+    private int _premiumFillItemId;
+    private int _premiumFillAmount;
+
+    /// <summary>
+    /// Takes the server's count of a delivered good. Once both goods are in, the finished pin
+    /// offers to start the show.
+    /// </summary>
+    public void OnDelivered(int itemId, int have)
+    {
+        if (itemId == ItemNeededA.ID)
+            ItemNeededADeliverCount = have;
+        else if (itemId == ItemNeededB.ID)
+            ItemNeededBDeliverCount = have;
+
+        if (CurrentShow != null && !CurrentShow.ShowStatus.Finished && ReadyForStart)
+            BuildingDolphinShow.Instance.ShowFinishedPin();
+    }
+
+    /// <summary>
+    /// Asks whether to fill a good for diamonds; amount is what flies to the tank when the player
+    /// agrees.
+    /// </summary>
+    public void OfferFillForPremium(int itemId, int amount, int price)
+    {
+        _premiumFillItemId = itemId;
+        _premiumFillAmount = amount;
+        OfferForPremium("popup_dolphinShowFillForPremium", price, "DeliverOfferedItemsForPremium");
+    }
+
+    public void OfferSkipRenovation(int price)
+    {
+        OfferForPremium("popup_dolphinShowSkipRenovation", price, "SkipRenovationForPremium");
+    }
+
+    public void OfferSkipCooldown(int price)
+    {
+        OfferForPremium("popup_dolphinShowSkipCooldown", price, "SkipCooldownForPremium");
+    }
+
+    /// <summary>
+    /// The tank could not be renovated with items and money; offers the renovation for diamonds.
+    /// </summary>
+    public void OfferRenovationForPremium(int price)
+    {
+        RenovationPremiumCosts = price;
+        OfferForPremium("popup_dolphinShowRenovateForPremium", price, "RenovateForPremium");
+    }
+
+    /// <summary>
+    /// A yes/no popup whose text names the diamond price (%%VARIABLE%%); yes calls the named
+    /// method of this manager.
+    /// </summary>
+    private void OfferForPremium(string translationKey, int price, string methodName)
+    {
+        _offeredPremiumPrice = price;
+        PopupManager.NewPopup(TranslationManager.GetTranslation(translationKey).Replace("%%VARIABLE%%", price.ToString()),
+            new PopupManager.PopupButton(TranslationManager.GetTranslation("Yes"), this, methodName),
+            new PopupManager.PopupButton(TranslationManager.GetTranslation("No")));
+    }
+
+    /// <summary>
+    /// The offered price is checked against the player's diamonds before anything is sent.
+    /// </summary>
+    private bool CanPayOfferedPrice()
+    {
+        if (GameManager.Player.Coins >= _offeredPremiumPrice)
+            return true;
+
+        GameManager.GetGUIElement(typeof(GUINotEnoughCurrency)).Open();
+        return false;
+    }
+
+    public void DeliverOfferedItemsForPremium()
+    {
+        if (CanPayOfferedPrice())
+            DeliverItemsForPremium(_premiumFillItemId, _premiumFillAmount);
+    }
+
+    public void SkipRenovationForPremium()
+    {
+        if (CanPayOfferedPrice())
+            OnSkipRenovationTime();
+    }
+
+    public void SkipCooldownForPremium()
+    {
+        if (CanPayOfferedPrice())
+            NetworkRequests.SkipDolphinShowCooldown();
+    }
+
+    public void RenovateForPremium()
+    {
+        if (CanPayOfferedPrice())
+        {
+            RenovationStarted = true;
+            BuyRenovationWithPremium();
+        }
+    }
+
+    #endregion
+
     /// <summary>
     /// Server-side state of one show: the requested goods, the reward and the progress status.
     /// </summary>

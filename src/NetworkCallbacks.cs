@@ -182,14 +182,22 @@ public static partial class NetworkCallbacks
 	}
 
 	/// <summary>
-	/// The player's own data. The configuration the game needs before the farm is requested
-	/// from here, so loading waits for it.
+	/// The player's own data and the item catalogue, which the replies after it already rely on
+	/// (a reply without it has the catalogue asked for). The rest of the configuration the game
+	/// needs is requested from here, so loading waits for it.
 	/// </summary>
 	public static void InitializeGameCallback(IJsonResult result)
 	{
 		JsonObject data = result.ToObject();
 		ApplyPlayer(data.GetObject("player"));
-		NetworkRequests.GetConfig();
+		if (data.ContainsKey("items"))
+		{
+			GetConfigCallback(result);
+		}
+		else
+		{
+			NetworkRequests.GetConfig();
+		}
 		NetworkRequests.GetProductionRecipes();
 		NetworkRequests.GetDecorationConfig();
 		NetworkRequests.GetObstaclePrice();
@@ -249,6 +257,12 @@ public static partial class NetworkCallbacks
 		JsonArray results = result.ToArray() ?? result.ToObject().GetArray("results") ?? new JsonArray();
 		foreach (JsonObject entry in results)
 		{
+			// Production actions were already shown on the client; their results replace the
+			// stand-in productions instead of being added again.
+			if (ProductionBatchResult(entry))
+			{
+				continue;
+			}
 			if (!ShowWarning(entry))
 			{
 				HandleItemChanges(entry);

@@ -136,6 +136,20 @@ public class NetworkManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The requests go with the manager: whatever was queued or waiting is dropped.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (instance == this)
+		{
+			Queue.Clear();
+			WaitingDelegates.Clear();
+			atServer = null;
+			failed = null;
+		}
+	}
+
 	private void Update()
 	{
 		if (atServer != null || failed != null)

@@ -98,6 +98,15 @@ public class RelationsManager : MonoBehaviour {
     }
 
     /// <summary>
+    /// The lists with the number of friend slots the server grants; the slots are set first, so
+    /// the menu is built once with the free slot rows.
+    /// </summary>
+    public static void InitializeCallback(List<RelatedPlayer> playersOwnInvite, List<RelatedPlayer> playersInvite, List<RelatedPlayer> playersBlock, List<RelatedPlayer> playersFriend, int slots, int slotPrice) {
+        Slots = slots;
+        InitializeCallback(playersOwnInvite, playersInvite, playersBlock, playersFriend, slotPrice);
+    }
+
+    /// <summary>
     /// Slot price defaults to 0 when the caller gives none. The relations GUI is only rebuilt while
     /// that menu is open.
     /// </summary>

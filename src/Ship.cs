@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Sails along arriveWaypoints, anchors at the last one, then leaves along leaveWaypoints.
 /// </summary>
+[RequireComponent(typeof(AudioSource))]
 public class Ship : MonoBehaviour
 {
     public enum ShipState

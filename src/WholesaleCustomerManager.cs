@@ -351,4 +351,13 @@ public class WholesaleCustomerManager : MonoBehaviour
     {
         AudioManager.PlaySound(Instance.soundSkipCooldown, 1f, false);
     }
+
+    /// <summary>
+    /// The server's answer to an extension: the customer now leaves endTime seconds from now.
+    /// </summary>
+    public static void ExtendedTimeCallback(float endTime)
+    {
+        EndTime = endTime;
+        OnExtendedTime();
+    }
 }

@@ -229,6 +229,41 @@ namespace Characters
             SetPinsWithoutNeed(view, model);
         }
 
+        /// <summary>
+        /// Places the performer of a server record ("uniqueID" is the id of its stable or
+        /// trailer) when that building has none yet: a stable gets its animal, a trailer its
+        /// artist. Returns false when the record cannot be placed yet, because the building is not
+        /// in the park or the care actions of its type have not been loaded (the pins need them).
+        /// </summary>
+        public static bool LoadInhabitant(JsonObject data)
+        {
+            int? buildingId = data.GetInt("uniqueID");
+            if (buildingId == null)
+            {
+                return false;
+            }
+            if (FindCharacterModel(buildingId.Value) != null)
+            {
+                return true;
+            }
+            Building building = BuildingManager.GetBuilding(buildingId.Value);
+            if (building == null || !CircusCharacterModel.AllActions.ContainsKey(building.Data.Type))
+            {
+                return false;
+            }
+            var stable = building as BuildingStable;
+            if (stable != null)
+            {
+                Animals.NetworkCallbacks.OnAnimalLoaded(data, stable);
+            }
+            var trailer = building as BuildingTrailer;
+            if (trailer != null)
+            {
+                Artists.NetworkCallbacks.OnArtistLoaded(data, trailer);
+            }
+            return FindCharacterModel(buildingId.Value) != null;
+        }
+
         public static void UpdateHappiness(JsonArray inhabitants)
         {
             // Updates happiness only. Ids that match no model are skipped and no pins or windows

@@ -14,9 +14,28 @@ namespace Characters
     /// </summary>
     public abstract class CircusCharacterNetworkCallbacks
     {
+        /// <summary>
+        /// The window has set the new name already; the record in the reply confirms it. A refused
+        /// name ("warning") is told to the player and the record brings the old name back.
+        /// </summary>
         public static void OnChangedName(JsonWorkaround.IJsonResult response)
         {
+            var data = response.ToObject();
+            if (data == null)
+            {
+                return;
+            }
 
+            if (data.ContainsKey("warning"))
+            {
+                PopupManager.NewPopup(TranslationManager.GetTranslation("warning_" + data.GetString("warning")), TranslationManager.GetTranslation("Okay"));
+            }
+
+            var inhabitant = data.GetObject("inhabitant");
+            if (inhabitant != null)
+            {
+                CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
+            }
         }
 
         public static void OnDoCharacterAction(JsonWorkaround.IJsonResult response)

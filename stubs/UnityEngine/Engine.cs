@@ -119,15 +119,18 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
-		/// <summary>Empties the scene without calling scripts and sets the clock back to zero.</summary>
+		/// <summary>
+		/// Ends the scene: every object is destroyed (scripts hear OnDisable and OnDestroy), pending
+		/// coroutines, invokes and replies are dropped, and the clock goes back to zero.
+		/// </summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in Objects)
+			WaitForRequests();
+			foreach (GameObject root in Roots().ToList())
 			{
-				go.IsDestroyed = true;
-				foreach (Component c in go.Components)
+				if (!root.IsDestroyed)
 				{
-					c.IsDestroyed = true;
+					DestroyNow(root);
 				}
 			}
 			Objects.Clear();
@@ -136,6 +139,12 @@ namespace UnityEngine
 			Destroys.Clear();
 			PendingRequests.Clear();
 			Time.Reset();
+		}
+
+		/// <summary>The roots that asked to outlive a scene load (DontDestroyOnLoad).</summary>
+		public static bool IsKeptOnLoad(GameObject go)
+		{
+			return go.transform.root.gameObject.KeptOnLoad;
 		}
 
 		internal static void Register(GameObject go)
@@ -156,7 +165,55 @@ namespace UnityEngine
 				go.AddComponent(type);
 			}
 			MakeAsset(go);
+			go.IsPlaceholder = true;
 			return go;
+		}
+
+		/// <summary>
+		/// Marks an object and its children as blank placeholders for what a scene file or prefab
+		/// would hold: asked for a component it lacks, such an object gets it; asked for a child by
+		/// name or index, it makes one. The host builds its scene this way; the game's own objects
+		/// stay as they are.
+		/// </summary>
+		public static void MarkPlaceholder(GameObject go)
+		{
+			foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
+			{
+				t.gameObject.IsPlaceholder = true;
+			}
+		}
+
+		internal static Transform PlaceholderChild(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.IsPlaceholder = true;
+			if (parent.gameObject.IsAsset)
+			{
+				child.IsAsset = true;
+				Objects.Remove(child);
+			}
+			child.transform.SetParent(parent, false);
+			return child.transform;
+		}
+
+		private static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>();
+
+		/// <summary>The type itself, or for an abstract one its first concrete kind in the loaded code.</summary>
+		internal static Type ConcreteType(Type type)
+		{
+			if (!type.IsAbstract && !type.IsInterface)
+			{
+				return type;
+			}
+			Type found;
+			if (!Concrete.TryGetValue(type, out found))
+			{
+				found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+					.Where(t => type.IsAssignableFrom(t) && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && t.GetConstructor(Type.EmptyTypes) != null)
+					.OrderBy(t => t.FullName).FirstOrDefault();
+				Concrete[type] = found;
+			}
+			return found;
 		}
 
 		/// <summary>Turns an inactive object and its children into a prefab asset (see CreateAsset).</summary>
@@ -734,6 +791,7 @@ namespace UnityEngine
 			clone.SetActive(false);
 			clone.tag = source.tag;
 			clone.layer = source.layer;
+			clone.IsPlaceholder = source.IsPlaceholder;
 			map[source] = clone;
 			Transform st = source.transform;
 			Transform ct = clone.transform;

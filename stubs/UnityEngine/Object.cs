@@ -100,8 +100,19 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The object's root outlives scene loads (see Engine.IsKeptOnLoad).</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
+			GameObject go = target as GameObject;
+			Component component = target as Component;
+			if (go == null && component != null)
+			{
+				go = component.gameObject;
+			}
+			if (go != null)
+			{
+				go.transform.root.gameObject.KeptOnLoad = true;
+			}
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
@@ -390,6 +401,8 @@ namespace UnityEngine
 		/// </summary>
 		internal bool IsAsset;
 
+		internal bool KeptOnLoad;
+
 		public GameObject() : this("New Game Object")
 		{
 		}
@@ -542,12 +555,28 @@ namespace UnityEngine
 					return (T)(object)c;
 				}
 			}
-			return default(T);
+			return (T)(object)PlaceholderComponent(typeof(T));
 		}
 
 		public Component GetComponent(Type type)
 		{
-			return Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.IsDestroyed);
+			return Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.IsDestroyed) ?? PlaceholderComponent(type);
+		}
+
+		/// <summary>
+		/// A blank placeholder that stands for an object of a scene file or prefab: it carries every
+		/// component the code asks it for, as the real object would (see Engine.MarkPlaceholder).
+		/// </summary>
+		internal bool IsPlaceholder;
+
+		private Component PlaceholderComponent(Type type)
+		{
+			if (!IsPlaceholder || IsDestroyed || !typeof(Component).IsAssignableFrom(type))
+			{
+				return null;
+			}
+			Type concrete = Engine.ConcreteType(type);
+			return concrete == null ? null : AddComponent(concrete);
 		}
 
 		public Component GetComponent(string type)
@@ -573,7 +602,7 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
+			return all.Length > 0 ? all[0] : (T)(object)PlaceholderComponent(typeof(T));
 		}
 
 		public T[] GetComponentsInChildren<T>()

@@ -516,9 +516,15 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>There are no asset files: Load gives a blank placeholder of the asked type.</summary>
+	/// <summary>
+	/// There are no asset files: Load gives what the host's asset provider has for the path (the
+	/// prefabs a scene's scripts need), else a blank placeholder of the asked type.
+	/// </summary>
 	public static class Resources
 	{
+		/// <summary>Set by the host: the asset at a path, or null for a blank placeholder.</summary>
+		public static Func<string, Type, Object> Provider;
+
 		public static Object Load(string path)
 		{
 			return Load(path, typeof(GameObject));
@@ -531,6 +537,11 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object provided = Provider != null ? Provider(path, systemTypeInstance) : null;
+			if (provided != null)
+			{
+				return provided;
+			}
 			string name = Path.GetFileName(path);
 			if (systemTypeInstance == typeof(GameObject) || systemTypeInstance == typeof(Object))
 			{
@@ -547,7 +558,23 @@ namespace UnityEngine
 				so.name = name;
 				return so;
 			}
-			Object asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
+			Object asset;
+			if (systemTypeInstance == typeof(Texture2D) || systemTypeInstance == typeof(Texture))
+			{
+				asset = new Texture2D(8, 8);
+			}
+			else if (systemTypeInstance == typeof(RenderTexture))
+			{
+				asset = new RenderTexture(8, 8, 0);
+			}
+			else if (systemTypeInstance == typeof(Material))
+			{
+				asset = new Material(Shader.Find("Standard"));
+			}
+			else
+			{
+				asset = (Object)Activator.CreateInstance(systemTypeInstance, true);
+			}
 			asset.name = name;
 			return asset;
 		}

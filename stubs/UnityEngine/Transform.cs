@@ -123,6 +123,10 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
+			while (gameObject.IsPlaceholder && index >= Children.Count && index >= 0)
+			{
+				Engine.PlaceholderChild(this, "Child" + Children.Count);
+			}
 			return Children[index];
 		}
 
@@ -258,6 +262,10 @@ namespace UnityEngine
 							break;
 						}
 					}
+				}
+				if (next == null && current.gameObject.IsPlaceholder && part != "..")
+				{
+					next = Engine.PlaceholderChild(current, part);
 				}
 				if (next == null)
 				{
