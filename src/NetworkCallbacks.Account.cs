@@ -276,6 +276,11 @@ public static partial class NetworkCallbacks
 		SpecialOfferManager.OpenGiftCallback(data.GetInt("id").Value);
 		HandleItemChanges(data);
 		UpdateRepeatingData(data, true, true, true);
+		if (data.ContainsKey("structure"))
+		{
+			// A won building now stands on the farm: the overview builds it.
+			NetworkRequests.GetFarmOverview();
+		}
 	}
 
 	public static void GetHighscoreCallback(IJsonResult result)

@@ -33,7 +33,7 @@ public static partial class NetworkCallbacks
 
 	/// <summary>
 	/// The farm's buildings ("buildings") are built; the performers of stables and trailers move
-	/// in; then the state of the buildings is asked for.
+	/// in; then the state of the buildings is asked for, and on the own farm what lives on it.
 	/// </summary>
 	public static void GetFarmBuildingsCallback(IJsonResult result)
 	{
@@ -44,6 +44,20 @@ public static partial class NetworkCallbacks
 		}
 		BuildingsAddMissing(data.GetArray("buildings"));
 		NetworkRequests.GetFarmOverview();
+		if (!GameManager.ActualVisitedFriendID.HasValue)
+		{
+			// What lives on the own farm beside its buildings: the orders and trucks of the
+			// trading post, the special customer, tasks, story quests, pets and events.
+			NetworkRequests.GetCustomers();
+			NetworkRequests.GetTrucks();
+			NetworkRequests.GetTruckRentPrices();
+			NetworkRequests.GetWholesaleCustomer();
+			NetworkRequests.GetCurrentTask();
+			NetworkRequests.GetStoryQuestOverview();
+			NetworkRequests.GetPetStatus();
+			NetworkRequests.GetWildlifeQuest();
+			EventManager.GetEventsRequest();
+		}
 	}
 
 	/// <summary>

@@ -115,7 +115,7 @@ public class NetworkManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sends the request that failed again, in front of the queue.
+	/// Sends the request that failed again, in front of the queue, and leaves the error screen.
 	/// </summary>
 	public static void Retry()
 	{
@@ -123,6 +123,7 @@ public class NetworkManager : MonoBehaviour
 		{
 			Queue.Insert(0, failed);
 			failed = null;
+			GameManager.CloseOpenWindow();
 		}
 	}
 

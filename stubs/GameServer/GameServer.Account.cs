@@ -1007,9 +1007,15 @@ namespace GameServerStandIn
 
 		// ---- gifts ----
 
+		/// <summary>The gifts waiting; buildings won elsewhere wait here as gifts too.</summary>
 		[Function("user__checkGifts")]
 		private JToken AccountCheckGifts(JObject request)
 		{
+			foreach (int structure in Player.GiftStructures)
+			{
+				Player.Gifts.Add(new Gift { ID = Player.Gifts.Count == 0 ? 1 : Player.Gifts.Max(g => g.ID) + 1, Structure = structure });
+			}
+			Player.GiftStructures.Clear();
 			return new JObject { { "gifts", new JArray(Player.Gifts.Select(g => g.ID)) } };
 		}
 
@@ -1021,8 +1027,35 @@ namespace GameServerStandIn
 			Require(gift != null, "no gift " + id);
 			JObject reply = new JObject { { "id", id }, { "giftMoney", gift.Money }, { "giftCoins", gift.Coins } };
 			Player.GiveReward(reply, gift.Money, gift.Coins, 0, gift.Items);
+			if (gift.Structure > 0)
+			{
+				AccountPlaceStructure(gift.Structure);
+				reply["structure"] = gift.Structure;
+			}
 			Player.Gifts.Remove(gift);
 			return Player.Totals(reply);
+		}
+
+		/// <summary>
+		/// A won building stands on the first free spot of the owned land; the farm overview that
+		/// follows shows it on the client.
+		/// </summary>
+		private void AccountPlaceStructure(int type)
+		{
+			BuildingConfig config = PlayerState.BuildingType(type);
+			Require(config != null, "no building type " + type);
+			for (int x = 0; x < 50; x++)
+			{
+				for (int y = 0; y < 50; y++)
+				{
+					if (Player.IsFreeSpot(x, y, config.SizeX, config.SizeY, null))
+					{
+						Player.Buildings.Add(new BuildingState { ID = Player.NextBuildingID(), Type = type, X = x, Y = y });
+						return;
+					}
+				}
+			}
+			throw new ServerError("badValue", "no free spot for building type " + type);
 		}
 
 		// ---- highscore ----

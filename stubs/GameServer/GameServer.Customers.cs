@@ -688,6 +688,7 @@ namespace GameServerStandIn
 			{
 				Player.ChangeItem(reply, task.TargetID, -task.Goal);
 			}
+			Player.TasksCompleted++;
 			switch (task.RewardID)
 			{
 				case -1:

@@ -89,6 +89,9 @@ namespace GameServerStandIn
 		public int Money;
 		public int Coins;
 		public Dictionary<int, int> Items = new Dictionary<int, int>();
+
+		/// <summary>A building type won elsewhere (events, chests, packs); 0 for none.</summary>
+		public int Structure;
 	}
 
 	/// <summary>One card of a day's friend rewards: ItemID -3 diamonds, -2 money, -1 experience, else an item.</summary>

@@ -33,7 +33,7 @@ namespace UnityEngine
 		private static readonly List<InvokeEntry> Invokes = new List<InvokeEntry>();
 		private static readonly List<DestroyEntry> Destroys = new List<DestroyEntry>();
 		private static readonly List<WWW> PendingRequests = new List<WWW>();
-		private static readonly Dictionary<string, MethodInfo> MethodCache = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> MethodCache = new Dictionary<(Type, string, int), MethodInfo>();
 
 		/// <summary>Seconds of game time that one frame advances.</summary>
 		public static float FrameStep = 1f / 30f;
@@ -43,7 +43,9 @@ namespace UnityEngine
 		{
 			WaitForRequests();
 			Time.Advance(FrameStep);
-			foreach (MonoBehaviour mb in Behaviours())
+			List<AI.NavMeshAgent> agents = new List<AI.NavMeshAgent>();
+			List<MonoBehaviour> scripts = Behaviours(agents);
+			foreach (MonoBehaviour mb in scripts)
 			{
 				if (!mb.Started && mb.Awoken && mb.isActiveAndEnabled && !mb.IsDestroyed)
 				{
@@ -51,39 +53,41 @@ namespace UnityEngine
 					Call(mb, "Start");
 				}
 			}
-			foreach (MonoBehaviour mb in Behaviours())
-			{
-				if (mb.Started && mb.isActiveAndEnabled && !mb.IsDestroyed)
-				{
-					Call(mb, "FixedUpdate");
-				}
-			}
+			CallEach(scripts, "FixedUpdate");
 			ResumeCoroutines(c => c.Wait is WaitForFixedUpdate);
 			RunInvokes();
-			foreach (MonoBehaviour mb in Behaviours())
+			CallEach(scripts, "Update");
+			foreach (AI.NavMeshAgent agent in agents)
 			{
-				if (mb.Started && mb.isActiveAndEnabled && !mb.IsDestroyed)
-				{
-					Call(mb, "Update");
-				}
-			}
-			foreach (AI.NavMeshAgent agent in FindObjects(typeof(AI.NavMeshAgent), false).ToList())
-			{
-				if (agent.enabled)
+				if (agent.enabled && agent.gameObject.activeInHierarchy && !agent.IsDestroyed)
 				{
 					agent.Move();
 				}
 			}
 			ResumeCoroutines(IsReady);
-			foreach (MonoBehaviour mb in Behaviours())
-			{
-				if (mb.Started && mb.isActiveAndEnabled && !mb.IsDestroyed)
-				{
-					Call(mb, "LateUpdate");
-				}
-			}
+			CallEach(scripts, "LateUpdate");
 			ResumeCoroutines(c => c.Wait is WaitForEndOfFrame);
 			RunDestroys();
+		}
+
+		/// <summary>Calls the message on the started, active and enabled scripts that have it.</summary>
+		private static void CallEach(List<MonoBehaviour> scripts, string message)
+		{
+			Type last = null;
+			bool has = false;
+			foreach (MonoBehaviour mb in scripts)
+			{
+				Type type = mb.GetType();
+				if (type != last)
+				{
+					last = type;
+					has = FindMethod(type, message, 0) != null;
+				}
+				if (has && mb.Started && !mb.IsDestroyed && mb.isActiveAndEnabled)
+				{
+					Call(mb, message);
+				}
+			}
 		}
 
 		/// <summary>Runs the given number of frames.</summary>
@@ -228,24 +232,44 @@ namespace UnityEngine
 			go.SetActiveSilently(true);
 		}
 
+		/// <summary>The live objects, read in place: callers must not add or remove objects while reading.</summary>
 		internal static IEnumerable<GameObject> AllGameObjects()
 		{
-			return Objects.Where(go => !go.IsDestroyed).ToList();
+			return Objects.Where(go => !go.IsDestroyed);
 		}
 
 		internal static IEnumerable<GameObject> Roots()
 		{
-			return AllGameObjects().Where(go => go.transform.parent == null);
+			return AllGameObjects().Where(go => go.transform.parent == null).ToList();
 		}
 
 		private static List<MonoBehaviour> Behaviours()
 		{
+			return Behaviours(null);
+		}
+
+		/// <summary>The scripts of the live objects, in order; the navigation agents go to agents.</summary>
+		private static List<MonoBehaviour> Behaviours(List<AI.NavMeshAgent> agents)
+		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in Objects.ToList())
+			for (int i = 0; i < Objects.Count; i++)
 			{
-				if (!go.IsDestroyed)
+				GameObject go = Objects[i];
+				if (go.IsDestroyed)
 				{
-					list.AddRange(go.Components.OfType<MonoBehaviour>());
+					continue;
+				}
+				foreach (Component c in go.Components)
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb != null)
+					{
+						list.Add(mb);
+					}
+					else if (agents != null && c is AI.NavMeshAgent)
+					{
+						agents.Add((AI.NavMeshAgent)c);
+					}
 				}
 			}
 			return list;
@@ -253,7 +277,7 @@ namespace UnityEngine
 
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
-			foreach (GameObject go in AllGameObjects())
+			foreach (GameObject go in AllGameObjects().ToList())
 			{
 				if (!includeInactive && !go.activeInHierarchy)
 				{
@@ -326,7 +350,7 @@ namespace UnityEngine
 
 		private static MethodInfo FindMethod(Type type, string name, int maxParameters)
 		{
-			string key = type.FullName + ":" + name + ":" + maxParameters;
+			(Type, string, int) key = (type, name, maxParameters);
 			MethodInfo found;
 			if (MethodCache.TryGetValue(key, out found))
 			{

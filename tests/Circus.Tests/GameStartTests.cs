@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+public class GameStartTests
+{
+	[Fact]
+	public void GameLogsInAndLoadsThePlayersFarmFromTheServer()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			Assert.Equal(game.Server.Player.ID, GameManager.Player.ID);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Level, GameManager.Player.Level);
+			Assert.Equal(game.Server.Player.Ssid, GameManager.TestuserID);
+			Assert.Equal(PlayerPrefs.GetString("SSID"), GameManager.TestuserID);
+			Assert.Equal(game.Server.Player.Buildings.Count, BuildingManager.Buildings.Count);
+			Assert.Equal(GameServerStandIn.PlayerState.Items.Count, ProductionManager.Items.Count);
+			Assert.Equal(game.Server.Player.Amount(1), ProductionManager.GetItemAmount(1));
+			Assert.True(TranslationManager.IsInitialized);
+			Assert.True(GameManager.GetGUIElement<GUIPlayerData>().IsOpen);
+			Assert.False(GameManager.GetGUIElement<GUILoading>().IsOpen);
+			Assert.True(game.Server.Calls.IndexOf("user__login") < game.Server.Calls.IndexOf("user__initGame"));
+		}
+	}
+
+	[Fact]
+	public void LoginWithAWrongPasswordEndsOnTheAccountScreen()
+	{
+		using (GameRun game = new GameRun(() =>
+		{
+			PlayerPrefs.SetString("username", "Player");
+			PlayerPrefs.SetString("userpassword", Alvario.Crypto.CryptoHelper.CreateMD5("wrong"));
+		}))
+		{
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIChangeAccount>().IsOpen, 30f));
+			Assert.False(GameManager.GameInitialized);
+			Assert.Equal(string.Empty, GameManager.TestuserID);
+			Assert.Null(GameManager.Player);
+			Assert.DoesNotContain("user__initGame", game.Server.Calls);
+		}
+	}
+}
