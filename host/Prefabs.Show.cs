@@ -2,12 +2,15 @@
 // the animals of the stables (Animals/Animal<n>) and the artists of the trailers (Artists/Artist<n>)
 // with their views, the performers of the show cutscene and the arena carousel
 // (Character/Animal_<n>, Character/Artist_<n>), the visitors (Character/Character_<n>) and the
-// spawn effect of the cutscene (Particles/SpawnEffect).
+// spawn effect of the cutscene (Particles/SpawnEffect); and what the scene holds for the show
+// (ShowSceneDetails): the bonus balloons, the show menu's performer slot.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.Events;
 
 public static partial class Prefabs
 {
@@ -105,7 +108,9 @@ public static partial class Prefabs
 
 	/// <summary>
 	/// The balloon prefabs of the happiness bonus (BalloonManager._balloonViewPrefabs, a
-	/// BalloonView[] the scene holds): three balloons, each a view with a collider to be caught.
+	/// BalloonView[] the scene holds): three balloons, each a view with a collider on the
+	/// Interactable layer, the one the game clicks during the bonus, and an input trigger whose
+	/// click catches the balloon (BalloonView.Collect).
 	/// </summary>
 	public static Array ShowBalloonPrefabs()
 	{
@@ -117,12 +122,76 @@ public static partial class Prefabs
 			UnityEngine.Object made;
 			if (!Made.TryGetValue(path, out made) || made == null)
 			{
-				made = Prefab("Balloon_" + (i + 1), view, typeof(BoxCollider));
+				GameObject balloon = Prefab("Balloon_" + (i + 1), view, typeof(BoxCollider), typeof(InputTrigger));
+				balloon.layer = LayerMask.NameToLayer("Interactable");
+				InputTrigger trigger = balloon.GetComponent<InputTrigger>();
+				trigger.OnClickTrigger = new UnityEvent();
+				trigger.OnClickTrigger.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), balloon.GetComponent(view), "Collect"));
+				made = balloon;
 				Made[path] = made;
 			}
 			balloons.SetValue(((GameObject)made).GetComponent(view), i);
 		}
 		return balloons;
+	}
+
+	/// <summary>
+	/// What the scene file holds for the show beyond blank placeholders, set on the scene's single
+	/// objects (given by type): the balloon prefabs of the happiness bonus and the curve of their
+	/// rise, the performer slot prefab of the show menu, and the four slots of the picked
+	/// performers, numbered in their order.
+	/// </summary>
+	public static void ShowSceneDetails(Func<Type, Component> single)
+	{
+		Component balloons = single(typeof(GameManager).Assembly.GetType("Characters.Balloons.BalloonManager", true));
+		SetShowField(balloons, "_balloonViewPrefabs", ShowBalloonPrefabs());
+		SetShowField(balloons, "_ballonFlyingCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.5f)));
+
+		Component menu = single(typeof(GUICircusShowNew));
+		SetShowField(menu, "prefabCharSlot", ShowCharacterSlotPrefab());
+		FieldInfo pickedField = typeof(GUICircusShowNew).GetField("selectedCharSlot", BindingFlags.Instance | BindingFlags.NonPublic);
+		List<GUICircusShowSelectedCharacterSlot> picked = ((List<GUICircusShowSelectedCharacterSlot>)pickedField.GetValue(menu)).Take(4).ToList();
+		for (int i = 0; i < picked.Count; i++)
+		{
+			SetShowField(picked[i], "slotID", i);
+		}
+		pickedField.SetValue(menu, picked);
+	}
+
+	/// <summary>
+	/// The performer slot of the show menu (GUICircusShowNew.prefabCharSlot, a prefab the scene
+	/// holds): the slot script with each of its widgets on a child object of its own.
+	/// </summary>
+	private static GameObject ShowCharacterSlotPrefab()
+	{
+		GameObject prefab = new GameObject("CircusShowCharacterSlot");
+		prefab.SetActive(false);
+		GUICircusShowCharacterSlot slot = prefab.AddComponent<GUICircusShowCharacterSlot>();
+		foreach (FieldInfo field in typeof(GUICircusShowCharacterSlot).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+		{
+			if (!field.IsDefined(typeof(SerializeField), false))
+			{
+				continue;
+			}
+			if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(slot, ShowChild(prefab, field.Name));
+			}
+			else if (field.FieldType == typeof(Transform))
+			{
+				field.SetValue(slot, ShowChild(prefab, field.Name).transform);
+			}
+			else if (typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(slot, ShowChild(prefab, field.Name).AddComponent(field.FieldType));
+			}
+			else if (field.FieldType == typeof(List<UISprite>))
+			{
+				field.SetValue(slot, new List<UISprite> { ShowChild(prefab, field.Name).AddComponent<UISprite>() });
+			}
+		}
+		Engine.MakeAsset(prefab);
+		return prefab;
 	}
 
 	private static GameObject ShowChild(GameObject parent, string name)
@@ -132,10 +201,19 @@ public static partial class Prefabs
 		return child;
 	}
 
-	/// <summary>Sets a serialized private field of BuildingCharacter, as the prefab file would.</summary>
-	private static void SetShowField(BuildingCharacter character, string field, object value)
+	/// <summary>Sets a serialized private field of a script, as the prefab or scene file would.</summary>
+	private static void SetShowField(Component target, string field, object value)
 	{
-		typeof(BuildingCharacter).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(character, value);
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (info != null)
+			{
+				info.SetValue(target, value);
+				return;
+			}
+		}
+		throw new ArgumentException(target.GetType().Name + " has no field " + field);
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ public static class Program
 			server.Clock = () => start + Time.realtimeSinceStartup;
 			Console.WriteLine("Game server stand-in on " + server.Url);
 			SceneManager.SceneBuilder = GameScene.Reload;
-			GameScene.Build();
+			SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 			bool loaded = false;
 			int frames = (int)(seconds / Engine.FrameStep);
 			for (int i = 0; i < frames && !Application.QuitRequested; i++)

@@ -38,6 +38,13 @@ public class Easteregg : Building
 
             yield return null;
         }
+
+        // After an odd number of frames the last flip has no partner; it is taken back, so the
+        // camera ends where it started.
+        if (direction > 0f)
+        {
+            CameraController.TheCamera.transform.localEulerAngles += new Vector3(0f, 0.15f, 0f);
+        }
     }
 
     public enum Type

@@ -382,7 +382,7 @@ public class GameManager : MonoBehaviour
 			return;
 		}
 
-		if (!Payment.IsInitialized)
+		if (Payment.IsInitialized)
 		{
 			PaymentInitializedShowGui();
 		}

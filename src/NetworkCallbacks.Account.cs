@@ -566,6 +566,7 @@ public static partial class NetworkCallbacks
 		if (message != null)
 		{
 			MessageManager.ShowMessageCallback(AccountMessage(message));
+			AccountApplyUnread(data);
 		}
 		else
 		{
@@ -619,6 +620,10 @@ public static partial class NetworkCallbacks
 
 	#region Account helpers
 
+	/// <summary>
+	/// A page of a box. The manager counts the unread messages of the page it got; the count of the
+	/// whole inbox, which the reply carries, is what the badge shows.
+	/// </summary>
 	private static void AccountShowMessages(JsonObject data)
 	{
 		if (ShowWarning(data))
@@ -631,6 +636,15 @@ public static partial class NetworkCallbacks
 			messages.Add(AccountMessage(entry));
 		}
 		MessageManager.InitializeCallback(messages, data.GetInt("pages") ?? 1);
+		AccountApplyUnread(data);
+	}
+
+	private static void AccountApplyUnread(JsonObject data)
+	{
+		if (data.ContainsKey("unreadMessages"))
+		{
+			MessageManager.SetUnreadMessages(data.GetInt("unreadMessages").Value);
+		}
 	}
 
 	/// <summary>
@@ -719,10 +733,7 @@ public static partial class NetworkCallbacks
 	private static void AccountApplyStatus(JsonObject data)
 	{
 		AccountApplySettings(data.GetObject("settings"));
-		if (data.ContainsKey("unreadMessages"))
-		{
-			MessageManager.SetUnreadMessages(data.GetInt("unreadMessages").Value);
-		}
+		AccountApplyUnread(data);
 		if (data.ContainsKey("openFriendInvites"))
 		{
 			RelationsManager.SetOpenFriendInvites(data.GetInt("openFriendInvites").Value);

@@ -28,6 +28,7 @@ public static partial class NetworkCallbacks
 		}
 		UpdateRepeatingData(data, true, true, false);
 		ProductionSetStorage(data);
+		NetworkRequests.GetExtensionConfiguration();
 		NetworkRequests.GetFarmBuildings();
 	}
 

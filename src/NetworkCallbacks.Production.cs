@@ -317,7 +317,7 @@ public static partial class NetworkCallbacks
 	public static void HarvestBushCallback(IJsonResult result)
 	{
 		JsonObject data = result.ToObject();
-		if (ShowWarning(data))
+		if (ProductionShowWarning(data))
 		{
 			ProductionSetTree(data);
 			UpdateRepeatingData(data, false, false, false);
@@ -413,7 +413,7 @@ public static partial class NetworkCallbacks
 			ProductionManager.SetProduction(buildingID.Value, ProductionList(productions), ProductionManager.ProductionType.Initialization);
 			NetworkRequests.GetItems();
 			UpdateRepeatingData(entry, true, true, false);
-			ShowWarning(entry);
+			ProductionShowWarning(entry);
 			return true;
 		}
 		JsonObject started = entry.GetObject("production");
@@ -479,8 +479,23 @@ public static partial class NetworkCallbacks
 			ProductionManager.GetProduceWithPremiumCostCallback(ReturnItemList(data.GetArray("missingItems")), data.GetInt("missingMoney") ?? 0, data.GetInt("recipeID").Value, data.GetInt("premiumCost").Value, GUIProduceWithPremium.PremiumProductionType.Items);
 			return true;
 		}
-		ShowWarning(data);
+		ProductionShowWarning(data);
 		return true;
+	}
+
+	/// <summary>
+	/// Shows a refusal; false when the reply is none. A full silo or shelter opens the window the
+	/// client's own check opens for it.
+	/// </summary>
+	private static bool ProductionShowWarning(JsonObject data)
+	{
+		string warning = data.GetString("warning");
+		if (warning == "siloFull" || warning == "shelterFull")
+		{
+			ProductionManager.ShowFullStorage(warning == "siloFull");
+			return true;
+		}
+		return ShowWarning(data);
 	}
 
 	private static void ProductionBoothCollected(JsonObject data, ProductionManager.ProductionType productionType)

@@ -201,7 +201,6 @@ public static partial class NetworkCallbacks
 		NetworkRequests.GetProductionRecipes();
 		NetworkRequests.GetDecorationConfig();
 		NetworkRequests.GetObstaclePrice();
-		NetworkRequests.GetExtensionConfiguration();
 	}
 
 	/// <summary>

@@ -413,7 +413,11 @@ public class ProductionManager : MonoBehaviour
 		int capacity = isSilo ? SiloCapacity : ShelterCapacity;
 		var items = Items.FindAll(obj => obj.IsSilo == isSilo && obj.Amount > 0);
 
+		// Opening closes the window that is open, and with it the selection when that window is
+		// this storage being shown anew (after a donation); the storage stays selected.
+		var storage = GameManager.SelectedBuilding;
 		GameManager.OpenStorageMenu();
+		GameManager.SelectedBuilding = storage;
 
 		((GUIStorageMenu)GameManager.GetGUIElement(typeof(GUIStorageMenu))).Initialize(items, capacity);
 	}

@@ -243,7 +243,10 @@ namespace GameServerStandIn
 			return Player.Totals(reply);
 		}
 
-		/// <summary>What demolishing a building gives back: half the money paid for it.</summary>
+		/// <summary>
+		/// What demolishing a building gives back: half the money its type costs, also for the
+		/// buildings the farm started with, which were never paid for.
+		/// </summary>
 		[Function("decoration__getRefundAmount")]
 		private JToken BuildingsGetRefundAmount(JObject request)
 		{
@@ -254,7 +257,7 @@ namespace GameServerStandIn
 				refused["uniqueID"] = building.ID;
 				return refused;
 			}
-			return new JObject { { "uniqueID", building.ID }, { "refundMoney", building.PaidMoney / 2 }, { "refundCoins", 0 } };
+			return new JObject { { "uniqueID", building.ID }, { "refundMoney", building.Config.Money / 2 }, { "refundCoins", 0 } };
 		}
 
 		[Function("decoration__destroy")]
@@ -267,7 +270,7 @@ namespace GameServerStandIn
 				refused["uniqueID"] = building.ID;
 				return refused;
 			}
-			int refund = building.PaidMoney / 2;
+			int refund = building.Config.Money / 2;
 			Player.Money += refund;
 			Player.Buildings.Remove(building);
 			return Player.Totals(new JObject { { "uniqueID", building.ID }, { "refundMoney", refund } });

@@ -53,7 +53,10 @@ namespace GameServerStandIn
 		private JObject CustomersSpecial(JObject reply)
 		{
 			double now = Now;
-			SpecialCustomerState customer = Player.CurrentSpecialCustomer(now);
+			// Below its level no customer comes: an empty order, here and never leaving (-1).
+			SpecialCustomerState customer = Player.Level >= PlayerState.SpecialCustomerLevel
+				? Player.CurrentSpecialCustomer(now)
+				: new SpecialCustomerState { ArriveAt = now, LeaveAt = now - 1 };
 			reply["items"] = CustomersItems(customer.Items);
 			reply["reward"] = customer.Reward;
 			reply["startTime"] = Math.Max(0, customer.ArriveAt - now);

@@ -101,13 +101,17 @@ namespace GameServerStandIn
 			return Player.Totals(reply);
 		}
 
-		/// <summary>Throws items away from the stock.</summary>
+		/// <summary>
+		/// Donates items from the stock: each gives its value in experience, the whole rounded down,
+		/// as the donation window shows it.
+		/// </summary>
 		[Function("user__trashItem")]
 		private JToken TrashItem(JObject request)
 		{
 			int itemID = Int(request, "itemID");
 			int amount = Int(request, "amount");
-			Require(PlayerState.FindItem(itemID) != null, "unknown item " + itemID);
+			ItemConfig item = PlayerState.FindItem(itemID);
+			Require(item != null, "unknown item " + itemID);
 			Require(amount > 0, "amount must be positive");
 			if (Player.Amount(itemID) < amount)
 			{
@@ -115,6 +119,7 @@ namespace GameServerStandIn
 			}
 			JObject reply = new JObject { { "itemID", itemID }, { "amount", amount } };
 			Player.ChangeItem(reply, itemID, -amount);
+			Player.AddPoints(reply, (int)Math.Floor(item.Value * amount));
 			return Player.Totals(reply);
 		}
 

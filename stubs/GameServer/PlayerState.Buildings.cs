@@ -136,7 +136,7 @@ namespace GameServerStandIn
 		/// <summary>False for a building just bought that has no spot on the farm yet.</summary>
 		public bool Placed = true;
 
-		/// <summary>What was paid for it (the refund on demolition is half the money).</summary>
+		/// <summary>What was paid for it, given back when it never got a spot.</summary>
 		public int PaidMoney;
 		public int PaidCoins;
 

@@ -309,12 +309,12 @@ namespace GameServerStandIn
 		/// <summary>The store packages, as the payment module is set up with them.</summary>
 		public static readonly List<PaymentPackage> PaymentPackages = new List<PaymentPackage>
 		{
-			new PaymentPackage { PackageId = "myfreecircus01", Value = 20, BonusValue = 20, Tier = "1", IsDiamondPack = true },
-			new PaymentPackage { PackageId = "myfreecircus02", Value = 50, BonusValue = 55, Tier = "2", IsDiamondPack = true },
-			new PaymentPackage { PackageId = "myfreecircus03", Value = 110, BonusValue = 130, Tier = "3", IsDiamondPack = true },
-			new PaymentPackage { PackageId = "myfreecircusmoney01", IngameCurrency = 15000, Tier = "1" },
-			new PaymentPackage { PackageId = "myfreecircusmoney02", IngameCurrency = 40000, Tier = "2" },
-			new PaymentPackage { PackageId = "myfreecircusmoneyspecial01", IngameCurrency = 20000, Tier = "1", IsBonusOffer = true },
+			new PaymentPackage { PackageId = "diamonds01", Value = 20, BonusValue = 20, Tier = "1", IsDiamondPack = true },
+			new PaymentPackage { PackageId = "diamonds02", Value = 50, BonusValue = 55, Tier = "2", IsDiamondPack = true },
+			new PaymentPackage { PackageId = "diamonds03", Value = 110, BonusValue = 130, Tier = "3", IsDiamondPack = true },
+			new PaymentPackage { PackageId = "money01", IngameCurrency = 15000, Tier = "1" },
+			new PaymentPackage { PackageId = "money02", IngameCurrency = 40000, Tier = "2" },
+			new PaymentPackage { PackageId = "moneyspecial01", IngameCurrency = 20000, Tier = "1", IsBonusOffer = true },
 			new PaymentPackage
 			{
 				PackageId = "starterpaket", Tier = "1", IsBonusOffer = true,

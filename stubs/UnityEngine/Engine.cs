@@ -41,6 +41,8 @@ namespace UnityEngine
 		/// <summary>Runs one frame.</summary>
 		public static void Step()
 		{
+			// What was destroyed between frames goes before the frame starts.
+			RunDestroys();
 			WaitForRequests();
 			Time.Advance(FrameStep);
 			List<AI.NavMeshAgent> agents = new List<AI.NavMeshAgent>();
@@ -669,8 +671,8 @@ namespace UnityEngine
 					{
 						c.IsDestroyed = true;
 					}
-					Objects.Remove(g);
 				}
+				Objects.RemoveAll(g => g.IsDestroyed);
 				return;
 			}
 			if (component != null)

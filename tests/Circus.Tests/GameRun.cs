@@ -1,5 +1,9 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,6 +19,7 @@ public sealed class GameRun : IDisposable
 	public GameRun(Action before = null)
 	{
 		Engine.Reset();
+		StaticState.Restore();
 		GameManager.Player = null;
 		GameManager.GameInitialized = false;
 		Application.persistentDataPath = folder;
@@ -27,7 +32,7 @@ public sealed class GameRun : IDisposable
 		{
 			before();
 		}
-		GameScene.Build();
+		SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 	}
 
 	public GameServer Server { get; private set; }
@@ -43,8 +48,14 @@ public sealed class GameRun : IDisposable
 		return Engine.RunUntil(condition, (int)(seconds / Engine.FrameStep));
 	}
 
+	/// <summary>
+	/// Lets what the game still has under way (replies, downloads) finish before the scene goes,
+	/// so no half-done work is left in the game's static state for the next run.
+	/// </summary>
 	public void Dispose()
 	{
+		Until(() => !NetworkManager.RequestInProgress, 2f);
+		Engine.Run(3);
 		Engine.Reset();
 		Server.Dispose();
 		PlayerPrefs.DeleteAll();
@@ -52,5 +63,84 @@ public sealed class GameRun : IDisposable
 		{
 			Directory.Delete(folder, true);
 		}
+	}
+}
+
+/// <summary>
+/// The static state of the game's code, the UI library and the SDKs as a fresh process has it:
+/// taken once, and put back before every run, so one test's game leaves nothing to the next.
+/// </summary>
+internal static class StaticState
+{
+	private static List<KeyValuePair<FieldInfo, object>> initial;
+
+	public static void Restore()
+	{
+		if (initial == null)
+		{
+			initial = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (FieldInfo field in Fields())
+			{
+				initial.Add(new KeyValuePair<FieldInfo, object>(field, Copy(field.GetValue(null))));
+			}
+			return;
+		}
+		foreach (KeyValuePair<FieldInfo, object> entry in initial)
+		{
+			object value = Copy(entry.Value);
+			if (!entry.Key.IsInitOnly)
+			{
+				entry.Key.SetValue(null, value);
+				continue;
+			}
+			IList list = entry.Key.GetValue(null) as IList;
+			IDictionary dictionary = entry.Key.GetValue(null) as IDictionary;
+			if (list != null && !list.IsFixedSize)
+			{
+				list.Clear();
+				foreach (object item in (IList)value)
+				{
+					list.Add(item);
+				}
+			}
+			else if (dictionary != null)
+			{
+				dictionary.Clear();
+				foreach (DictionaryEntry item in (IDictionary)value)
+				{
+					dictionary.Add(item.Key, item.Value);
+				}
+			}
+		}
+	}
+
+	private static IEnumerable<FieldInfo> Fields()
+	{
+		Assembly[] assemblies = { typeof(GameManager).Assembly, typeof(UIWidget).Assembly, typeof(UnityEngine.Purchasing.Product).Assembly, typeof(TuneSDK.Tune).Assembly };
+		foreach (Type type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters))
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral)
+				{
+					yield return field;
+				}
+			}
+		}
+	}
+
+	private static object Copy(object value)
+	{
+		if (value is Array)
+		{
+			return ((Array)value).Clone();
+		}
+		Type type = value == null ? null : value.GetType();
+		if (type != null && type.IsGenericType && (value is IList || value is IDictionary || type.GetGenericTypeDefinition() == typeof(HashSet<>)))
+		{
+			return Activator.CreateInstance(type, value);
+		}
+		return value;
 	}
 }

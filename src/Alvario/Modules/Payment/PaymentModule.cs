@@ -11,14 +11,18 @@ namespace Alvario.Modules.Payment
 {
     public class PaymentModule : MonoBehaviour, IStoreListener, IPaymentModule, IModule
     {
-        protected static IStoreController MyStoreController;
+        /// <summary>
+        /// The store reports purchases to the module that set it up (its listener), so the
+        /// controller is kept by that module: a new module starts without a store.
+        /// </summary>
+        protected IStoreController MyStoreController;
 
-        protected static IExtensionProvider MyStoreExtensionProvider;
+        protected IExtensionProvider MyStoreExtensionProvider;
 
         /// <summary>
         /// Store for the added IAPs which are needed for the server side validation
         /// </summary>
-        internal static List<PaymentItem> PaymentItems;
+        internal List<PaymentItem> PaymentItems;
 
         protected IEnumerator CheckInitializedCoroutine;
 

@@ -1,0 +1,251 @@
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+/// <summary>
+/// The events area's jobs as the player does them: the advent calendar, collect events, the
+/// confetti fountain's chest, the dolphin show, the coin exchange, offers and payments.
+/// </summary>
+public class EventsJobTests
+{
+	[Fact]
+	public void TodaysCalendarDoorGivesItsGift()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = 450;
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => CalendarManager.ActualCalendar != null, 10f));
+			CalendarManager.OpenCalendar();
+			GUICalendar calendar = GameManager.GetGUIElement<GUICalendar>();
+			Assert.True(game.Until(() => calendar.IsOpen, 10f));
+			int money = GameManager.Player.Money;
+			CalendarManager.CalendarDoorData door = CalendarManager.ActualCalendar.Doors.Find(d => d.ID == CalendarManager.ActualCalendar.CurrentDoorID);
+			calendar.GetComponentsInChildren<GUICalendarDoor>(true).First(d => d.Data == door).OnClickOpen();
+			Assert.True(game.Until(() => door.IsOpen, 10f));
+			Assert.Single(calendar.GetComponentsInChildren<GUIAdventCalendarItem>());
+			Assert.Equal(money + 125, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.True(game.Server.Player.Calendars[0].Doors[door.ID - 1].Opened);
+		}
+	}
+
+	[Fact]
+	public void CollectEventMilestoneReachedIsRewardedWhenTheEventEnds()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = 60;
+			game.Server.Player.Stock[1] = 30;
+			game.Server.Player.StartEvents(game.Server.Clock() - 7 * 86400 + 10);
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => EventManager.Events.Count > 0, 10f));
+			EventManager.CollectEvent e = EventManager.Events.OfType<EventManager.CollectEvent>().Single();
+			EventManager.OpenEventPage(e);
+			GUIEventCollectOverview overview = GameManager.GetGUIElement<GUIEventCollectOverview>();
+			overview.OnClickSpend();
+			GUIEventCollectSpend spend = GameManager.GetGUIElement<GUIEventCollectSpend>();
+			spend.GetComponentInChildren<UIInput>(true).value = "20";
+			spend.OnChangeInput();
+			spend.OnClickSpend();
+			Assert.True(game.Until(() => e.AmountCollected == 20, 10f));
+			Assert.Equal(10, ProductionManager.GetItemAmount(1));
+			Assert.Equal(20, game.Server.Player.Event(e.ID).Collected);
+			GUIEventMilestoneElement[] milestones = overview.GetComponentsInChildren<GUIEventMilestoneElement>(true);
+			Assert.Equal(GameManager.CircusRed, milestones.Single(m => m.CollectEventMilestone.Amount == 20).GetComponentInChildren<UILabel>(true).color);
+			Assert.Equal(Color.white, milestones.Single(m => m.CollectEventMilestone.Amount == 50).GetComponentInChildren<UILabel>(true).color);
+
+			Assert.True(game.Until(() => e.TimeRemaining <= 0, 20f));
+			int money = GameManager.Player.Money;
+			EventManager.OpenEventPage(e);
+			overview.OnClickSpend();
+			Assert.True(game.Until(() => !EventManager.Events.Contains(e), 10f));
+			Assert.Equal(money + 500, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+		}
+	}
+
+	[Fact]
+	public void FullConfettiFountainOpensItsTreasureChest()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.ConfettiCollected = 120;
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => ConfettiManager.Instance.CurrentChestId == 1, 10f));
+			GameManager.BuildingClick(BuildingConfettiFountain.Instance, false);
+			GUIConfettiFountain screen = GameManager.GetGUIElement<GUIConfettiFountain>();
+			Assert.Contains(screen.GetComponentsInChildren<UILabel>(true), l => l.text == "2000");
+			int money = GameManager.Player.Money;
+			screen.OnClickCollect();
+			Assert.True(game.Until(() => ConfettiManager.Instance.CurrentChestId == 2, 10f));
+			// What the fountain's final animation calls when it ends.
+			BuildingConfettiFountain.Instance.EndFinalAnimation();
+			Assert.Equal(money + 2000, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.Equal(20, ConfettiManager.Instance.ConfettiHave);
+			Assert.Equal(150, ConfettiManager.Instance.ConfettiNeed);
+		}
+	}
+
+	[Fact]
+	public void DolphinShowTakesGoodsPlaysAndPaysItsSpectators()
+	{
+		using (GameRun game = new GameRun())
+		{
+			PlayerState player = game.Server.Player;
+			player.Visitors = 60;
+			player.Points = 130;
+			player.Dolphin.RenovationStarted = true;
+			player.Dolphin.RenovationDone = true;
+			player.UpdateDolphinShow(game.Server.Clock());
+			player.Stock[player.Dolphin.ItemA] = 20;
+			player.Stock[player.Dolphin.ItemB] = 20;
+			Assert.True(game.Load());
+			DolphinShowManager show = DolphinShowManager.Instance;
+			Assert.True(game.Until(() => show.CurrentShow != null, 10f));
+			show.DeliverItems(show.ItemNeededA.Amount, show.ItemNeededB.Amount);
+			Assert.True(game.Until(() => show.ReadyForStart && player.Dolphin.Ready, 10f));
+			Assert.Equal(20 - player.Dolphin.NeedA, ProductionManager.GetItemAmount(player.Dolphin.ItemA));
+			show.OnClickBuilding();
+			GUIDolphinShow screen = GameManager.GetGUIElement<GUIDolphinShow>();
+			Assert.Contains(screen.GetComponentsInChildren<UILabel>(true), l => l.text == TranslationManager.GetTranslation("btn_start"));
+			int money = GameManager.Player.Money;
+			screen.OnClickOK();
+			foreach (UIButton skip in show.GetComponentInChildren<UIButtonSkip>().GetComponentsInChildren<UIButton>())
+			{
+				EventDelegate.Execute(skip.onClick);
+			}
+			Assert.True(game.Until(() => !show.ShowIsPlaying, 30f));
+			BuildingCharacter[] spectators = Object.FindObjectsOfType<BuildingCharacter>().Where(c => c.CollectPIN != null).ToArray();
+			Assert.Equal(8, spectators.Length);
+			foreach (BuildingCharacter spectator in spectators)
+			{
+				EventDelegate.Execute(spectator.CollectPIN.InfoDisplayButton.onClick);
+			}
+			Assert.True(game.Until(() => show.CurrentShow.ShowStatus.Rewarded == 8, 20f));
+			Assert.Equal(money + player.Dolphin.RewardMoney, GameManager.Player.Money);
+			Assert.Equal(player.Money, GameManager.Player.Money);
+		}
+	}
+
+	[Fact]
+	public void MoneyShopExchangesDiamondsForMoney()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIPlayerData>().OnClickCoinConvert();
+			GUIMoneyShop shop = GameManager.GetGUIElement<GUIMoneyShop>();
+			Assert.True(game.Until(() => shop.IsOpen, 10f));
+			int money = GameManager.Player.Money;
+			// The scene's placeholder item holds its bonus label directly, so a package without a
+			// bonus hides its whole item; the first item is the first package all the same.
+			shop.GetComponentsInChildren<GUIMoneyPackageItem>(true).First().OnClickPurchase();
+			Assert.True(game.Until(() => GameManager.Player.Coins == 10, 10f));
+			Assert.Equal(money + 2500, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.Equal(10, game.Server.Player.Coins);
+		}
+	}
+
+	[Fact]
+	public void MoneyShopPackageDearerThanTheDiamondsIsRefused()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIPlayerData>().OnClickCoinConvert();
+			GUIMoneyShop shop = GameManager.GetGUIElement<GUIMoneyShop>();
+			Assert.True(game.Until(() => shop.IsOpen, 10f));
+			int money = GameManager.Player.Money;
+			shop.GetComponentsInChildren<GUIMoneyPackageItem>(true).ElementAt(1).OnClickPurchase();
+			game.Until(() => false, 1f);
+			Assert.True(GameManager.GetGUIElement<GUINotEnoughCurrency>().IsOpen);
+			Assert.DoesNotContain("user__exchangeCoinsPackage", game.Server.Calls);
+			Assert.Equal(money, GameManager.Player.Money);
+			Assert.Equal(20, game.Server.Player.Coins);
+		}
+	}
+
+	[Fact]
+	public void StructurePackBoughtWithDiamonds()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = 20;
+			game.Server.Player.Coins = 100;
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => SpecialOfferManager.ActualStructurePackOffer != null, 10f));
+			SpecialOfferManager.Instance.OpenCurrentStructurePackageOfferPopup();
+			GUIStructurePackOffer screen = GameManager.GetGUIElement<GUIStructurePackOffer>();
+			Assert.Contains(screen.GetComponentsInChildren<UILabel>(true), l => l.text == "60");
+			int tools = ProductionManager.GetItemAmount(20);
+			screen.OnClickBuy();
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIPaymentInfo>().IsOpen, 10f));
+			Assert.Equal(40, GameManager.Player.Coins);
+			Assert.Equal(40, game.Server.Player.Coins);
+			Assert.Equal(tools + 5, ProductionManager.GetItemAmount(20));
+			Assert.Equal(game.Server.Player.Amount(20), ProductionManager.GetItemAmount(20));
+			Assert.True(game.Server.Player.StructurePack.Bought);
+		}
+	}
+
+	[Fact]
+	public void PaymentWindowPurchaseTheStoreDeclinesShowsTheErrorAndCreditsNothing()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
+			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
+			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
+			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+			game.Until(() => false, 1f);
+			Assert.False(window.IsOpen);
+			Assert.Equal(TranslationManager.GetTranslation("payment_errorPaymentDeclined"), Object.FindObjectsOfType<Popup>().Single().Label.text);
+			Assert.DoesNotContain(GameServer.PaymentValidationPath, game.Server.Calls);
+			Assert.Equal(20, GameManager.Player.Coins);
+			Assert.Empty(game.Server.Player.Purchases);
+		}
+	}
+
+	[Fact]
+	public void PaymentWindowPurchaseIsCreditedAfterValidation()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.Payment.SetPaymentUrl(game.Server.Url + GameServer.PaymentValidationPath);
+			StandInStore.NextPurchaseSucceeds("diamonds01");
+			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
+			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
+			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
+			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIPaymentInfo>().IsOpen, 20f));
+			Assert.Equal(40, GameManager.Player.Coins);
+			Assert.Equal(40, game.Server.Player.Coins);
+			Assert.True(GameManager.Player.HasFirstPayment);
+			Assert.Equal("diamonds01", game.Server.Player.Purchases.Single().PackageId);
+			Assert.False(GameManager.instance.GameServerUpdateInProgress);
+		}
+	}
+
+	[Fact]
+	public void PaymentCheckWithoutAConfirmedPurchaseCreditsNothingAndKeepsWaiting()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.CheckForNewPayments();
+			Assert.True(game.Until(() => game.Server.Calls.Contains("user__afterPayment"), 10f));
+			game.Until(() => false, 1f);
+			Assert.True(GameManager.instance.GameServerUpdateInProgress);
+			Assert.False(GameManager.GetGUIElement<GUIPaymentInfo>().IsOpen);
+			Assert.Equal(20, GameManager.Player.Coins);
+			Assert.False(GameManager.Player.HasFirstPayment);
+		}
+	}
+}
