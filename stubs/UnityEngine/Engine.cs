@@ -2,6 +2,8 @@
 // through it. It holds the scene, runs one frame per Step (Start, FixedUpdate, Invoke, Update,
 // coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy), and advances Time by a
 // fixed step. Exceptions thrown by a script are logged and the frame goes on, as in the engine.
+// It also stands in for the asset and scene files: prefab assets (CreateAsset) live outside the
+// scene, and objects the host marks as placeholders carry whatever the code looks for on them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
