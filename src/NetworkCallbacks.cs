@@ -230,7 +230,8 @@ public static partial class NetworkCallbacks
 	}
 
 	/// <summary>
-	/// The player's status: the data that changes while playing.
+	/// The player's status: the data that changes while playing, and the news running now,
+	/// which the news manager shows when they are due.
 	/// </summary>
 	public static void GetUserStatusUpdateCallback(IJsonResult result)
 	{
@@ -238,9 +239,16 @@ public static partial class NetworkCallbacks
 		if (GameManager.Player == null)
 		{
 			ApplyPlayer(data.GetObject("player"));
-			return;
 		}
-		UpdateRepeatingData(data.GetObject("player") ?? data, true, true, false);
+		else
+		{
+			UpdateRepeatingData(data.GetObject("player") ?? data, true, true, false);
+		}
+		JsonArray news = data.GetArray("news");
+		for (int i = 0; news != null && i < news.Count; i++)
+		{
+			NewsManager.CheckNewsForID(news.GetInt(i).Value);
+		}
 	}
 
 	public static void RefreshLoginTimerCallback(IJsonResult result)

@@ -95,10 +95,12 @@ namespace GameServerStandIn
 			return reply;
 		}
 
+		/// <summary>The player's data and the ids of the news running now.</summary>
 		[Function("user__statusUpdate")]
 		private JToken StatusUpdate(JObject request)
 		{
-			return new JObject { { "player", Player.ToJson() } };
+			double now = Now;
+			return new JObject { { "player", Player.ToJson() }, { "news", new JArray(News.Where(n => n.Start <= now && now <= n.End).Select(n => n.ID)) } };
 		}
 
 		[Function("user__refreshLT")]

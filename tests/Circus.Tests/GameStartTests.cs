@@ -40,4 +40,23 @@ public class GameStartTests
 			Assert.DoesNotContain("user__initGame", game.Server.Calls);
 		}
 	}
+
+	[Fact]
+	public void TheNewsOfTheDayShowOnceAtTheStartAndNotAgainThatDay()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GUINews news = GameManager.GetGUIElement<GUINews>();
+			Assert.True(game.Until(() => news.IsOpen, 5f));
+			Assert.Equal(game.Server.News[0].Headline, news.GetComponentsInChildren<UILabel>()[0].text);
+			Assert.True(GameManager.GetGUIElement<GUINewsPatch>().IsOpen);
+			news.Close();
+			Assert.False(news.IsOpen);
+
+			NetworkRequests.GetUserStatusUpdate();
+			Assert.True(game.Until(() => !NetworkManager.RequestInProgress, 5f));
+			Assert.False(news.IsOpen);
+		}
+	}
 }
