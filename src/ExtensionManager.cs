@@ -81,14 +81,6 @@ public class ExtensionManager : MonoBehaviour
         get { return instance.floorParentForest; }
     }
 
-    /// <summary>
-    /// The plot whose buy menu was last asked for; the purchase is sent for this plot.
-    /// </summary>
-    public static Extension SelectedExtension
-    {
-        get { return instance.selectedExtension; }
-    }
-
     private void Awake()
     {
         instance = this;

@@ -60,11 +60,6 @@ namespace JsonWorkaround
 			return Get(key).ToNullableInt();
 		}
 
-		public long? GetLong(string key)
-		{
-			return Get(key).ToNullableLong();
-		}
-
 		public double? GetDouble(string key)
 		{
 			return Get(key).ToNullableDouble();

@@ -620,6 +620,7 @@ namespace GameServerStandIn
 				}
 			}
 			Player.GiveReward(reply, 5 + friend.Level, 0, 1, items);
+			Player.AddFriendRewardEventPoints(Now, PlayerState.HeartsPerPin);
 		}
 
 		/// <summary>

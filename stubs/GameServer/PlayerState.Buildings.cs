@@ -290,9 +290,6 @@ namespace GameServerStandIn
 			new BuildingState { ID = 20, Type = 42, X = 20, Y = 38 }
 		};
 
-		/// <summary>True once the farm was handed out by user__initializeFarm.</summary>
-		public bool FarmInitialized;
-
 		/// <summary>When the hidden money visitor may pay out again.</summary>
 		public double EasterEggNext;
 

@@ -24,10 +24,6 @@ namespace TMPro
 			return linkId ?? string.Empty;
 		}
 
-		public string GetLinkText()
-		{
-			return linkText ?? string.Empty;
-		}
 	}
 
 	/// <summary>What the text holds; here only its links, in the order they stand in the text.</summary>
@@ -36,11 +32,6 @@ namespace TMPro
 		private static readonly Regex LinkTag = new Regex("<link=(?:\"([^\"]*)\"|'([^']*)'|([^>]*))>(.*?)</link>", RegexOptions.Singleline);
 
 		public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
-
-		public int linkCount
-		{
-			get { return linkInfo.Length; }
-		}
 
 		internal void Parse(string text)
 		{

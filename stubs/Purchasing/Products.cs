@@ -71,23 +71,16 @@ namespace UnityEngine.Purchasing
 
 	/// <summary>
 	/// The store's listing of a product. The stand-in store has no price list: a product's listing
-	/// is empty (no title, price 0, no currency) unless a test sets one through
-	/// <see cref="StandInStore.SetMetadata"/>.
+	/// is empty (no title, price 0, no currency).
 	/// </summary>
 	public class ProductMetadata
 	{
 		public ProductMetadata()
-			: this(string.Empty, string.Empty, string.Empty, string.Empty, 0m)
 		{
-		}
-
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-		{
-			localizedPriceString = priceString ?? string.Empty;
-			localizedTitle = title ?? string.Empty;
-			localizedDescription = description ?? string.Empty;
-			isoCurrencyCode = currencyCode ?? string.Empty;
-			this.localizedPrice = localizedPrice;
+			localizedPriceString = string.Empty;
+			localizedTitle = string.Empty;
+			localizedDescription = string.Empty;
+			isoCurrencyCode = string.Empty;
 		}
 
 		public string localizedPriceString { get; private set; }
@@ -124,11 +117,6 @@ namespace UnityEngine.Purchasing
 		public string receipt { get; internal set; }
 
 		public string transactionID { get; internal set; }
-
-		public bool hasReceipt
-		{
-			get { return !string.IsNullOrEmpty(receipt); }
-		}
 	}
 
 	/// <summary>The products a store controller was initialized with.</summary>

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Purchasing
 {
 	/// <summary>
-	/// For tests only. Lets a test allow single purchases and give products a store listing.
+	/// For tests only. Lets a test allow single purchases.
 	/// </summary>
 	public static class StandInStore
 	{
@@ -14,7 +14,6 @@ namespace UnityEngine.Purchasing
 		public const string StoreName = "StandInStore";
 
 		private static readonly Dictionary<string, int> allowedPurchases = new Dictionary<string, int>();
-		private static readonly Dictionary<string, ProductMetadata> listings = new Dictionary<string, ProductMetadata>();
 
 		/// <summary>
 		/// For tests only. The next purchase of this product goes through (one purchase per call);
@@ -25,22 +24,6 @@ namespace UnityEngine.Purchasing
 			int count;
 			allowedPurchases.TryGetValue(productId, out count);
 			allowedPurchases[productId] = count + 1;
-		}
-
-		/// <summary>
-		/// For tests only. The listing (title, price, currency) that products with this id get from
-		/// the next UnityPurchasing.Initialize on.
-		/// </summary>
-		public static void SetMetadata(string productId, ProductMetadata metadata)
-		{
-			listings[productId] = metadata;
-		}
-
-		/// <summary>For tests only. Drops the allowed purchases and listings set so far.</summary>
-		public static void Reset()
-		{
-			allowedPurchases.Clear();
-			listings.Clear();
 		}
 
 		internal static bool TakeAllowedPurchase(string productId)
@@ -59,12 +42,6 @@ namespace UnityEngine.Purchasing
 				allowedPurchases[productId] = count - 1;
 			}
 			return true;
-		}
-
-		internal static ProductMetadata MetadataFor(string productId)
-		{
-			ProductMetadata metadata;
-			return listings.TryGetValue(productId, out metadata) ? metadata : new ProductMetadata();
 		}
 	}
 }

@@ -116,7 +116,7 @@ namespace UnityEngine.Purchasing
 			List<Product> products = new List<Product>();
 			foreach (ProductDefinition definition in builder.Products)
 			{
-				products.Add(new Product(definition, StandInStore.MetadataFor(definition.id)));
+				products.Add(new Product(definition, new ProductMetadata()));
 			}
 			if (products.Count == 0)
 			{

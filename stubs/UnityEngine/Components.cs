@@ -17,7 +17,6 @@ namespace UnityEngine
 	public enum ForceMode2D { Force, Impulse }
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum LightType { Spot, Directional, Point, Area }
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Shader : Object
 	{
@@ -29,20 +28,7 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalColor(string name, Color value) { Globals[name] = value; }
-		public static void SetGlobalFloat(string name, float value) { Globals[name] = value; }
-		public static void SetGlobalVector(string name, Vector4 value) { Globals[name] = value; }
-		public static void SetGlobalTexture(string name, Texture value) { Globals[name] = value; }
 
-		public static Color GetGlobalColor(string name)
-		{
-			object v;
-			return Globals.TryGetValue(name, out v) && v is Color ? (Color)v : Color.clear;
-		}
-
-		public static int PropertyToID(string name)
-		{
-			return name.GetHashCode();
-		}
 	}
 
 	public class Material : Object
@@ -69,29 +55,16 @@ namespace UnityEngine
 		public int renderQueue { get; set; } = 2000;
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
 		public void SetColor(string name, Color value) { properties[name] = value; }
 		public void SetFloat(string name, float value) { properties[name] = value; }
 		public void SetInt(string name, int value) { properties[name] = value; }
-		public void SetVector(string name, Vector4 value) { properties[name] = value; }
 		public void SetTexture(string name, Texture value) { properties[name] = value; }
-		public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST_Offset"] = value; }
 
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public float GetFloat(string name) { return Get(name, 0f); }
 		public int GetInt(string name) { return Get(name, 0); }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-
-		public bool HasProperty(string name)
-		{
-			return properties.ContainsKey(name);
-		}
-
-		public void EnableKeyword(string keyword) { properties["keyword:" + keyword] = true; }
-		public void DisableKeyword(string keyword) { properties.Remove("keyword:" + keyword); }
 
 		private T Get<T>(string name, T fallback)
 		{
@@ -106,7 +79,6 @@ namespace UnityEngine
 		public virtual int height { get; set; }
 		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	/// <summary>A texture that holds its pixels in memory.</summary>
@@ -125,17 +97,6 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get { return 1; } }
-
-		public static Texture2D whiteTexture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(4, 4);
-				t.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray());
-				return t;
-			}
-		}
 
 		public bool Resize(int width, int height)
 		{
@@ -156,11 +117,6 @@ namespace UnityEngine
 			x = Mathf.Clamp(x, 0, width - 1);
 			y = Mathf.Clamp(y, 0, height - 1);
 			return pixels.Length == 0 ? Color.clear : pixels[y * width + x];
-		}
-
-		public Color GetPixelBilinear(float u, float v)
-		{
-			return GetPixel((int)(u * width), (int)(v * height));
 		}
 
 		public void SetPixel(int x, int y, Color color)
@@ -241,15 +197,6 @@ namespace UnityEngine
 			return data != null && data.Length > 0;
 		}
 
-		public byte[] EncodeToPNG()
-		{
-			return new byte[0];
-		}
-
-		public byte[] EncodeToJPG()
-		{
-			return new byte[0];
-		}
 	}
 
 	public class RenderTexture : Texture
@@ -277,14 +224,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp)
-		{
-		}
 	}
 
 	public class Sprite : Object
@@ -300,26 +239,9 @@ namespace UnityEngine
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public Bounds bounds { get; set; }
 
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0)
-			{
-				bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices)
-			{
-				b.Encapsulate(v);
-			}
-			bounds = b;
-		}
 	}
 
 	public class MeshFilter : Component
@@ -335,9 +257,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public bool receiveShadows { get; set; }
-		public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
 
 		public Bounds bounds
 		{
@@ -370,11 +289,6 @@ namespace UnityEngine
 			set { materialList = value ?? new Material[0]; }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return materialList; }
-			set { materialList = value ?? new Material[0]; }
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -390,12 +304,10 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
 	}
 
 	public class LineRenderer : Renderer
 	{
-		public int positionCount { get; set; }
 	}
 
 	/// <summary>A camera with a real projection (perspective or orthographic) of its transform onto the Screen.</summary>
@@ -415,24 +327,14 @@ namespace UnityEngine
 			get { return main; }
 		}
 
-		public static Camera[] allCameras
-		{
-			get { return FindObjectsOfType<Camera>(); }
-		}
-
 		public float fieldOfView { get; set; } = 60f;
 		public float orthographicSize { get; set; } = 5f;
 		public bool orthographic { get; set; }
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public int eventMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public bool useOcclusionCulling { get; set; }
 
 		public float aspect
 		{
@@ -447,11 +349,6 @@ namespace UnityEngine
 		public int pixelHeight
 		{
 			get { return targetTexture != null ? targetTexture.height : Screen.height; }
-		}
-
-		public Rect pixelRect
-		{
-			get { return new Rect(0f, 0f, pixelWidth, pixelHeight); }
 		}
 
 		private float HalfHeightAt(float distance)
@@ -485,21 +382,6 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-		}
-
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
-		}
-
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			if (orthographic)
@@ -511,14 +393,6 @@ namespace UnityEngine
 			return new Ray(transform.position, far - transform.position);
 		}
 
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			return ScreenPointToRay(ViewportToScreenPoint(position));
-		}
-
-		public void Render()
-		{
-		}
 	}
 
 	public class Light : Behaviour
@@ -526,21 +400,13 @@ namespace UnityEngine
 		public LightType type { get; set; } = LightType.Directional;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
-		public float shadowStrength { get; set; } = 1f;
-		public LightShadows shadows { get; set; }
 	}
-
-	public enum LightShadows { None, Hard, Soft }
 
 	public class Canvas : Behaviour
 	{
 		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
-		public float scaleFactor { get; set; } = 1f;
-		public float planeDistance { get; set; } = 100f;
-		public bool overrideSorting { get; set; }
 
 		/// <summary>There is no layout to bring up to date.</summary>
 		public static void ForceUpdateCanvases()
@@ -552,7 +418,6 @@ namespace UnityEngine
 	{
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 
 	public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
@@ -569,8 +434,6 @@ namespace UnityEngine
 		internal int StateHash;
 		internal float Time;
 
-		public int fullPathHash { get { return StateHash; } }
-		public int shortNameHash { get { return StateHash; } }
 		public int nameHash { get { return StateHash; } }
 		public float normalizedTime { get { return Time; } }
 		public float length { get { return 1f; } }
@@ -581,10 +444,6 @@ namespace UnityEngine
 			return Animator.StringToHash(name) == StateHash || StateHash == Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1));
 		}
 
-		public bool IsTag(string tag)
-		{
-			return false;
-		}
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -599,10 +458,6 @@ namespace UnityEngine
 		private float stateTime;
 
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public bool isInitialized { get { return true; } }
-		public int layerCount { get { return 1; } }
 
 		/// <summary>The triggers set and not yet consumed by a state change.</summary>
 		public readonly HashSet<string> Triggers = new HashSet<string>();
@@ -642,7 +497,6 @@ namespace UnityEngine
 		public float GetFloat(string name) { object v; return values.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
 		public void SetTrigger(string name) { Triggers.Add(name); }
 		public void SetTrigger(int id) { Triggers.Add(id.ToString()); }
-		public void ResetTrigger(string name) { Triggers.Remove(name); }
 
 		public void Play(string stateName)
 		{
@@ -681,10 +535,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void Rebind()
-		{
-		}
-
 		public void Update(float deltaTime)
 		{
 			stateTime += deltaTime;
@@ -708,7 +558,6 @@ namespace UnityEngine
 	{
 		public float length { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
 	}
 
 	public class AnimationState
@@ -721,7 +570,6 @@ namespace UnityEngine
 		public float length { get { return clip != null ? clip.length : 1f; } }
 		public WrapMode wrapMode { get; set; }
 		public bool enabled { get; set; }
-		public float weight { get; set; }
 	}
 
 	/// <summary>Legacy animation: keeps its clips and which one plays; nothing moves.</summary>
@@ -731,7 +579,6 @@ namespace UnityEngine
 		private string playing;
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
 		public bool isPlaying
@@ -751,16 +598,6 @@ namespace UnityEngine
 				}
 				return state;
 			}
-		}
-
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			states[newName] = new AnimationState { name = newName, clip = clip };
-		}
-
-		public int GetClipCount()
-		{
-			return states.Count;
 		}
 
 		public bool Play()
@@ -799,17 +636,6 @@ namespace UnityEngine
 			Play(animation);
 		}
 
-		public AnimationState PlayQueued(string animation)
-		{
-			Play(animation);
-			return this[animation];
-		}
-
-		public bool IsPlaying(string name)
-		{
-			return playing == name;
-		}
-
 		public void Stop()
 		{
 			playing = null;
@@ -821,10 +647,6 @@ namespace UnityEngine
 			{
 				playing = null;
 			}
-		}
-
-		public void Rewind()
-		{
 		}
 
 		public void Sample()
@@ -895,11 +717,9 @@ namespace UnityEngine
 			public MinMaxGradient StartColor = new MinMaxGradient(Color.white);
 			public MinMaxCurve StartSize = new MinMaxCurve(1f);
 			public MinMaxCurve StartLifetime = new MinMaxCurve(5f);
-			public MinMaxCurve StartSpeed = new MinMaxCurve(5f);
 			public float Duration = 5f;
 			public bool Loop = true;
 			public int MaxParticles = 1000;
-			public float SimulationSpeed = 1f;
 		}
 
 		public struct EmissionModule
@@ -909,7 +729,6 @@ namespace UnityEngine
 			public bool enabled { get { return Owner.EmissionEnabled; } set { Owner.EmissionEnabled = value; } }
 			public MinMaxCurve rateOverTime { get { return Owner.RateOverTime; } set { Owner.RateOverTime = value; } }
 			public MinMaxCurve rate { get { return Owner.RateOverTime; } set { Owner.RateOverTime = value; } }
-			public float rateOverTimeMultiplier { get { return Owner.RateOverTime.constant; } set { Owner.RateOverTime = new MinMaxCurve(value); } }
 		}
 
 		public struct ShapeModule
@@ -928,11 +747,9 @@ namespace UnityEngine
 			public MinMaxGradient startColor { get { return Owner.StartColor; } set { Owner.StartColor = value; } }
 			public MinMaxCurve startSize { get { return Owner.StartSize; } set { Owner.StartSize = value; } }
 			public MinMaxCurve startLifetime { get { return Owner.StartLifetime; } set { Owner.StartLifetime = value; } }
-			public MinMaxCurve startSpeed { get { return Owner.StartSpeed; } set { Owner.StartSpeed = value; } }
 			public float duration { get { return Owner.Duration; } set { Owner.Duration = value; } }
 			public bool loop { get { return Owner.Loop; } set { Owner.Loop = value; } }
 			public int maxParticles { get { return Owner.MaxParticles; } set { Owner.MaxParticles = value; } }
-			public float simulationSpeed { get { return Owner.SimulationSpeed; } set { Owner.SimulationSpeed = value; } }
 		}
 
 		private readonly Settings settings = new Settings();
@@ -942,22 +759,8 @@ namespace UnityEngine
 		public ShapeModule shape { get { return new ShapeModule { Owner = settings }; } }
 		public MainModule main { get { return new MainModule { Owner = settings }; } }
 		public uint randomSeed { get; set; }
-		public bool useAutoRandomSeed { get; set; } = true;
 		public float time { get; set; }
-		public int particleCount { get { return 0; } }
 		public bool playOnAwake { get; set; } = true;
-
-		public bool enableEmission
-		{
-			get { return settings.EmissionEnabled; }
-			set { settings.EmissionEnabled = value; }
-		}
-
-		public float emissionRate
-		{
-			get { return settings.RateOverTime.constant; }
-			set { settings.RateOverTime = new MinMaxCurve(value); }
-		}
 
 		public Color startColor
 		{
@@ -997,7 +800,6 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return playing; } }
 		public bool isStopped { get { return !playing; } }
-		public bool isEmitting { get { return playing && settings.EmissionEnabled; } }
 
 		public void Play() { Play(true); }
 
@@ -1023,7 +825,6 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
 		public void Simulate(float t) { time += t; }
 		public void Simulate(float t, bool withChildren, bool restart) { time = restart ? t : time + t; }
 		public bool IsAlive() { return playing; }
@@ -1047,9 +848,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 	}
 
 	/// <summary>Keeps its clip and settings and whether it plays; the host makes no sound.</summary>
@@ -1059,18 +857,14 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
 		public int priority { get; set; } = 128;
 		public float time { get; set; }
-		public float panStereo { get; set; }
 		public AudioRolloffMode rolloffMode { get; set; }
-		public bool ignoreListenerPause { get; set; }
 
 		/// <summary>Clips given to PlayOneShot, in order.</summary>
 		public readonly List<AudioClip> OneShots = new List<AudioClip>();
@@ -1115,9 +909,6 @@ namespace UnityEngine
 			playing = true;
 		}
 
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
 	}
 
 	public class AudioListener : Behaviour
@@ -1136,10 +927,6 @@ namespace UnityEngine
 			get { return new Bounds(transform.position, transform.lossyScale); }
 		}
 
-		public Rigidbody attachedRigidbody
-		{
-			get { return GetComponentInParent<Rigidbody>(); }
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -1170,7 +957,6 @@ namespace UnityEngine
 	{
 		public Vector3 velocity { get; set; }
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1f;
 
 		public void AddForce(Vector3 force)
@@ -1183,9 +969,7 @@ namespace UnityEngine
 	{
 		public Vector2 velocity { get; set; }
 		public bool isKinematic { get; set; }
-		public float gravityScale { get; set; } = 1f;
 		public float mass { get; set; } = 1f;
-		public float angularVelocity { get; set; }
 
 		public void AddForce(Vector2 force)
 		{
@@ -1208,10 +992,6 @@ namespace UnityEngine
 			AddForce(transform.rotation * new Vector3(relativeForce.x, relativeForce.y, 0f), mode);
 		}
 
-		public void AddTorque(float torque)
-		{
-			angularVelocity += torque / mass;
-		}
 	}
 
 	public class Collider2D : Component

@@ -88,12 +88,7 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { return true; } }
 
-		public bool IsValid()
-		{
-			return name != null;
-		}
 	}
 
 	/// <summary>
@@ -108,8 +103,6 @@ namespace UnityEngine.SceneManagement
 
 		/// <summary>Called by the host with the scene just asked for, to build its objects.</summary>
 		public static Action<string> SceneBuilder;
-
-		public static int sceneCount { get { return 1; } }
 
 		public static Scene GetActiveScene()
 		{
@@ -140,17 +133,11 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			LoadScene(sceneName);
-			return new AsyncOperation();
-		}
 	}
 }
 
 namespace UnityEngine.AI
 {
-	public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
 
 	/// <summary>No navigation mesh: an agent walks straight to its destination at its speed, each frame.</summary>
 	public class NavMeshAgent : Behaviour
@@ -168,8 +155,6 @@ namespace UnityEngine.AI
 		public bool isStopped { get; set; }
 		public bool updateRotation { get; set; } = true;
 		public bool updatePosition { get; set; } = true;
-		public bool autoBraking { get; set; } = true;
-		public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
 
 		public bool isOnNavMesh
 		{
@@ -179,11 +164,6 @@ namespace UnityEngine.AI
 		public bool hasPath
 		{
 			get { return hasTarget; }
-		}
-
-		public bool pathPending
-		{
-			get { return false; }
 		}
 
 		public Vector3 destination
@@ -198,11 +178,6 @@ namespace UnityEngine.AI
 		public Vector3 steeringTarget
 		{
 			get { return destination; }
-		}
-
-		public float remainingDistance
-		{
-			get { return hasTarget ? Vector3.Distance(transform.position, target) : 0f; }
 		}
 
 		public bool SetDestination(Vector3 target)
@@ -301,5 +276,6 @@ namespace UnityEngine.Analytics
 
 namespace UnityEngine.Rendering
 {
+	/// <summary>Here so the namespace the game's using lines name exists.</summary>
 	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 }

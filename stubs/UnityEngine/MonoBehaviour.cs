@@ -96,7 +96,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; } = true;
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>A running coroutine: a stack of enumerators and what the top one waits on.</summary>
@@ -124,13 +123,6 @@ namespace UnityEngine
 	{
 		internal bool Awoken;
 		internal bool Started;
-
-		public bool useGUILayout { get; set; }
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -175,11 +167,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			Engine.AddInvoke(this, methodName, time, -1f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			Engine.AddInvoke(this, methodName, time, repeatRate);
 		}
 
 		public void CancelInvoke()

@@ -25,11 +25,6 @@ namespace UnityEngine
 			AddField(fieldName, i.ToString());
 		}
 
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddField(fieldName, Convert.ToBase64String(contents));
-		}
-
 		public Dictionary<string, string> headers
 		{
 			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
@@ -235,22 +230,6 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get { return request != null && request.isDone; } }
 		public string error { get { return request != null ? request.error : null; } }
-		public bool isNetworkError { get { return error != null && responseCode == 0; } }
-		public bool isHttpError { get { return responseCode >= 400; } }
-
-		public long responseCode
-		{
-			get
-			{
-				string e = error;
-				long code;
-				if (e != null)
-				{
-					return long.TryParse(e.Split(' ')[0], out code) ? code : 0;
-				}
-				return isDone ? 200 : 0;
-			}
-		}
 
 		public static UnityWebRequest Get(string uri)
 		{
@@ -260,18 +239,6 @@ namespace UnityEngine.Networking
 		public static UnityWebRequest Post(string uri, WWWForm formData)
 		{
 			return new UnityWebRequest(uri, formData.data, formData.headers);
-		}
-
-		public void SetRequestHeader(string name, string value)
-		{
-			headers[name] = value;
-		}
-
-		public UnityWebRequestAsyncOperation SendWebRequest()
-		{
-			request = new WWW(url, postData, headers);
-			downloadHandler.Request = request;
-			return new UnityWebRequestAsyncOperation { webRequest = this, isDone = false };
 		}
 
 		public void Dispose()

@@ -8,7 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
@@ -24,13 +23,6 @@ namespace UnityEngine
 		{
 			get { return objectName; }
 			set { objectName = value; }
-		}
-
-		public HideFlags hideFlags { get; set; }
-
-		public int GetInstanceID()
-		{
-			return instanceId;
 		}
 
 		public override string ToString()
@@ -446,8 +438,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool isStatic { get; set; }
-
 		public SceneManagement.Scene scene
 		{
 			get { return SceneManagement.SceneManager.GetActiveScene(); }
@@ -738,30 +728,12 @@ namespace UnityEngine
 			return Engine.AllGameObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 		}
 
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return Engine.AllGameObjects().FirstOrDefault(go => go.tagName == tag && go.activeInHierarchy);
-		}
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Engine.AllGameObjects().Where(go => go.tagName == tag && go.activeInHierarchy).ToArray();
 		}
 
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshRenderer>();
-			return go;
-		}
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute

@@ -17,13 +17,9 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get { return unscaledFrameTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static int frameCount { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 
 		/// <summary>Seconds since start, driven by the frame loop (unscaled), so runs repeat exactly.</summary>
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
@@ -51,10 +47,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
 
 		private static void Write(LogType type, object message, Object context)
 		{
@@ -66,13 +58,10 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, context); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, context); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
 		public static void LogError(object message) { Write(LogType.Error, message, null); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message, context); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception, null); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception, context); }
 
@@ -121,8 +110,6 @@ namespace UnityEngine
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -144,18 +131,10 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get { return true; } }
 		public static string version { get; set; } = "1.0";
 		public static string identifier { get; set; } = "game";
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string productName { get; set; } = "game";
-		public static string unityVersion { get { return "stand-in"; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static string absoluteURL { get { return string.Empty; } }
 
 		/// <summary>Folder for files the game keeps (PlayerPrefs among them); the host names it.</summary>
 		public static string persistentDataPath
@@ -176,10 +155,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static string temporaryCachePath { get { return persistentDataPath; } }
-		public static string dataPath { get { return persistentDataPath; } }
-		public static string streamingAssetsPath { get { return persistentDataPath; } }
-
 		/// <summary>URLs the game asked to open; nothing is opened.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 
@@ -199,9 +174,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void ExternalEval(string script)
-		{
-		}
 	}
 
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
@@ -210,14 +182,7 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 96f;
-		public static bool fullScreen { get; set; }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; }
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; }
-		public static bool autorotateToLandscapeRight { get; set; }
 	}
 
 	public static class SystemInfo
@@ -226,10 +191,7 @@ namespace UnityEngine
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static string processorType { get { return "x86_64"; } }
 		public static string deviceModel { get { return "Stand-in host"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int graphicsMemorySize { get { return 0; } }
 
 		/// <summary>A fixed id for this machine, kept in the data folder once made.</summary>
 		public static string deviceUniqueIdentifier
@@ -250,11 +212,9 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -273,13 +233,9 @@ namespace UnityEngine
 	{
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static readonly HashSet<int> HeldMouseButtons = new HashSet<int>();
-		public static readonly HashSet<KeyCode> HeldKeys = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; set; }
 		public static bool touchSupported { get; set; }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool anyKey { get { return HeldKeys.Count > 0 || HeldMouseButtons.Count > 0; } }
-		public static bool anyKeyDown { get { return false; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 
 		public static int touchCount
@@ -307,11 +263,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		public static bool GetKey(KeyCode key)
-		{
-			return HeldKeys.Contains(key);
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return false;
@@ -332,15 +283,6 @@ namespace UnityEngine
 			return 0f;
 		}
 
-		public static bool GetButton(string buttonName)
-		{
-			return false;
-		}
-
-		public static bool GetButtonDown(string buttonName)
-		{
-			return false;
-		}
 	}
 
 	public struct RaycastHit
@@ -370,8 +312,6 @@ namespace UnityEngine
 		public static Func<Ray, int, RaycastHit[]> HitTest;
 
 		public const int DefaultRaycastLayers = -5;
-
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
 		public static RaycastHit[] RaycastAll(Ray ray)
 		{
@@ -594,9 +534,6 @@ namespace UnityEngine
 			return new AsyncOperation();
 		}
 
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
 	}
 
 	/// <summary>

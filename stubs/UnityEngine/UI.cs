@@ -20,15 +20,9 @@ namespace UnityEngine.EventSystems
 	{
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public int pointerId { get; set; }
 		public bool dragging { get; set; }
 		public PointerInputButton button { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public GameObject pointerEnter { get; set; }
 	}
 
 	public interface IEventSystemHandler
@@ -69,13 +63,6 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 
-		public GameObject currentSelectedGameObject { get; private set; }
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			currentSelectedGameObject = selected;
-		}
-
 		public bool IsPointerOverGameObject()
 		{
 			return false;
@@ -98,7 +85,6 @@ namespace UnityEngine.UI
 	public class Graphic : EventSystems.UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 		public Material material { get; set; }
 
 		public RectTransform rectTransform
@@ -106,12 +92,6 @@ namespace UnityEngine.UI
 			get { return transform as RectTransform; }
 		}
 
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			Color c = color;
-			c.a = alpha;
-			color = c;
-		}
 	}
 
 	public class MaskableGraphic : Graphic
@@ -122,8 +102,6 @@ namespace UnityEngine.UI
 	{
 		public string text { get; set; } = string.Empty;
 		public int fontSize { get; set; } = 14;
-		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
 		public float preferredHeight { get { return fontSize * (1 + text.Split('\n').Length - 1); } }
 		public float preferredWidth { get { return fontSize * 0.5f * text.Length; } }
 	}
@@ -135,13 +113,11 @@ namespace UnityEngine.UI
 		public Sprite sprite { get; set; }
 		public Type type { get; set; }
 		public float fillAmount { get; set; } = 1f;
-		public bool preserveAspect { get; set; }
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public class Selectable : EventSystems.UIBehaviour
@@ -173,7 +149,6 @@ namespace UnityEngine.UI
 		public RectTransform content { get; set; }
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
-		public Vector2 normalizedPosition { get; set; }
 		public float horizontalNormalizedPosition { get; set; }
 		public float verticalNormalizedPosition { get; set; } = 1f;
 		public Vector2 velocity { get; set; }
@@ -209,15 +184,11 @@ namespace UnityEngine.UI
 
 	public class LayoutGroup : EventSystems.UIBehaviour
 	{
-		public RectOffset padding { get; set; } = new RectOffset();
-		public TextAnchor childAlignment { get; set; }
 	}
 
 	public class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		public float spacing { get; set; }
-		public bool childForceExpandWidth { get; set; } = true;
-		public bool childForceExpandHeight { get; set; } = true;
 	}
 
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -230,62 +201,30 @@ namespace UnityEngine.UI
 
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 
 		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 		public Vector2 spacing { get; set; }
-		public Constraint constraint { get; set; }
-		public int constraintCount { get; set; } = 2;
 	}
 
 	public class LayoutElement : EventSystems.UIBehaviour
 	{
-		public float minWidth { get; set; } = -1f;
-		public float minHeight { get; set; } = -1f;
 		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
-		public bool ignoreLayout { get; set; }
 	}
 
 	public class CanvasScaler : EventSystems.UIBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
 
-		public ScaleMode uiScaleMode { get; set; }
 		public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-		public float matchWidthOrHeight { get; set; }
 	}
 
 	public class ContentSizeFitter : EventSystems.UIBehaviour
 	{
 	}
 
-	public static class LayoutRebuilder
-	{
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-		{
-		}
-
-		public static void MarkLayoutForRebuild(RectTransform rect)
-		{
-		}
-	}
 }
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-	[Serializable]
-	public class RectOffset
-	{
-		public int left { get; set; }
-		public int right { get; set; }
-		public int top { get; set; }
-		public int bottom { get; set; }
-		public int horizontal { get { return left + right; } }
-		public int vertical { get { return top + bottom; } }
-	}
 }

@@ -71,36 +71,9 @@ namespace UnityEngine
 			return a + (b - a) * t;
 		}
 
-		public static float InverseLerp(float a, float b, float value)
-		{
-			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
-		}
-
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float delta = Repeat(b - a, 360f);
-			if (delta > 180f)
-			{
-				delta -= 360f;
-			}
-			return a + delta * Clamp01(t);
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		}
-
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			return delta > 180f ? delta - 360f : delta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			return -maxDelta < delta && delta < maxDelta ? target : MoveTowards(current, current + delta, maxDelta);
 		}
 
 		public static float SmoothStep(float from, float to, float t)
@@ -153,20 +126,6 @@ namespace UnityEngine
 			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 		}
 
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while (p < value)
-			{
-				p <<= 1;
-			}
-			return p;
-		}
 	}
 
 	public static class Random
@@ -184,11 +143,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void InitState(int seed)
-		{
-			Random.seed = seed;
-		}
-
 		/// <summary>A float from min to max, both inclusive.</summary>
 		public static float Range(float min, float max)
 		{
@@ -204,30 +158,6 @@ namespace UnityEngine
 		public static float value
 		{
 			get { return (float)generator.NextDouble(); }
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double angle = generator.NextDouble() * Math.PI * 2;
-				float r = (float)Math.Sqrt(generator.NextDouble());
-				return new Vector2((float)Math.Cos(angle) * r, (float)Math.Sin(angle) * r);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do
-				{
-					v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-				}
-				while (v.sqrMagnitude > 1f);
-				return v;
-			}
 		}
 
 		public static Quaternion rotation
@@ -262,13 +192,7 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
 		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
-		public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color grey { get { return gray; } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
-		public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -380,11 +304,6 @@ namespace UnityEngine
 			return Contains(new Vector2(point.x, point.y));
 		}
 
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
 		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 		public bool Equals(Rect other) { return x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height); }
@@ -432,26 +351,11 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public void Expand(float amount)
-		{
-			boundsExtents += new Vector3(amount, amount, amount) * 0.5f;
-		}
-
 		public bool Contains(Vector3 point)
 		{
 			Vector3 lo = min;
 			Vector3 hi = max;
 			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds bounds)
-		{
-			return min.x <= bounds.max.x && max.x >= bounds.min.x && min.y <= bounds.max.y && max.y >= bounds.min.y && min.z <= bounds.max.z && max.z >= bounds.min.z;
-		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Max(min, Vector3.Min(max, point));
 		}
 
 		public override string ToString()
@@ -498,24 +402,6 @@ namespace UnityEngine
 			return index;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < LayerNames.Count ? LayerNames[layer] : string.Empty;
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int result = 0;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0)
-				{
-					result |= 1 << layer;
-				}
-			}
-			return result;
-		}
 	}
 
 	[Serializable]

@@ -159,7 +159,6 @@ namespace UnityEngine
 		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -190,11 +189,6 @@ namespace UnityEngine
 		public static float Distance(Vector3 a, Vector3 b)
 		{
 			return (a - b).magnitude;
-		}
-
-		public static float Magnitude(Vector3 v)
-		{
-			return v.magnitude;
 		}
 
 		public static float SqrMagnitude(Vector3 v)
@@ -285,22 +279,6 @@ namespace UnityEngine
 			}
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqr = Dot(onNormal, onNormal);
-			return sqr < Mathf.Epsilon ? zero : onNormal * Dot(vector, onNormal) / sqr;
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			return vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
 		}
 
 		public static Vector3 Min(Vector3 a, Vector3 b)
@@ -618,10 +596,6 @@ namespace UnityEngine
 		public Vector3 origin { get { return rayOrigin; } set { rayOrigin = value; } }
 		public Vector3 direction { get { return rayDirection; } set { rayDirection = value.normalized; } }
 
-		public Vector3 GetPoint(float distance)
-		{
-			return rayOrigin + rayDirection * distance;
-		}
 	}
 
 	public struct Plane
