@@ -72,6 +72,7 @@ namespace UnityEngine
 			CallEach(scripts, "LateUpdate");
 			ResumeCoroutines(c => c.Wait is WaitForEndOfFrame);
 			RunDestroys();
+			Input.EndFrame();
 		}
 
 		/// <summary>Calls the message on the started, active and enabled scripts that have it.</summary>
@@ -125,6 +126,18 @@ namespace UnityEngine
 				Call(mb, "OnApplicationQuit");
 			}
 			PlayerPrefs.Save();
+		}
+
+		/// <summary>
+		/// The application goes to the background (true) or comes back (false): OnApplicationPause
+		/// on every script.
+		/// </summary>
+		public static void Pause(bool paused)
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				CallWithArgument(mb, "OnApplicationPause", paused);
+			}
 		}
 
 		/// <summary>
@@ -339,16 +352,16 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The object and those of its children that are active themselves.</summary>
 		private static void Collect(Transform t, List<GameObject> list)
 		{
-			if (!t.gameObject.activeSelf)
-			{
-				return;
-			}
 			list.Add(t.gameObject);
 			foreach (Transform child in t.Children.ToList())
 			{
-				Collect(child, list);
+				if (child.gameObject.activeSelf)
+				{
+					Collect(child, list);
+				}
 			}
 		}
 

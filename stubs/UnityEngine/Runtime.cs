@@ -228,11 +228,20 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1, Mouse2
 	}
 
-	/// <summary>No device is attached: nothing is pressed or touched unless a test sets it here.</summary>
+	/// <summary>
+	/// No device is attached: nothing is pressed or touched unless a test sets it here. What the
+	/// engine reports for one frame (buttons and keys going down or up, the axes' moves, the
+	/// scroll wheel's among them) holds for the next frame only.
+	/// </summary>
 	public static class Input
 	{
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static readonly HashSet<int> HeldMouseButtons = new HashSet<int>();
+		public static readonly HashSet<int> MouseButtonsDown = new HashSet<int>();
+		public static readonly HashSet<int> MouseButtonsUp = new HashSet<int>();
+		public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
+		public static readonly HashSet<KeyCode> KeysUp = new HashSet<KeyCode>();
+		public static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition { get; set; }
 		public static bool touchSupported { get; set; }
@@ -255,17 +264,17 @@ namespace UnityEngine
 
 		public static bool GetMouseButtonDown(int button)
 		{
-			return false;
+			return MouseButtonsDown.Contains(button);
 		}
 
 		public static bool GetMouseButtonUp(int button)
 		{
-			return false;
+			return MouseButtonsUp.Contains(button);
 		}
 
 		public static bool GetKeyDown(KeyCode key)
 		{
-			return false;
+			return KeysDown.Contains(key);
 		}
 
 		public static bool GetKeyDown(string name)
@@ -275,14 +284,24 @@ namespace UnityEngine
 
 		public static bool GetKeyUp(KeyCode key)
 		{
-			return false;
+			return KeysUp.Contains(key);
 		}
 
 		public static float GetAxis(string axisName)
 		{
-			return 0f;
+			float value;
+			return Axes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
+		/// <summary>The frame is over: what held for it alone is let go.</summary>
+		internal static void EndFrame()
+		{
+			MouseButtonsDown.Clear();
+			MouseButtonsUp.Clear();
+			KeysDown.Clear();
+			KeysUp.Clear();
+			Axes.Clear();
+		}
 	}
 
 	public struct RaycastHit
