@@ -3,7 +3,8 @@
 // state of one player. A request is a POST of the JSON parameter table to /<function>; the reply is
 // {"data": ...}, or {"error": code} for an unknown function ("unknownFunction"), a missing or bad
 // value ("badValue") or a session that is not the player's ("session"). The payment module's
-// purchase validation (a form POST to /payment__validate) is answered in plain text.
+// purchase validation (a form POST to /payment__validate) is answered in plain text, the
+// cross-promotion menus' GETs (GameServer.CrossPromotion.cs) with the bare JSON of the data.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -130,6 +131,10 @@ namespace GameServerStandIn
 					body = reader.ReadToEnd();
 				}
 				string function = context.Request.Url.AbsolutePath.Trim('/');
+				if (AnswerMenu(function, context))
+				{
+					continue;
+				}
 				bool payment = function == PaymentValidationPath;
 				string reply = payment ? ValidatePurchase(body) : Answer(function, body);
 				byte[] bytes = Encoding.UTF8.GetBytes(reply);

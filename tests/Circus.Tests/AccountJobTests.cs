@@ -1,7 +1,12 @@
 using System;
 using System.Linq;
+using Alvario.Modules.Core;
+using Alvario.Modules.CrossPromotion;
 using GameServerStandIn;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -125,6 +130,97 @@ public class AccountProfileTests
 			Assert.False(NoticeManager.GetState(NoticeManager.Notice.Showtime));
 			Assert.True(NoticeManager.GetState(NoticeManager.Notice.Customer));
 		}
+	}
+}
+
+public class AccountCrossPromotionTests
+{
+	[Fact]
+	public void TheCrossPromotionShowsTheServersMenusAndClosingGivesTheGameBack()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = PlayerState.LevelThresholds[6];
+			for (int i = 1; i <= 9; i++)
+			{
+				game.Server.PromoNews.Add(new PromoArticle { Date = "2024-04-" + (20 - i) + " 10:00:00", Title = "From the archive " + i, Teaser = "An older article.", Html = "<article><p>Page " + i + ".</p></article>" });
+			}
+			Assert.True(game.Load());
+			Assert.Equal(7, GameManager.Player.Level);
+			GUIActionBar bar = GameManager.GetGUIElement<GUIActionBar>();
+			Assert.True(AccountScreen.Widget<Transform>(bar, "buttonCrossPromotion").gameObject.activeSelf);
+			Camera main = Camera.main;
+			Camera ui = UICamera.mainCamera;
+
+			bar.OnClickCrossPromotion();
+			CrossPromotionPopUp popUp = ((CrossPromotionModule)ModuleManager.GetModule<ICrossPromotionModule>()).PopUp;
+			Assert.True(popUp.gameObject.activeInHierarchy);
+			Assert.False(main.enabled);
+			Assert.False(ui.gameObject.activeSelf);
+			Assert.True(InputManager.BlockInput);
+			GamesMenu games = Assert.IsType<GamesMenu>(popUp.MenuList[0]);
+			PromoMenu promo = Assert.IsType<PromoMenu>(popUp.MenuList[1]);
+			NewsMenu news = Assert.IsType<NewsMenu>(popUp.MenuList[2]);
+
+			// The games menu lists the other games, a promoted one with its reward.
+			Assert.True(game.Until(() => games.IsSetupRoutineComplete && !games.Refreshing, 5f));
+			Assert.True(games.ButtonActiveGO.activeSelf);
+			Assert.False(promo.gameObject.activeSelf || news.gameObject.activeSelf);
+			PromoContainer[] tiles = games.GridGO.GetComponentsInChildren<PromoContainer>();
+			Assert.Equal(game.Server.PromoGames.Where(g => g.ID != GameServer.OwnGameID).Select(g => g.Text), tiles.Select(t => t.TextCom.text));
+			Assert.True(tiles[0].BanderoleGO.activeSelf);
+			Assert.Equal("50", tiles[0].BanderoleRewardAmountText);
+			Assert.False(tiles[1].BanderoleGO.activeSelf);
+
+			// The promo menu lists only the promoted games, below the server's welcome.
+			popUp._MenuButtonPressed(promo);
+			Assert.True(game.Until(() => promo.IsSetupRoutineComplete && !promo.Refreshing, 5f));
+			Assert.False(games.gameObject.activeSelf);
+			Assert.Equal(game.Server.PromoGames.Where(g => g.ID != GameServer.OwnGameID && g.Reward > 0).Select(g => g.Text), promo.GridGO.GetComponentsInChildren<PromoContainer>().Select(t => t.TextCom.text));
+			Assert.Equal(game.Server.PromoWelcome, AccountScreen.Widget<TextMeshProUGUI>(promo, "WelcomeText").text);
+			Assert.False(AccountScreen.Widget<TextMeshProUGUI>(promo, "EmptyText").gameObject.activeSelf);
+
+			// The news come a page of ten at a time; pulling past the end and holding brings one more.
+			popUp._MenuButtonPressed(news);
+			Assert.True(game.Until(() => news.IsSetupRoutineComplete && !news.Refreshing, 5f));
+			Assert.Equal(game.Server.PromoNews.Take(10).Select(a => "<b>" + a.Title + "</b>"), Titles(news));
+			NewsContainer jugglers = news.GridGO.GetComponentsInChildren<NewsContainer>()[1];
+			jugglers._FoldButtonPressed();
+			Assert.True(jugglers.BodyPanelGO.activeInHierarchy);
+			Assert.Equal("<b>Two jugglers join the ring.</b>\n\nThey juggle <b>clubs</b> and rings:\n\n<space=5em><b>-</b><indent=10em>Anna</indent>\n<space=5em><b>-</b><indent=10em>Ben</indent>", jugglers.CurrentText);
+			popUp.GetComponentInChildren<ScrollRect>().verticalNormalizedPosition = 0f;
+			news.OnBeginDrag(new PointerEventData());
+			news.OnDrag(new PointerEventData());
+			Engine.Run(10);
+			news.OnEndDrag(new PointerEventData());
+			Assert.True(game.Until(() => news.GridGO.transform.childCount == 11, 5f));
+			Assert.Equal(game.Server.PromoNews.Select(a => "<b>" + a.Title + "</b>"), Titles(news));
+			Assert.Contains("crosspromo", game.Server.Calls);
+			Assert.Contains("mobilenews", game.Server.Calls);
+
+			// Escape closes it, as the close button does after it opened again with its menus.
+			Input.KeysUp.Add(KeyCode.Escape);
+			Engine.Step();
+			Assert.False(popUp.gameObject.activeSelf);
+			Assert.True(main.enabled);
+			Assert.True(ui.gameObject.activeSelf);
+			Assert.False(InputManager.BlockInput);
+			bar.OnClickCrossPromotion();
+			Assert.True(popUp.gameObject.activeSelf);
+			Assert.Equal(3, popUp.MenuList.Count);
+			Assert.Equal(11, news.GridGO.transform.childCount);
+			popUp._CloseButtonPressed();
+			Assert.False(popUp.gameObject.activeSelf);
+			Assert.True(main.enabled);
+			Assert.True(ui.gameObject.activeSelf);
+			Assert.False(InputManager.BlockInput);
+		}
+	}
+
+	/// <summary>The titles of the news menu's articles, as their headers show them under the date.</summary>
+	private static string[] Titles(NewsMenu news)
+	{
+		return news.GridGO.GetComponentsInChildren<NewsContainer>().Select(c => c.HeaderGO.GetComponent<TextMeshProUGUI>().text.Split('\n')[1]).ToArray();
 	}
 }
 

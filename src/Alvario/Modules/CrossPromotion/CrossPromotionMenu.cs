@@ -15,7 +15,7 @@ namespace Alvario.Modules.CrossPromotion
         public GameObject GridGO;
         public GameObject ContainerPrefab;
 
-        protected string BaseURL = "https://m.alvario.com/";
+        protected string BaseURL { get { return System.Environment.GetEnvironmentVariable("CIRCUS_PROMO_URL") ?? NetworkManager.BaseGameURL; } }
         private CultureInfo currentCulture;
         protected Dictionary<string, string> headers = new Dictionary<string, string> { { "User-Agent", "Unity" } };
 
