@@ -42,9 +42,9 @@ namespace GameServerStandIn
 		/// <summary>The games, the own one among them, as the games and promo menus list them.</summary>
 		public readonly List<PromoGame> PromoGames = new List<PromoGame>
 		{
-			new PromoGame { ID = OwnGameID, Header = "Circus", Text = "Run your own circus.", Identifier = "standin.circus" },
-			new PromoGame { ID = 201, Header = "Farm Valley", Text = "Farm Valley: sow, reap and sell at the market.", Identifier = "standin.farm", Reward = 50 },
-			new PromoGame { ID = 202, Header = "Zoo Keeper", Text = "Zoo Keeper: feed the animals and build their homes.", Identifier = "standin.zoo" }
+			new PromoGame { ID = OwnGameID, Header = "This game", Text = "The game itself, which the menus leave out.", Identifier = "standin.circus" },
+			new PromoGame { ID = 201, Header = "Sample game A", Text = "Sample game A: a stand-in entry with a reward.", Identifier = "standin.game.a", Reward = 50 },
+			new PromoGame { ID = 202, Header = "Sample game B", Text = "Sample game B: a stand-in entry without one.", Identifier = "standin.game.b" }
 		};
 
 		/// <summary>The news, newest first; the news menu asks for them a page at a time.</summary>
