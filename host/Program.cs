@@ -6,8 +6,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Plays Unity's part: starts the game-server stand-in on 127.0.0.1 and points the game at it
-/// (the setting CIRCUS_GAME_URL) with its clock following the game's time, builds the scene,
-/// runs the frame loop for the given seconds of
+/// (the setting CIRCUS_GAME_URL, and CIRCUS_PAYMENT_URL at its purchase validation) with its clock
+/// following the game's time, builds the scene, runs the frame loop for the given seconds of
 /// game time (default 30) and prints the game's Debug log. The player's saved state (PlayerPrefs)
 /// is kept in the data folder beside the program.
 /// </summary>
@@ -20,6 +20,7 @@ public static class Program
 		using (GameServer server = new GameServer().Start())
 		{
 			Environment.SetEnvironmentVariable("CIRCUS_GAME_URL", server.Url);
+			Environment.SetEnvironmentVariable("CIRCUS_PAYMENT_URL", server.Url + GameServer.PaymentValidationPath);
 			double start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			server.Clock = () => start + Time.realtimeSinceStartup;
 			Console.WriteLine("Game server stand-in on " + server.Url);

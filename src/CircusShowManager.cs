@@ -13,9 +13,10 @@ using JsonWorkaround;
 public class CircusShowManager : MonoBehaviour
 {
 	/// <summary>
-	/// The Tent expansion level dependent on the player level
+	/// The Tent expansion level dependent on the player level, from the game's configuration; kept
+	/// over the scene loads of a friend visit, which do not fetch it again
 	/// </summary>
-	public Dictionary<int, int> CircusTentModelConfig = new Dictionary<int, int>();
+	public static readonly Dictionary<int, int> CircusTentModelConfig = new Dictionary<int, int>();
 
 	/// <summary>
 	/// The selected protagonists for the show
@@ -354,7 +355,7 @@ public class CircusShowManager : MonoBehaviour
 		var level = 0;
 		
 		// Go through the tent upgrde levels
-		foreach (var keyValuePair in Instance.CircusTentModelConfig)
+		foreach (var keyValuePair in CircusTentModelConfig)
 		{
 			if (keyValuePair.Key <= playerLevel && keyValuePair.Key > level)
 			{
@@ -366,7 +367,7 @@ public class CircusShowManager : MonoBehaviour
 		if (level > 0)
 		{
 			// Below the lowest configured key the tent keeps its current expansion level.
-			BuildingCircus.Instance.ExpansionLevel = Instance.CircusTentModelConfig[level];
+			BuildingCircus.Instance.ExpansionLevel = CircusTentModelConfig[level];
 		}
 		
 		if(PlayerPrefs.HasKey("ShowUpgradeTentAnimation")) 

@@ -68,7 +68,7 @@ public class GameManager : MonoBehaviour
 				{
 					bool isLevelUp = false;
 					int upgradeLevel = 0;
-					foreach (int level in CircusShowManager.Instance.CircusTentModelConfig.Keys)
+					foreach (int level in CircusShowManager.CircusTentModelConfig.Keys)
 					{
 						if (level <= value && level > upgradeLevel)
 						{
@@ -76,7 +76,7 @@ public class GameManager : MonoBehaviour
 						}
 					}
 
-					if (upgradeLevel > 0 && CircusShowManager.Instance.CircusTentModelConfig[upgradeLevel] > BuildingCircus.Instance.ExpansionLevel)
+					if (upgradeLevel > 0 && CircusShowManager.CircusTentModelConfig[upgradeLevel] > BuildingCircus.Instance.ExpansionLevel)
 					{
 						isLevelUp = true;
 					}
@@ -358,6 +358,7 @@ public class GameManager : MonoBehaviour
 		paymentModule.SetGameId(GameId);
 		paymentModule.SetServerId(1);
 		paymentModule.SetPaymentType(NetworkManager.IsDevServer);
+		paymentModule.SetPaymentUrl(Environment.GetEnvironmentVariable("CIRCUS_PAYMENT_URL"));
 		if (Player != null && Player.ID != 0)
 		{
 			paymentModule.SetPlayerId(Player.ID);

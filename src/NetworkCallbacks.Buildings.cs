@@ -618,7 +618,10 @@ public static partial class NetworkCallbacks
 		BuildingManager.GetInstantFinishAmountCallback(data.GetInt("price").Value, BuildingManager.GetBuilding(data.GetInt("uniqueID").Value));
 	}
 
-	/// <summary>The building work ended for coins: the building shows its finish pin.</summary>
+	/// <summary>
+	/// The building work ended for coins: the building shows its finish pin, and its data count the
+	/// work as done, so the next tap finishes it.
+	/// </summary>
 	public static void OnInstantFinishConstruction(IJsonResult result)
 	{
 		JsonObject data = result.ToObject();
@@ -630,6 +633,7 @@ public static partial class NetworkCallbacks
 		if (building != null)
 		{
 			building.ConstructionTimerExpired = true;
+			building.Data.ConstructionTime = 0f;
 		}
 		UpdateRepeatingData(data, false, false, false);
 	}

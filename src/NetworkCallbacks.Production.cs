@@ -13,12 +13,17 @@ using UnityEngine;
 public static partial class NetworkCallbacks
 {
 	/// <summary>
-	/// The item catalogue. The player's amounts are asked for next, since they belong to these
-	/// items.
+	/// The item catalogue and the circus tent's model by player level ("tentModels": [{"level",
+	/// "model"}]). The player's amounts are asked for next, since they belong to these items.
 	/// </summary>
 	public static void GetConfigCallback(IJsonResult result)
 	{
 		JsonObject data = result.ToObject();
+		CircusShowManager.CircusTentModelConfig.Clear();
+		foreach (JsonObject entry in data.GetArray("tentModels") ?? new JsonArray())
+		{
+			CircusShowManager.CircusTentModelConfig[entry.GetInt("level").Value] = entry.GetInt("model").Value;
+		}
 		List<ProductionManager.Item> items = new List<ProductionManager.Item>();
 		foreach (JsonObject entry in data.GetArray("items") ?? new JsonArray())
 		{

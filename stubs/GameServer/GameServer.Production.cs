@@ -13,6 +13,7 @@ namespace GameServerStandIn
 {
 	public partial class GameServer
 	{
+		/// <summary>The item catalogue, and the circus tent's model from each player level on.</summary>
 		[Function("user__getItemConf")]
 		private JToken GetItemConf(JObject request)
 		{
@@ -31,7 +32,8 @@ namespace GameServerStandIn
 					{ "eventID", item.EventID }
 				});
 			}
-			return new JObject { { "items", items } };
+			JArray tentModels = new JArray(PlayerState.TentModels.Select(m => new JObject { { "level", m.Key }, { "model", m.Value } }));
+			return new JObject { { "items", items }, { "tentModels", tentModels } };
 		}
 
 		/// <summary>

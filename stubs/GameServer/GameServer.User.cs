@@ -86,7 +86,7 @@ namespace GameServerStandIn
 			return JObject.FromObject(texts);
 		}
 
-		/// <summary>The player and the item catalogue, as user__getItemConf gives it.</summary>
+		/// <summary>The player and the configuration, as user__getItemConf gives it.</summary>
 		[Function("user__initGame")]
 		private JToken InitializeGame(JObject request)
 		{

@@ -98,6 +98,9 @@ namespace GameServerStandIn
 			{ 35, 1 }, { 34, 2 }, { 39, 3 }, { 37, 4 }, { 33, 5 }, { 38, 6 }, { 40, 7 }, { 36, 8 }, { 114, 9 }
 		};
 
+		/// <summary>The circus tent's model (1-3) from each player level on.</summary>
+		public static readonly Dictionary<int, int> TentModels = new Dictionary<int, int> { { 1, 1 }, { 5, 2 }, { 10, 3 } };
+
 		public const int MaxCharacterLevel = 10;
 		public const int StartHappiness = 50;
 		/// <summary>Happiness drops by one point every this many seconds.</summary>

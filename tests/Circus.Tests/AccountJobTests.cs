@@ -126,6 +126,157 @@ public class AccountProfileTests
 			Assert.True(NoticeManager.GetState(NoticeManager.Notice.Customer));
 		}
 	}
+
+	[Fact]
+	public void ReachedAchievementsArePaidWhenLookedAtAndTheirExperienceShowsTheLevelUp()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// The starting farm's 13 structures reach the first two levels of "Structures".
+			game.Server.Player.Points = 2;
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIProfileStats>().IsOpen, 5f));
+			GameManager.GetGUIElement<GUIProfileMenu>().OnClickAchievements();
+
+			GUILevelupMenu levelup = GameManager.GetGUIElement<GUILevelupMenu>();
+			Assert.True(game.Until(() => levelup.IsOpen, 5f));
+			Assert.Equal(2, GameManager.Player.Level);
+			Assert.Equal(2 + 15 + 40, GameManager.Player.Experience);
+			Assert.Equal(500 + 150 + 400 + 200, GameManager.Player.Money);
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.Equal(new[] { "Structures:1", "Structures:2" }, game.Server.Player.RewardedAchievements.OrderBy(a => a));
+			Assert.True(game.Until(() => levelup.GetComponentsInChildren<GUIItemCount>().Any(c => c.labelCount.text == "200"), 3f));
+
+			// The achievement window comes next; it shows the last achievement reached.
+			levelup.OnClickClose();
+			GUIAchievementPopup popup = GameManager.GetGUIElement<GUIAchievementPopup>();
+			Assert.True(game.Until(() => popup.IsOpen, 2f));
+			Assert.Equal(new[] { "40", "400" }, popup.GetComponentsInChildren<GUIItemCount>().Take(2).Select(c => c.labelCount.text));
+		}
+	}
+
+	[Fact]
+	public void InvitesAndMessagesBlockedInTheSettingsAreKeptOnTheServer()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GUIAdvancedSettings settings = OpenAdvancedSettings(game);
+			UIToggle invites = AccountScreen.Widget<UIToggle>(settings, "toggleAllowFriendInvites");
+			UIToggle messages = AccountScreen.Widget<UIToggle>(settings, "toggleAllowMessages");
+			Assert.True(invites.value);
+			Assert.True(messages.value);
+			invites.value = false;
+			messages.value = false;
+			Assert.True(game.Until(() => game.Server.Player.BlockFriendRequests && game.Server.Player.BlockMessages, 5f));
+			settings.Close();
+
+			// Loaded again, the profile takes the settings the server hands out.
+			GameManager.GoBackToOwnFarm();
+			Assert.True(game.Load());
+			StatsManager.Settings before = StatsManager.PlayerSettings;
+			settings = OpenAdvancedSettings(game);
+			Assert.NotSame(before, StatsManager.PlayerSettings);
+			Assert.False(AccountScreen.Widget<UIToggle>(settings, "toggleAllowFriendInvites").value);
+			Assert.False(AccountScreen.Widget<UIToggle>(settings, "toggleAllowMessages").value);
+		}
+	}
+
+	[Fact]
+	public void TheSupportLinkOpensWithThePlayersID()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.OpenCircusShowMenu();
+			GUICircusShowNew.Instance.OnClickInfo();
+			GUIInfo info = GameManager.GetGUIElement<GUIInfo>();
+			Assert.True(info.IsOpen);
+			Assert.True(game.Until(() => game.Server.Calls.Contains("user__getSupportLink") && !NetworkManager.RequestInProgress, 5f));
+
+			info.OnClickSupport();
+			Assert.StartsWith(game.Server.Url + "support?user=" + GameManager.Player.ID + "&", Application.OpenedURLs.Single());
+		}
+	}
+
+	[Fact]
+	public void ASnapshotOfTheParkIsFramedShownAndShared()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = PlayerState.LevelThresholds[5];
+			Assert.True(game.Load());
+			GUISnapShotCamera camera = GameManager.GetGUIElement<GUISnapShotCamera>();
+			// The frame's pictures, as the scene holds them.
+			Scene.Set(camera, "borderTopTexture", Solid(1, 10, Color.red));
+			Scene.Set(camera, "borderBottomTexture", Solid(1, 10, Color.blue));
+			Scene.Set(camera, "borderSideTexture", Solid(10, 1, Color.green));
+			Scene.Set(camera, "brandingTexture", Solid(100, 40, Color.white));
+			GUIActionBar bar = GameManager.GetGUIElement<GUIActionBar>();
+			Assert.True(bar.BtnSnapShot.gameObject.activeSelf);
+			bar.OnClickCamera();
+			Assert.True(camera.IsOpen);
+			camera.OnClickSnapShot();
+
+			GUISnapShotShare share = GameManager.GetGUIElement<GUISnapShotShare>();
+			Assert.True(game.Until(() => share.IsOpen, 3f));
+			Texture2D picture = GUISnapShotCamera.TheSnapshot;
+			Assert.Equal(new[] { Screen.width, Screen.height }, new[] { picture.width, picture.height });
+			Assert.Equal(Color.red, picture.GetPixel(640, 715));
+			Assert.Equal(Color.blue, picture.GetPixel(640, 5));
+			Assert.Equal(Color.green, picture.GetPixel(5, 360));
+			Assert.Equal(Color.green, picture.GetPixel(1275, 360));
+			Assert.Equal(Color.white, picture.GetPixel(1280 - 20 - 50, 40));
+			Assert.Same(picture, AccountScreen.Widget<UITexture>(share, "snapshotTexture").mainTexture);
+
+			share.OnClickShare();
+			Assert.Same(picture, MobileNative.Shared.Single().Image);
+			Assert.False(share.IsOpen);
+		}
+	}
+
+	[Fact]
+	public void GoingToTheBackgroundSchedulesTheRemindersAndComingBackCancelsThem()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = 30;
+			game.Server.Player.Buildings.Add(new BuildingState { ID = 21, Type = 23, X = 21, Y = 20, Constructed = false, ConstructionEnd = game.Server.Clock() + 600 });
+			Assert.True(game.Load());
+			Assert.Empty(LocalNotificationAndroid.Scheduled);
+
+			// The bakery being built (code 100), the next day's reminder (110) and the two weeks' one (112).
+			Engine.Pause(true);
+			LocalNotificationAndroid.Notification[] scheduled = LocalNotificationAndroid.Scheduled.OrderBy(n => n.Id).ToArray();
+			Assert.Equal(new[] { 100, 110, 112 }, scheduled.Select(n => n.Id));
+			Assert.InRange(scheduled[0].Delay, 590, 600);
+			Assert.InRange(scheduled[1].Delay, 86399, 86400);
+			Assert.InRange(scheduled[2].Delay, 14 * 86400 - 1, 14 * 86400);
+
+			Engine.Pause(false);
+			Assert.Empty(LocalNotificationAndroid.Scheduled);
+		}
+	}
+
+	private static Texture2D Solid(int width, int height, Color color)
+	{
+		Texture2D texture = new Texture2D(width, height);
+		texture.SetPixels(Enumerable.Repeat(color, width * height).ToArray());
+		return texture;
+	}
+
+	/// <summary>The profile opened from the action bar, and its settings button.</summary>
+	private static GUIAdvancedSettings OpenAdvancedSettings(GameRun game)
+	{
+		GUIProfileStats stats = GameManager.GetGUIElement<GUIProfileStats>();
+		GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+		Assert.True(game.Until(() => stats.IsOpen && !NetworkManager.RequestInProgress, 5f));
+		stats.OnClickAudioSettings();
+		GUIAdvancedSettings settings = GameManager.GetGUIElement<GUIAdvancedSettings>();
+		Assert.True(settings.IsOpen);
+		return settings;
+	}
 }
 
 public class AccountRelationsTests

@@ -346,6 +346,31 @@ public class BuildingsJobTests : IDisposable
 		}
 	}
 
+	[Fact]
+	public void ABuildingFinishedForCoinsIsReadyAtTheNextTap()
+	{
+		using (GameRun game = new GameRun())
+		{
+			BuildingState bakery = new BuildingState { ID = 21, Type = 23, X = 21, Y = 20, Constructed = false, ConstructionEnd = game.Server.Clock() + 60 };
+			game.Server.Player.Buildings.Add(bakery);
+			Assert.True(game.Load());
+			Building building = BuildingManager.GetBuilding(21);
+			building.ClickAction();
+			GUIFinishImmediately window = GameManager.GetGUIElement<GUIFinishImmediately>();
+			Assert.True(game.Until(() => window.IsOpen, 3f));
+			window.OnClickFinish();
+			Assert.True(game.Until(() => Field<UIObjectInfoDisplay>(building, "EndConstructionDisplay") != null, 3f));
+			Assert.Equal(game.Server.Player.Coins, GameManager.Player.Coins);
+			Assert.True(GameManager.Player.Coins < 20);
+
+			building.ClickAction();
+			Assert.True(game.Until(() => bakery.Constructed, 3f));
+			Assert.False(building.UnderConstruction);
+			Assert.Single(game.Server.Calls, c => c == "buildmode__getConstructionFinishPrice");
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<Popup>());
+		}
+	}
+
 	/// <summary>The shop open on the tab of the entry, and the entry's info window open.</summary>
 	private static void OpenShopInfo(GameRun game, string entryID)
 	{

@@ -1,8 +1,12 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The events area's jobs as the player does them: the advent calendar, collect events, the
@@ -218,7 +222,6 @@ public class EventsJobTests
 		using (GameRun game = new GameRun())
 		{
 			Assert.True(game.Load());
-			GameManager.Payment.SetPaymentUrl(game.Server.Url + GameServer.PaymentValidationPath);
 			StandInStore.NextPurchaseSucceeds("diamonds01");
 			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
 			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
@@ -229,7 +232,32 @@ public class EventsJobTests
 			Assert.Equal(40, game.Server.Player.Coins);
 			Assert.True(GameManager.Player.HasFirstPayment);
 			Assert.Equal("diamonds01", game.Server.Player.Purchases.Single().PackageId);
+			Assert.Single(game.Server.Calls, c => c == GameServer.PaymentValidationPath);
 			Assert.False(GameManager.instance.GameServerUpdateInProgress);
+		}
+	}
+
+	[Fact]
+	public void APaymentServerOutOfReachIsReportedToTheGameServersErrorLog()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		using (GameRun game = new GameRun(() => Environment.SetEnvironmentVariable("CIRCUS_PAYMENT_URL", closed)))
+		{
+			Assert.True(game.Load());
+			StandInStore.NextPurchaseSucceeds("diamonds01");
+			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
+			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
+			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
+			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+
+			Assert.True(game.Until(() => game.Server.ErrorReports.Count > 0, 10f));
+			Assert.StartsWith("ERROR: Got a WWW error", game.Server.ErrorReports[0]);
+			Assert.Contains("diamonds01", game.Server.ErrorReports[0]);
+			Assert.Equal(20, GameManager.Player.Coins);
+			Assert.Empty(game.Server.Player.Purchases);
 		}
 	}
 

@@ -25,6 +25,7 @@ public sealed class GameRun : IDisposable
 		Application.persistentDataPath = folder;
 		Server = new GameServer().Start();
 		Environment.SetEnvironmentVariable("CIRCUS_GAME_URL", Server.Url);
+		Environment.SetEnvironmentVariable("CIRCUS_PAYMENT_URL", Server.Url + GameServer.PaymentValidationPath);
 		double start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		Server.Clock = () => start + Time.realtimeSinceStartup;
 		SceneManager.SceneBuilder = GameScene.Reload;

@@ -192,6 +192,31 @@ public class ShowCircusTests
 	}
 
 	[Fact]
+	public void TheTentTakesTheNextModelAtItsLevelAndAFriendsTentShowsTheFriendsLevel()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = PlayerState.LevelThresholds[4] - 1;
+			Assert.True(game.Load());
+			Assert.Equal(1, BuildingCircus.Instance.ExpansionLevel);
+			Building flowerBed = BuildingManager.GetBuilding(13);
+			EventDelegate.Execute(flowerBed.finishedDisplay.InfoDisplayButton.onClick);
+			GUILevelupMenu levelup = GameManager.GetGUIElement<GUILevelupMenu>();
+			Assert.True(game.Until(() => levelup.IsOpen, 5f));
+			Assert.Equal(5, GameManager.Player.Level);
+			levelup.OnClickClose();
+			Assert.True(game.Until(() => BuildingCircus.Instance.ExpansionLevel == PlayerState.TentModels[5], 10f));
+
+			GameManager.GetGUIElement<GUIActionBar>().OnClickRelations();
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIRelations>().IsOpen && RelationsManager.PlayersFriend != null, 5f));
+			GameManager.GetGUIElement<GUIRelations>().RelationsElements.Single(e => e.LabelName.text == "Clara").OnClickVisitFriend();
+			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIVisitFriendHUD>().IsOpen, 30f));
+			Assert.Equal(9, game.Server.Player.Other(5001).Level);
+			Assert.Equal(PlayerState.TentModels[5], BuildingCircus.Instance.ExpansionLevel);
+		}
+	}
+
+	[Fact]
 	public void AShowWithThePickedPerformerPaysItsRewardsAndRestsThePerformer()
 	{
 		using (GameRun game = new GameRun())

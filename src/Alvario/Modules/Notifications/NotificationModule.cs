@@ -120,9 +120,9 @@ namespace Alvario.Modules.Notifications
 		/// </summary> 
 		public void ScheduleLocalNotification(AlvarioNotification notification)
 		{
-			// Only request codes 1 to 20 are scheduled. Any other code is dropped without raising
-			// ErrorHandler.
-			if (notification.RequestCode > 20U || notification.RequestCode < 1U) return;
+			// Only the game's request codes, 100 to 112, are scheduled. Any other code is dropped
+			// without raising ErrorHandler.
+			if (notification.RequestCode > 112U || notification.RequestCode < 100U) return;
 			AddNotification (notification);
 		}
 		
@@ -154,9 +154,9 @@ namespace Alvario.Modules.Notifications
 		/// </summary> 
 		public void CancelAllLocalNotifications()
 		{
-            // Cancels codes 0 to 20 inclusive, which covers every code ScheduleLocalNotification
+            // Cancels codes 100 to 112 inclusive, which covers every code ScheduleLocalNotification
             // accepts.
-            for (int i = 0; i <= 20; i++)
+            for (int i = 100; i <= 112; i++)
                 LocalNotificationAndroid.CancelNotification(i);
 		}
 		
