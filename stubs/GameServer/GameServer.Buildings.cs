@@ -657,7 +657,8 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// A building as the client's BuildingManager.BuildingData takes it; seconds of building work
-		/// left in "constructionTime"; a finished stable or trailer carries its performer.
+		/// left in "constructionTime"; a finished stable or trailer carries its performer, the circus
+		/// the tent model of the player's level.
 		/// </summary>
 		private JObject BuildingsJson(BuildingState building)
 		{
@@ -672,7 +673,7 @@ namespace GameServerStandIn
 				{ "y", building.Y },
 				{ "rotation", building.Rotation },
 				{ "level", building.Level },
-				{ "modelLevel", Math.Min(3, building.Level) },
+				{ "modelLevel", config.BaseType == "circus" ? PlayerState.TentModels.Where(m => m.Key <= Player.Level).Max(m => m.Value) : Math.Min(3, building.Level) },
 				{ "sizeX", config.SizeX },
 				{ "sizeY", config.SizeY },
 				{ "constructionTime", building.Constructed ? 0 : Math.Max(0, building.ConstructionEnd - Now) },
