@@ -951,7 +951,7 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// An upgrade's reply: the building's new level ("buildingLevel"; "level" is the player's),
-		/// a storage's capacity and the next upgrade if there is one.
+		/// a storage's capacity (the silo's with a running boost) and the next upgrade if there is one.
 		/// </summary>
 		private JObject BuildingsUpgraded(JObject reply, BuildingState building)
 		{
@@ -960,7 +960,7 @@ namespace GameServerStandIn
 			reply["modelLevel"] = Math.Min(3, building.Level);
 			if (building.Config.BaseType == "storage")
 			{
-				reply["newCapacity"] = PlayerState.StorageCapacity(building.Type == 2, building.Level);
+				reply["newCapacity"] = building.Type == 2 ? Player.SiloCapacity(Now) : Player.ShelterCapacity;
 			}
 			JObject next = BuildingsUpgradeJson(building);
 			if (next != null)

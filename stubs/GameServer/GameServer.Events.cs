@@ -801,20 +801,21 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// The offer packs not yet bought and running; "nextOffer" is when the list changes next.
+		/// The offer packs not yet bought and running, from their level on (one that no package
+		/// sells has no boxes); "nextOffer" is when the list changes next.
 		/// </summary>
 		[Function("shop__getPaymentOffers")]
 		private JToken GetPaymentOffers(JObject request)
 		{
 			Player.StartEvents(Now);
-			List<OfferPackState> running = Player.OfferPacks.Where(o => !o.Bought && o.Start <= Now && (o.End <= 0 || o.End > Now)).ToList();
+			List<OfferPackState> running = Player.OfferPacks.Where(o => !o.Bought && Player.Level >= o.Level && o.Start <= Now && (o.End <= 0 || o.End > Now)).ToList();
 			JObject reply = new JObject
 			{
 				{
 					"offers", new JArray(running.Select(o => new JObject
 					{
 						{ "package_identifier", o.PackageId }, { "price", o.Price }, { "design", o.Design },
-						{ "timer", o.End > 0 ? o.End - Now : 0 }, { "boxes", Boxes(PlayerState.Package(o.PackageId).Content) }
+						{ "timer", o.End > 0 ? o.End - Now : 0 }, { "boxes", Boxes(PlayerState.Package(o.PackageId) != null ? PlayerState.Package(o.PackageId).Content : new RewardContent()) }
 					}))
 				}
 			};

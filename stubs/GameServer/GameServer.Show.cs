@@ -289,8 +289,9 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// A care recipe ("recipeID") for the performer: feeding or grooming takes its item (or
-		/// coins with "coins" 1) and makes the performer happier and readier to train; a training
-		/// recipe starts the training for its money (or coins).
+		/// coins with "coins" 1) and makes the performer happier and readier to train (twice as
+		/// much during the double-care event); a training recipe starts the training for its money
+		/// (or coins).
 		/// </summary>
 		[Function("care__doAction")]
 		private JToken CareDoAction(JObject request)
@@ -355,7 +356,7 @@ namespace GameServerStandIn
 			{
 				inhabitant.NextGrooming = now + recipe.Time;
 			}
-			inhabitant.TrainingValue = Math.Min(PlayerState.TrainingValueRequired(inhabitant), inhabitant.TrainingValue + 1);
+			inhabitant.TrainingValue = Math.Min(PlayerState.TrainingValueRequired(inhabitant), inhabitant.TrainingValue + (Player.DoubleCare(now) ? 2 : 1));
 			Player.AddPoints(reply, recipe.Points);
 			reply["uniqueID"] = inhabitant.BuildingID;
 			reply["inhabitant"] = Player.InhabitantJson(inhabitant, now);

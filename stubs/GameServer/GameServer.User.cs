@@ -27,7 +27,8 @@ namespace GameServerStandIn
 		};
 
 		/// <summary>
-		/// A device login: the first device to log in owns the player; another device gets no
+		/// A device login: the first device to log in owns the player, and a session id handed out
+		/// before stands for it (the game logs in with the one it keeps); another device gets no
 		/// session.
 		/// </summary>
 		[Function("user__login")]
@@ -42,7 +43,7 @@ namespace GameServerStandIn
 				{
 					Player.DeviceID = device;
 				}
-				if (Player.DeviceID != device)
+				if (Player.DeviceID != device && !Player.Sessions.Contains(device))
 				{
 					reply["warning"] = "unknownDevice";
 					return reply;
@@ -59,6 +60,7 @@ namespace GameServerStandIn
 				}
 			}
 			Player.Ssid = Guid.NewGuid().ToString("N");
+			Player.Sessions.Add(Player.Ssid);
 			reply["ssid"] = Player.Ssid;
 			reply["serverVersion"] = version;
 			return reply;

@@ -2,8 +2,9 @@
 // the client's NetworkRequests send, with a reply built from the request's values and the in-memory
 // state of one player. A request is a POST of the JSON parameter table to /<function>; the reply is
 // {"data": ...}, or {"error": code} for an unknown function ("unknownFunction"), a missing or bad
-// value ("badValue") or a session that is not the player's ("session"). The payment module's
-// purchase validation (a form POST to /payment__validate) is answered in plain text.
+// value ("badValue"), a session that is not the player's ("session") or a fault of the stand-in
+// itself ("serverError"). Error reports (user__logError) are taken with any session, or none. The
+// payment module's purchase validation (a form POST to /payment__validate) is answered in plain text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,21 +158,17 @@ namespace GameServerStandIn
 				{
 					JObject request = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
 					JToken ssid = request["ssid"];
-					if (ssid != null && ssid.Type == JTokenType.String && Player.Ssid != null && (string)ssid != Player.Ssid)
+					if (function != "user__logError" && ssid != null && ssid.Type == JTokenType.String && Player.Ssid != null && (string)ssid != Player.Ssid)
 					{
 						throw new ServerError("session", "ssid is not the player's session");
 					}
 					reply["data"] = (JToken)method.Invoke(this, new object[] { request }) ?? new JObject();
 				}
-				catch (TargetInvocationException e) when (e.InnerException is ServerError)
+				catch (Exception e)
 				{
-					reply["error"] = ((ServerError)e.InnerException).Code;
-					reply["message"] = e.InnerException.Message;
-				}
-				catch (JsonException e)
-				{
-					reply["error"] = "badValue";
-					reply["message"] = e.Message;
+					Exception cause = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
+					reply["error"] = cause is ServerError ? ((ServerError)cause).Code : cause is JsonException ? "badValue" : "serverError";
+					reply["message"] = cause.Message;
 				}
 			}
 			return reply.ToString(Formatting.None);

@@ -200,13 +200,18 @@ namespace GameServerStandIn
 		public bool IsDiamondPack;
 	}
 
-	/// <summary>An offer pack of the shop (sold through the store as PackageId).</summary>
+	/// <summary>
+	/// An offer pack of the shop (sold through the store as PackageId), or an offer the game only
+	/// announces, which no payment package sells (the double-care event, PlayerState.CareEventID).
+	/// </summary>
 	public class OfferPackState
 	{
 		public string PackageId;
 		/// <summary>The store price in cents.</summary>
 		public int Price;
 		public int Design;
+		/// <summary>The player level it is offered from.</summary>
+		public int Level;
 		public double Start;
 		/// <summary>0: no time limit.</summary>
 		public double End;
@@ -353,10 +358,16 @@ namespace GameServerStandIn
 		public readonly List<int> GiftStructures = new List<int>();
 
 		/// <summary>
+		/// The offer of the double-care event, from level 6: while it runs, care counts twice toward
+		/// training.
+		/// </summary>
+		public const string CareEventID = "careEvent_1";
+
+		/// <summary>
 		/// Places the events, the calendar and the offers in time the first time they are asked for:
 		/// a harvest collect event for a week, a friend reward event for five days, a 24-day calendar,
-		/// the starter pack for three days, the directors' package and the structure pack for two
-		/// days and a payment bonus for a day.
+		/// the starter pack and the double-care event for three days, the directors' package and the
+		/// structure pack for two days and a payment bonus for a day.
 		/// </summary>
 		public void StartEvents(double now)
 		{
@@ -407,6 +418,7 @@ namespace GameServerStandIn
 			}
 			Calendars.Add(calendar);
 			OfferPacks.Add(new OfferPackState { PackageId = "starterpaket", Price = 499, Design = 1, Start = now, End = now + 3 * 86400 });
+			OfferPacks.Add(new OfferPackState { PackageId = CareEventID, Design = 1, Level = 6, Start = now, End = now + 3 * 86400 });
 			NewPaymentOffer = new NewPaymentOfferState
 			{
 				ID = 1, PackageId = "directorspackage01", Level = 10, SpecialStructures = new List<int> { 35 },
@@ -622,6 +634,11 @@ namespace GameServerStandIn
 				};
 			}
 			return status;
+		}
+
+		public bool DoubleCare(double now)
+		{
+			return OfferPacks.Any(o => o.PackageId == CareEventID && Level >= o.Level && o.Start <= now && now < o.End);
 		}
 
 		// ---- Payments ----

@@ -18,6 +18,8 @@ namespace GameServerStandIn
 		public string DeviceID;
 		public string Password;
 		public string Ssid;
+		/// <summary>Every session id handed out to the player.</summary>
+		public readonly HashSet<string> Sessions = new HashSet<string>();
 		public int Money = 500;
 		public int Coins = 20;
 		public int Points;

@@ -92,7 +92,10 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The object's root outlives scene loads (see Engine.IsKeptOnLoad).</summary>
+		/// <summary>
+		/// A root object outlives scene loads with its children (see Engine.IsKeptOnLoad); for an
+		/// object under a parent the engine only warns and keeps nothing.
+		/// </summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -101,9 +104,13 @@ namespace UnityEngine
 			{
 				go = component.gameObject;
 			}
-			if (go != null)
+			if (go != null && go.transform.parent != null)
 			{
-				go.transform.root.gameObject.KeptOnLoad = true;
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+			}
+			else if (go != null)
+			{
+				go.KeptOnLoad = true;
 			}
 		}
 

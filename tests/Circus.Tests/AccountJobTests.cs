@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
@@ -125,6 +126,94 @@ public class AccountProfileTests
 			Assert.False(NoticeManager.GetState(NoticeManager.Notice.Showtime));
 			Assert.True(NoticeManager.GetState(NoticeManager.Notice.Customer));
 		}
+	}
+
+	[Fact]
+	public void TheDeviceAccountLoadsAgainAfterANameLogin()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+			GameManager.GetGUIElement<GUIProfileStats>().OnClickChangePassword();
+			GUIChangePassword password = GameManager.GetGUIElement<GUIChangePassword>();
+			AccountScreen.Widget<UIInput>(password, "inputPassword").value = "Hoop5";
+			AccountScreen.Widget<UIInput>(password, "inputPasswordRepeat").value = "Hoop5";
+			password.OnClickChangePassword();
+			Assert.True(game.Until(() => AccountScreen.Popup("popup_changePW_success"), 5f));
+
+			LogIn(game, GameManager.Player.Name, "Hoop5");
+			Assert.True(game.Load());
+			Assert.Equal(game.Server.Player.Ssid, GameManager.TestuserID);
+			Assert.Equal(GameManager.Player.Name, PlayerPrefs.GetString("username"));
+
+			OpenChangeAccount(game).OnClickDeviceAccount();
+			Assert.True(game.Load());
+			Assert.False(PlayerPrefs.HasKey("username"));
+			Assert.False(GameManager.GetGUIElement<GUIChangeAccount>().IsOpen);
+			Assert.Equal(game.Server.Player.ID, GameManager.Player.ID);
+			Assert.Equal(game.Server.Player.Ssid, GameManager.TestuserID);
+			Assert.Equal(GameManager.TestuserID, PlayerPrefs.GetString("SSID"));
+		}
+	}
+
+	[Fact]
+	public void ARefusedLoginStaysOnTheAccountScreenAndTheServerAnswersOn()
+	{
+		List<string> errors = new List<string>();
+		Application.LogCallback noteErrors = (text, trace, type) =>
+		{
+			if (type == LogType.Error || type == LogType.Exception)
+			{
+				errors.Add(text + "\n" + trace);
+			}
+		};
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			Application.logMessageReceived += noteErrors;
+			try
+			{
+				LogIn(game, GameManager.Player.Name, "wrong");
+				GUIChangeAccount account = GameManager.GetGUIElement<GUIChangeAccount>();
+				Assert.True(game.Until(() => account.IsOpen && AccountScreen.Popup("popup_changeAccount_failure"), 30f));
+				game.Until(() => errors.Count > 0, 5f);
+				Assert.Empty(errors);
+				Assert.True(account.IsOpen);
+				Assert.Null(GameManager.Player);
+
+				// An error the game logs now is reported without a session.
+				Debug.LogError("Lost the ringmaster's hat");
+				Assert.True(game.Until(() => game.Server.ErrorReports.Any(r => r.Contains("Lost the ringmaster's hat")) && !NetworkManager.RequestInProgress, 5f));
+
+				LogIn(game, game.Server.Player.Name, "wrong2");
+				Assert.True(game.Until(() => game.Server.Calls.Count(c => c == "user__login") == 3 && GameManager.GetGUIElement<GUIChangeAccount>().IsOpen, 30f));
+				Assert.Single(errors);
+			}
+			finally
+			{
+				Application.logMessageReceived -= noteErrors;
+			}
+		}
+	}
+
+	private static GUIChangeAccount OpenChangeAccount(GameRun game)
+	{
+		GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+		Assert.True(game.Until(() => GameManager.GetGUIElement<GUIProfileStats>().IsOpen, 5f));
+		GameManager.GetGUIElement<GUIProfileStats>().OnClickChangeAccount();
+		GUIChangeAccount account = GameManager.GetGUIElement<GUIChangeAccount>();
+		Assert.True(account.IsOpen);
+		return account;
+	}
+
+	/// <summary>A name login from the account screen, opened from the profile while the game runs.</summary>
+	private static void LogIn(GameRun game, string name, string password)
+	{
+		GUIChangeAccount account = GameManager.Player != null ? OpenChangeAccount(game) : GameManager.GetGUIElement<GUIChangeAccount>();
+		AccountScreen.Widget<UIInput>(account, "inputName").value = name;
+		AccountScreen.Widget<UIInput>(account, "inputPassword").value = password;
+		account.OnClickLogin();
 	}
 }
 

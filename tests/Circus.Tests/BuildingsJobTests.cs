@@ -113,6 +113,23 @@ public class BuildingsJobTests : IDisposable
 	}
 
 	[Fact]
+	public void TheSiloUpgradedWhileABoosterRunsKeepsItsBoost()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.SiloBoostEnd = game.Server.Clock() + 86400;
+			Assert.True(game.Load());
+			Assert.Equal(75, ProductionManager.SiloCapacity);
+			OpenUpgradeOfTheSilo(game);
+			GameManager.GetGUIElement<GUIUpgradeMenu>().OnClickUpgrade();
+
+			Assert.True(game.Until(() => BuildingManager.GetBuilding(2).Data.Level == 2, 3f));
+			Assert.Equal(112, game.Server.Player.SiloCapacity(game.Server.Clock()));
+			Assert.Equal(game.Server.Player.SiloCapacity(game.Server.Clock()), ProductionManager.SiloCapacity);
+		}
+	}
+
+	[Fact]
 	public void AnUpgradeShortOfMoneyIsOfferedForCoinsAndDoneWhenTaken()
 	{
 		using (GameRun game = new GameRun())

@@ -33,6 +33,40 @@ public class EventsJobTests
 	}
 
 	[Fact]
+	public void DoubleCareEventOpensItsPopupAtLevelSixAndCareCountsTwice()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = PlayerState.LevelThresholds[5];
+			Assert.True(game.Load());
+			// The game asks for the running offers when it comes back from the background.
+			Engine.Pause(true);
+			Engine.Pause(false);
+			Assert.True(game.Until(() => SpecialOfferManager.ActualOffers.Any(o => o.Name == PlayerState.CareEventID && o.TimeRemaining > 0), 5f));
+			GUIDoubleCare popup = GameManager.GetGUIElement<GUIDoubleCare>();
+			float step = Engine.FrameStep;
+			Engine.FrameStep = 1f;
+			try
+			{
+				Assert.True(game.Until(() => popup.IsOpen, 150f));
+			}
+			finally
+			{
+				Engine.FrameStep = step;
+			}
+			Assert.True(GameManager.TimeSinceSceneLoad > 120f);
+			popup.Close();
+
+			BuildingManager.GetBuilding(ShowCareTests.Stable).ClickAction(false);
+			Characters.Animals.GUIAnimalWindow window = GameManager.GetGUIElement<Characters.Animals.GUIAnimalWindow>();
+			Assert.True(window.LblBonus.gameObject.activeSelf);
+			window.GetComponentsInChildren<Characters.GUICharacterAction>().First(a => a.Action.CharAction == 1 && a.Action.PlayerLevel == 1).BtnDragDrop.SendMessage("OnClick");
+			Inhabitant animal = game.Server.Player.Inhabitants[ShowCareTests.Stable];
+			Assert.True(game.Until(() => animal.TrainingValue == 2 && window.Model.TrainingValue == 2, 5f));
+		}
+	}
+
+	[Fact]
 	public void CollectEventMilestoneReachedIsRewardedWhenTheEventEnds()
 	{
 		using (GameRun game = new GameRun())
