@@ -313,12 +313,22 @@ namespace UnityEngine
 	/// <summary>A camera with a real projection (perspective or orthographic) of its transform onto the Screen.</summary>
 	public class Camera : Behaviour
 	{
+		private static Camera mainCamera;
+
+		/// <summary>
+		/// The active camera tagged MainCamera; as in the engine, it is kept at hand while it stays
+		/// so rather than searched for at each call.
+		/// </summary>
 		public static Camera main
 		{
 			get
 			{
-				GameObject tagged = GameObject.FindGameObjectsWithTag("MainCamera").FirstOrDefault(g => g.GetComponent<Camera>() != null);
-				return tagged != null ? tagged.GetComponent<Camera>() : null;
+				if (mainCamera == null || mainCamera.tag != "MainCamera" || !mainCamera.gameObject.activeInHierarchy)
+				{
+					GameObject tagged = GameObject.FindGameObjectsWithTag("MainCamera").FirstOrDefault(g => g.GetComponent<Camera>() != null);
+					mainCamera = tagged != null ? tagged.GetComponent<Camera>() : null;
+				}
+				return mainCamera;
 			}
 		}
 

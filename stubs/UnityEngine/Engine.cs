@@ -243,7 +243,12 @@ namespace UnityEngine
 			foreach (Transform t in go.GetComponentsInChildren<Transform>(true))
 			{
 				t.gameObject.IsAsset = true;
-				Objects.Remove(t.gameObject);
+				// A new asset's parts are the latest objects made: they are looked for from the end.
+				int index = Objects.LastIndexOf(t.gameObject);
+				if (index >= 0)
+				{
+					Objects.RemoveAt(index);
+				}
 			}
 			go.IsAsset = true;
 			go.SetActiveSilently(true);
