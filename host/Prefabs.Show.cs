@@ -53,8 +53,9 @@ public static partial class Prefabs
 	}
 
 	/// <summary>
-	/// A walking character (BuildingCharacter): navigation, animator, the model with its skin,
-	/// the close-up camera of the preview windows (off), and the shadow parts.
+	/// A walking character (BuildingCharacter): navigation, animator, its sound source (the arena
+	/// sets it on each performer), the model with its skin, the close-up camera of the preview
+	/// windows (off), and the shadow parts.
 	/// </summary>
 	private static GameObject ShowCharacter(string name, string rest, int first, int last, int skins)
 	{
@@ -69,6 +70,7 @@ public static partial class Prefabs
 		Animator animator = prefab.AddComponent<Animator>();
 		prefab.AddComponent<ShowAnimatorClips>();
 		prefab.AddComponent<BoxCollider>();
+		prefab.AddComponent<AudioSource>();
 		BuildingCharacter character = prefab.AddComponent<BuildingCharacter>();
 
 		GameObject model = ShowChild(prefab, "Model");

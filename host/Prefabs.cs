@@ -5,13 +5,16 @@ using UnityEngine;
 /// <summary>
 /// The asset files the engine would load: each area of the game adds, in a Prefabs.Area.cs file,
 /// how the prefabs under a path prefix are made (a prefab asset with the components its scripts
-/// need). A path is made once and then given out again. Paths nobody knows get the engine's blank
-/// placeholder.
+/// need), and the music is a clip under MusicFolder. A path is made once and then given out again.
+/// Paths nobody knows get the engine's blank placeholder.
 /// </summary>
 public static partial class Prefabs
 {
 	private static Dictionary<string, Func<string, GameObject>> builders;
 	private static readonly Dictionary<string, UnityEngine.Object> Made = new Dictionary<string, UnityEngine.Object>();
+
+	/// <summary>Where the playlist's music lies (AudioPlaylistManager.filePath): three-minute clips.</summary>
+	public const string MusicFolder = "Music/";
 
 	private static Dictionary<string, Func<string, GameObject>> Builders
 	{
@@ -41,6 +44,10 @@ public static partial class Prefabs
 		if (Made.TryGetValue(path, out asset) && asset != null)
 		{
 			return Convert(asset, type);
+		}
+		if (path.StartsWith(MusicFolder, StringComparison.Ordinal))
+		{
+			return Made[path] = new AudioClip { name = path.Substring(MusicFolder.Length), length = 180f };
 		}
 		foreach (KeyValuePair<string, Func<string, GameObject>> builder in Builders)
 		{

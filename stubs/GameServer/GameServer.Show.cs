@@ -74,7 +74,8 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// Pays what the last shows earned; with nothing waiting, the reward of a round whose shows
-		/// have all been started.
+		/// have all been started; with neither, an empty collection (the game asks each time the
+		/// circus overview closes).
 		/// </summary>
 		[Function("circusshow__getShowRewards")]
 		private JToken ShowGetShowRewards(JObject request)
@@ -102,11 +103,6 @@ namespace GameServerStandIn
 				Player.Coins += Player.ShowRoundRewardCoins;
 				Player.Money += Player.ShowRoundRewardMoney;
 				Player.ShowRoundRewarded = true;
-			}
-			else
-			{
-				Player.EnsureShowRound(now);
-				return Player.ShowRoundJson(Player.Warning("noShowRewards"), now);
 			}
 			Player.EnsureShowRound(now);
 			Player.ShowRoundJson(reply, now);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -13,9 +14,11 @@ internal static class AccountScreen
 		return Object.FindObjectsOfType<Popup>().Any(p => p.Label.text == TranslationManager.GetTranslation(key));
 	}
 
+	/// <summary>The widget the screen's field holds.</summary>
 	public static T Widget<T>(Component screen, string field) where T : Component
 	{
-		return screen.transform.Find(field).GetComponent<T>();
+		object value = screen.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(screen);
+		return (value as GameObject ?? ((Component)value).gameObject).GetComponent<T>();
 	}
 
 	/// <summary>The server's day, as it keeps the visits and friend rewards.</summary>
@@ -101,6 +104,30 @@ public class AccountProfileTests
 	}
 
 	[Fact]
+	public void MusicSwitchedOffAndOnInTheSettingsPlaysAgainAndTheSoundKeepsItsOwnSetting()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+			GUIProfileMenu settings = GameManager.GetGUIElement<GUIProfileMenu>();
+			Assert.True(game.Until(() => settings.IsOpen, 5f));
+			AudioManager audio = Object.FindObjectOfType<AudioManager>();
+			string musicKey = (string)typeof(AudioManager).GetField("playerPrefsSaveIndexMusic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+			string soundKey = (string)typeof(AudioManager).GetField("playerPrefsSaveIndexSound", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+
+			settings.OnClickChangeMusic(false);
+			Assert.Equal(0f, PlayerPrefs.GetFloat(musicKey, 1f));
+			Assert.Equal(1f, PlayerPrefs.GetFloat(soundKey, 1f));
+			settings.OnClickChangeMusic(true);
+			Engine.Step();
+			Assert.Equal(1f, AudioManager.GetMusicVolume());
+			Assert.NotNull(AudioPlaylistManager.ActualPlayedClip);
+			Assert.Empty(game.Errors);
+		}
+	}
+
+	[Fact]
 	public void ATipSwitchedOffInTheProfileStaysOffWhenTheGameLoadsAgain()
 	{
 		using (GameRun game = new GameRun())
@@ -134,6 +161,27 @@ public class AccountRelationsTests
 	{
 		GameManager.GetGUIElement<GUIActionBar>().OnClickRelations();
 		return game.Until(() => GameManager.GetGUIElement<GUIRelations>().IsOpen && RelationsManager.PlayersFriend != null, 5f);
+	}
+
+	[Fact]
+	public void AFriendsVisitLogShowsTheLastSevenDays()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			Assert.True(OpenRelations(game));
+			GameManager.GetGUIElement<GUIRelations>().RelationsElements.Single(e => e.LabelName.text == "Clara").OnClickShowInfo();
+			GUIFriendInfo info = GameManager.GetGUIElement<GUIFriendInfo>();
+			Assert.True(game.Until(() => info.IsOpen && !NetworkManager.RequestInProgress, 5f));
+			Assert.Equal("Clara", AccountScreen.Widget<UILabel>(info, "playerName").text);
+			System.Collections.IList days = (System.Collections.IList)typeof(GUIFriendInfo).GetField("dateInfos", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(info);
+			UILabel[] dates = days.Cast<object>().Select(d => (UILabel)d.GetType().GetField("labelDate", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d)).ToArray();
+			Assert.Equal(7, dates.Length);
+			Assert.Equal(TranslationManager.GetTranslation("friendInfo_today"), dates[0].text);
+			Assert.Equal(TranslationManager.GetTranslation("friendInfo_yesterday"), dates[1].text);
+			Assert.Equal(DateTimeOffset.FromUnixTimeSeconds((long)game.Server.Clock()).UtcDateTime.AddDays(-6).ToString("yyyy-MM-dd"), dates[6].text);
+			Assert.Empty(game.Errors);
+		}
 	}
 
 	[Fact]

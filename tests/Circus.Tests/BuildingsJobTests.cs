@@ -346,6 +346,78 @@ public class BuildingsJobTests : IDisposable
 		}
 	}
 
+	[Fact]
+	public void TheToolShedOpensItsStockWithoutTheSilosTabs()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			BuildingManager.GetBuilding(3).ClickAction();
+			GUIStorageMenu storage = GameManager.GetGUIElement<GUIStorageMenu>();
+			Assert.True(game.Until(() => storage.IsOpen, 3f));
+			Assert.True(storage.gameObject.activeInHierarchy);
+			Assert.True(Field<UIButton>(storage, "buttonBuyTools").gameObject.activeInHierarchy);
+			Assert.False(Field<GameObject>(storage, "tabOverlayFirst").activeInHierarchy);
+			Assert.Equal(14, storage.ItemGrid.GetComponentsInChildren<GUIStorageMenuItem>().Length);
+			Assert.Empty(game.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheCameraPansZoomsWithinItsHeightsAndFliesToTheBuildingATaskPointsAt()
+	{
+		using (GameRun game = new GameRun())
+		{
+			PlayerState server = game.Server.Player;
+			server.Points = 5;
+			TaskState task = new TaskState { ID = server.NextCustomersID(), CharacterID = 0, Type = "Obstacles", Goal = 1, RewardID = -2, RewardAmount = 50 };
+			server.Tasks.Add(task);
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => !CameraController.IsInAction, 5f));
+			CameraController camera = CameraController.Instance;
+			Transform rig = CameraController.CameraTransform;
+			Assert.Equal(camera.ZoomMax, rig.position.y, 3);
+			RaysMeetTheFloor();
+
+			Vector3 start = rig.position;
+			Mouse.Press(new Vector3(500f, 300f, 0f), 0);
+			Mouse.Drag(new Vector3(300f, 300f, 0f), 10);
+			Mouse.Release(0);
+			game.Until(() => false, 1f);
+			Assert.Equal(start.y, rig.position.y, 3);
+			Assert.True(Vector3.Dot(rig.position - start, rig.right) > 5f);
+
+			// The wheel zooms a step along the view each notch; the camera stops once it has
+			// reached a limit, less than one step (1.4 high) past it.
+			Mouse.Scroll(0.1f, 60);
+			game.Until(() => false, 1f);
+			float lowest = rig.position.y;
+			Assert.InRange(lowest, camera.ZoomMin - 1.5f, camera.ZoomMin);
+			Mouse.Scroll(0.1f, 10);
+			game.Until(() => false, 1f);
+			Assert.Equal(lowest, rig.position.y, 3);
+			Mouse.Scroll(-0.1f, 60);
+			game.Until(() => false, 1f);
+			float highest = rig.position.y;
+			Assert.InRange(highest, camera.ZoomMax, camera.ZoomMax + 1.5f);
+			Mouse.Scroll(-0.1f, 10);
+			game.Until(() => false, 1f);
+			Assert.Equal(highest, rig.position.y, 3);
+
+			TaskManager.InitializeMenuRequest(task.ID);
+			Assert.True(GameManager.GetGUIElement<GUITaskMenu>().IsOpen);
+			Field<GUIJumpToBuilding>(GameManager.GetGUIElement<GUITaskMenu>(), "jumpToBuildingScript").OnClick();
+			Building obstacle = BuildingManager.Buildings.Find(b => b is BuildingObstacle);
+			game.Until(() => false, 1.5f);
+			Vector3 forward = CameraController.TheCamera.transform.forward;
+			Vector3 seen = rig.position + forward * (rig.position.y / -forward.y);
+			Assert.Equal(5f, rig.position.y, 2);
+			Assert.Equal(obstacle.transform.position.x, seen.x, 2);
+			Assert.Equal(obstacle.transform.position.z, seen.z, 2);
+			Assert.Empty(game.Errors);
+		}
+	}
+
 	/// <summary>The shop open on the tab of the entry, and the entry's info window open.</summary>
 	private static void OpenShopInfo(GameRun game, string entryID)
 	{
@@ -375,6 +447,12 @@ public class BuildingsJobTests : IDisposable
 		Assert.True(game.Until(() => !CameraController.IsInAction, 5f));
 		CameraController.TheCamera.transform.position = new Vector3(25f, 20f, 5f);
 		CameraController.TheCamera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+		RaysMeetTheFloor();
+	}
+
+	/// <summary>Rays meet the ground (the Floor layer) at height 0.</summary>
+	private static void RaysMeetTheFloor()
+	{
 		int floor = 1 << LayerMask.NameToLayer("Floor");
 		Physics.HitTest = (ray, mask) =>
 		{

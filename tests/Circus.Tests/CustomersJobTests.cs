@@ -176,6 +176,24 @@ public class CustomersJobTests
 	}
 
 	[Fact]
+	public void TheQuestLogShowsTheQuestsGoalsAndRewards()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GUIStoryQuestButton button = Field<GUIStoryQuestButton>(UnityEngine.Object.FindObjectOfType<StoryQuestManager>(), "storyQuestButton");
+			Assert.True(button.gameObject.activeSelf);
+			button.OnClickOpen();
+			GUIStoryQuest log = GameManager.GetGUIElement<GUIStoryQuest>();
+			Assert.True(game.Until(() => log.IsOpen, 5f));
+			StoryQuestManager.StoryQuest quest = StoryQuestManager.ActualStoryQuests.Single(q => q.QuestID == 1);
+			Assert.Equal(quest.Elements.Select(e => Math.Min(e.AmountHave, e.AmountNeeded) + "/" + e.AmountNeeded), Field<UIGrid>(log, "storyElementDisplay").GetComponentsInChildren<GUIStoryElement>().Select(e => e.labelCount.text));
+			Assert.Equal(new[] { "200", "20" }, Field<UIGrid>(log, "rewardDisplay").GetComponentsInChildren<GUIItemCount>().Select(r => r.labelCount.text));
+			Assert.Empty(game.Errors);
+		}
+	}
+
+	[Fact]
 	public void AFinishedStoryQuestPaysItsRewardOnce()
 	{
 		using (GameRun game = new GameRun())

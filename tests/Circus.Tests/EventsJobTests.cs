@@ -3,6 +3,7 @@ using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The events area's jobs as the player does them: the advent calendar, collect events, the
@@ -18,17 +19,19 @@ public class EventsJobTests
 			game.Server.Player.Points = 450;
 			Assert.True(game.Load());
 			Assert.True(game.Until(() => CalendarManager.ActualCalendar != null, 10f));
-			CalendarManager.OpenCalendar();
+			Object.FindObjectOfType<GUIAdventCalendarButton>().OnClickButton();
 			GUICalendar calendar = GameManager.GetGUIElement<GUICalendar>();
 			Assert.True(game.Until(() => calendar.IsOpen, 10f));
 			int money = GameManager.Player.Money;
 			CalendarManager.CalendarDoorData door = CalendarManager.ActualCalendar.Doors.Find(d => d.ID == CalendarManager.ActualCalendar.CurrentDoorID);
 			calendar.GetComponentsInChildren<GUICalendarDoor>(true).First(d => d.Data == door).OnClickOpen();
 			Assert.True(game.Until(() => door.IsOpen, 10f));
-			Assert.Single(calendar.GetComponentsInChildren<GUIAdventCalendarItem>());
+			GUIAdventCalendarItem gift = Assert.Single(calendar.GetComponentsInChildren<GUIAdventCalendarItem>());
+			Assert.Equal("125", AccountScreen.Widget<UILabel>(gift, "labelAmount").text);
 			Assert.Equal(money + 125, GameManager.Player.Money);
 			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
 			Assert.True(game.Server.Player.Calendars[0].Doors[door.ID - 1].Opened);
+			Assert.Empty(game.Errors);
 		}
 	}
 

@@ -11,6 +11,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Starts the game as the host does: a fresh server stand-in on 127.0.0.1 with its clock on game
 /// time, a fresh data folder, the scene built and the frame loop run until loading has finished.
+/// The errors the game logs meanwhile are kept in Errors.
 /// </summary>
 public sealed class GameRun : IDisposable
 {
@@ -18,6 +19,7 @@ public sealed class GameRun : IDisposable
 
 	public GameRun(Action before = null)
 	{
+		Application.logMessageReceived += Logged;
 		Engine.Reset();
 		StaticState.Restore();
 		GameManager.Player = null;
@@ -36,6 +38,17 @@ public sealed class GameRun : IDisposable
 	}
 
 	public GameServer Server { get; private set; }
+
+	/// <summary>The errors, exceptions and failed assertions of the game's Debug log.</summary>
+	public List<string> Errors { get; } = new List<string>();
+
+	private void Logged(string condition, string stackTrace, LogType type)
+	{
+		if (type != LogType.Log && type != LogType.Warning)
+		{
+			Errors.Add(condition);
+		}
+	}
 
 	/// <summary>Runs until the game has loaded; false when it did not within a minute of game time.</summary>
 	public bool Load()
@@ -56,6 +69,7 @@ public sealed class GameRun : IDisposable
 	{
 		Until(() => !NetworkManager.RequestInProgress, 2f);
 		Engine.Run(3);
+		Application.logMessageReceived -= Logged;
 		Engine.Reset();
 		Server.Dispose();
 		PlayerPrefs.DeleteAll();

@@ -24,6 +24,27 @@ public class GameStartTests
 		}
 	}
 
+	/// <summary>
+	/// The tutorials are scene content that is not written here: the scene holds none, so the
+	/// first click of a new player, which starts the tutorial, starts nothing.
+	/// </summary>
+	[Fact]
+	public void ANewPlayersFirstClickStartsNoBlankTutorial()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => !CameraController.IsInAction, 5f));
+			Mouse.Click(new Vector3(400f, 300f, 0f));
+			game.Until(() => false, 3f);
+			Assert.Empty(Object.FindObjectsOfType(typeof(GameManager).Assembly.GetType("Circus.Tutorials.Tutorial", true)));
+			Assert.False(Circus.Tutorials.TutorialManager.InTutorial);
+			Assert.Equal(0, game.Server.Player.TutorialStep);
+			Assert.DoesNotContain("user__incTutorial", game.Server.Calls);
+			Assert.Empty(game.Errors);
+		}
+	}
+
 	[Fact]
 	public void LoginWithAWrongPasswordEndsOnTheAccountScreen()
 	{

@@ -191,6 +191,60 @@ public class ShowCircusTests
 		return menu;
 	}
 
+	/// <summary>A click on the tent, played with the mouse: the ray meets the tent on the Building layer.</summary>
+	private static void ClickTheTent()
+	{
+		int buildings = 1 << LayerMask.NameToLayer("Building");
+		Collider tent = BuildingCircus.Instance.GetComponent<Collider>();
+		Physics.HitTest = (ray, mask) => (mask & buildings) == 0 ? new RaycastHit[0] : new[] { new RaycastHit { collider = tent, point = tent.transform.position, distance = 20f } };
+		try
+		{
+			Mouse.Click(new Vector3(400f, 300f, 0f));
+		}
+		finally
+		{
+			Physics.HitTest = null;
+		}
+	}
+
+	[Fact]
+	public void TheClickedTentShowsThePerformersAndAShowStartsFromItsOverview()
+	{
+		using (GameRun game = new GameRun())
+		{
+			// A player past the first start, whose first click does not start the tutorial.
+			game.Server.Player.Points = 5;
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => !CameraController.IsInAction, 5f));
+			ClickTheTent();
+			GUICircusOverview overview = GameManager.GetGUIElement<GUICircusOverview>();
+			Assert.True(overview.IsOpen);
+			Assert.True(BuildingArena.Instance.gameObject.activeSelf);
+			Assert.Same(CircusCharacterManager.FindCharacterModel(Stable), BuildingArena.Instance.CurrentActor.ConnectedCircusCharacter);
+
+			// Closed while the podium still rises: the arena hides its performers.
+			overview.OnClickClose();
+			Assert.True(game.Until(() => !NetworkManager.RequestInProgress, 5f));
+			game.Until(() => false, 2f);
+			Assert.False(BuildingArena.Instance.gameObject.activeSelf);
+			Assert.Equal(0, PopupManager.GetPopupsOpenCount());
+
+			ClickTheTent();
+			Assert.True(overview.IsOpen);
+			overview.OnClickCicusShows();
+			GUICircusShowNew menu = GUICircusShowNew.Instance;
+			Assert.True(game.Until(() => menu.IsOpen && !NetworkManager.RequestInProgress, 5f));
+			menu.GetComponentsInChildren<GUICircusShowCharacterSlot>().Single(s => s.Character.Id == Stable).OnClickButton();
+			menu.OnClickStartShow();
+			Assert.True(game.Until(() => CircusShowManager.ShowIsPlaying, 5f));
+			Assert.True(game.Until(() => !CircusShowManager.ShowIsPlaying && !NetworkManager.RequestInProgress, 30f));
+			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
+			Assert.True(GameManager.Player.Money > 500);
+			Assert.Equal(0, PopupManager.GetPopupsOpenCount());
+			Assert.Empty(game.Errors);
+		}
+	}
+
 	[Fact]
 	public void AShowWithThePickedPerformerPaysItsRewardsAndRestsThePerformer()
 	{
