@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Alvario.Modules.Core;
 using Alvario.Modules.CrossPromotion;
 using GameServerStandIn;
@@ -19,9 +20,11 @@ internal static class AccountScreen
 		return Object.FindObjectsOfType<Popup>().Any(p => p.Label.text == TranslationManager.GetTranslation(key));
 	}
 
+	/// <summary>The widget the screen's field holds.</summary>
 	public static T Widget<T>(Component screen, string field) where T : Component
 	{
-		return screen.transform.Find(field).GetComponent<T>();
+		object value = screen.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(screen);
+		return (value as GameObject ?? ((Component)value).gameObject).GetComponent<T>();
 	}
 
 	/// <summary>The server's day, as it keeps the visits and friend rewards.</summary>
@@ -103,6 +106,30 @@ public class AccountProfileTests
 			Assert.True(game.Until(() => AccountScreen.Widget<UILabel>(tab, "labelPlayerName").text == GameManager.Player.Name, 5f));
 			Assert.Equal(Array.IndexOf(ranking, GameManager.Player.Name) + 1, HighscoreManager.Highscore.Single(e => e.Name == GameManager.Player.Name).Rank);
 			Assert.False(AccountScreen.Widget<Transform>(tab, "pageView").gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void MusicSwitchedOffAndOnInTheSettingsPlaysAgainAndTheSoundKeepsItsOwnSetting()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			GameManager.GetGUIElement<GUIActionBar>().OnClickSettings();
+			GUIProfileMenu settings = GameManager.GetGUIElement<GUIProfileMenu>();
+			Assert.True(game.Until(() => settings.IsOpen, 5f));
+			AudioManager audio = Object.FindObjectOfType<AudioManager>();
+			string musicKey = (string)typeof(AudioManager).GetField("playerPrefsSaveIndexMusic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+			string soundKey = (string)typeof(AudioManager).GetField("playerPrefsSaveIndexSound", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(audio);
+
+			settings.OnClickChangeMusic(false);
+			Assert.Equal(0f, PlayerPrefs.GetFloat(musicKey, 1f));
+			Assert.Equal(1f, PlayerPrefs.GetFloat(soundKey, 1f));
+			settings.OnClickChangeMusic(true);
+			Engine.Step();
+			Assert.Equal(1f, AudioManager.GetMusicVolume());
+			Assert.NotNull(AudioPlaylistManager.ActualPlayedClip);
+			Assert.Empty(game.Errors);
 		}
 	}
 
@@ -417,8 +444,8 @@ public class AccountCrossPromotionTests
 			Assert.True(game.Until(() => promo.IsSetupRoutineComplete && !promo.Refreshing, 5f));
 			Assert.False(games.gameObject.activeSelf);
 			Assert.Equal(game.Server.PromoGames.Where(g => g.ID != GameServer.OwnGameID && g.Reward > 0).Select(g => g.Text), promo.GridGO.GetComponentsInChildren<PromoContainer>().Select(t => t.TextCom.text));
-			Assert.Equal(game.Server.PromoWelcome, AccountScreen.Widget<TextMeshProUGUI>(promo, "WelcomeText").text);
-			Assert.False(AccountScreen.Widget<TextMeshProUGUI>(promo, "EmptyText").gameObject.activeSelf);
+			Assert.Equal(game.Server.PromoWelcome, AccountScreen.Widget<TextMeshProUGUI>(promo, "welcomeTextCom").text);
+			Assert.False(AccountScreen.Widget<TextMeshProUGUI>(promo, "emptyTextCom").gameObject.activeSelf);
 
 			// The news come a page of ten at a time; pulling past the end and holding brings one more.
 			popUp._MenuButtonPressed(news);
@@ -470,6 +497,27 @@ public class AccountRelationsTests
 	{
 		GameManager.GetGUIElement<GUIActionBar>().OnClickRelations();
 		return game.Until(() => GameManager.GetGUIElement<GUIRelations>().IsOpen && RelationsManager.PlayersFriend != null, 5f);
+	}
+
+	[Fact]
+	public void AFriendsVisitLogShowsTheLastSevenDays()
+	{
+		using (GameRun game = new GameRun())
+		{
+			Assert.True(game.Load());
+			Assert.True(OpenRelations(game));
+			GameManager.GetGUIElement<GUIRelations>().RelationsElements.Single(e => e.LabelName.text == "Clara").OnClickShowInfo();
+			GUIFriendInfo info = GameManager.GetGUIElement<GUIFriendInfo>();
+			Assert.True(game.Until(() => info.IsOpen && !NetworkManager.RequestInProgress, 5f));
+			Assert.Equal("Clara", AccountScreen.Widget<UILabel>(info, "playerName").text);
+			System.Collections.IList days = (System.Collections.IList)typeof(GUIFriendInfo).GetField("dateInfos", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(info);
+			UILabel[] dates = days.Cast<object>().Select(d => (UILabel)d.GetType().GetField("labelDate", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d)).ToArray();
+			Assert.Equal(7, dates.Length);
+			Assert.Equal(TranslationManager.GetTranslation("friendInfo_today"), dates[0].text);
+			Assert.Equal(TranslationManager.GetTranslation("friendInfo_yesterday"), dates[1].text);
+			Assert.Equal(DateTimeOffset.FromUnixTimeSeconds((long)game.Server.Clock()).UtcDateTime.AddDays(-6).ToString("yyyy-MM-dd"), dates[6].text);
+			Assert.Empty(game.Errors);
+		}
 	}
 
 	[Fact]
