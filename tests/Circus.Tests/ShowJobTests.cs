@@ -222,24 +222,27 @@ public class ShowCircusTests
 			Assert.True(BuildingArena.Instance.gameObject.activeSelf);
 			Assert.Same(CircusCharacterManager.FindCharacterModel(Stable), BuildingArena.Instance.CurrentActor.ConnectedCircusCharacter);
 
-			// Closed while the podium still rises: the arena hides its performers.
-			overview.OnClickClose();
-			Assert.True(game.Until(() => !NetworkManager.RequestInProgress, 5f));
-			game.Until(() => false, 2f);
-			Assert.False(BuildingArena.Instance.gameObject.activeSelf);
-			Assert.Equal(0, PopupManager.GetPopupsOpenCount());
-
-			ClickTheTent();
-			Assert.True(overview.IsOpen);
+			// The shows are asked for while the podium still rises: the arena hides and shows at once,
+			// and its removed performers play nothing more while the menu is looked at.
+			Engine.Step();
 			overview.OnClickCicusShows();
 			GUICircusShowNew menu = GUICircusShowNew.Instance;
 			Assert.True(game.Until(() => menu.IsOpen && !NetworkManager.RequestInProgress, 5f));
+			game.Until(() => false, 2f);
 			menu.GetComponentsInChildren<GUICircusShowCharacterSlot>().Single(s => s.Character.Id == Stable).OnClickButton();
 			menu.OnClickStartShow();
 			Assert.True(game.Until(() => CircusShowManager.ShowIsPlaying, 5f));
 			Assert.True(game.Until(() => !CircusShowManager.ShowIsPlaying && !NetworkManager.RequestInProgress, 30f));
 			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
 			Assert.True(GameManager.Player.Money > 500);
+
+			// Opened again and closed with nothing to collect: no warning.
+			Assert.True(game.Until(() => !CameraController.IsInAction, 5f));
+			ClickTheTent();
+			Assert.True(overview.IsOpen);
+			overview.OnClickClose();
+			Assert.True(game.Until(() => !NetworkManager.RequestInProgress, 5f));
+			Assert.False(BuildingArena.Instance.gameObject.activeSelf);
 			Assert.Equal(0, PopupManager.GetPopupsOpenCount());
 			Assert.Empty(game.Errors);
 		}
