@@ -3,7 +3,6 @@
 // panels CrossPromotionPopUp uses and a menu button for each of the games, promo and news menus, each
 // button holding its menu; the containers the menus fill their grids with; and the event system the
 // module adds when the scene has none. Only what the code looks up is on them.
-using System.Reflection;
 using Alvario.Modules.CrossPromotion;
 using TMPro;
 using UnityEngine;
@@ -13,11 +12,10 @@ using UnityEngine.UI;
 public static partial class Prefabs
 {
 	/// <summary>Gives the scene's cross-promotion module (GameManager's crossPromoModule) its prefabs.</summary>
-	public static void CrossPromotionSceneDetails(GameManager gameManager)
+	public static void CrossPromotionSceneDetails(CrossPromotionModule module)
 	{
-		CrossPromotionModule module = (CrossPromotionModule)PromoField(gameManager, "crossPromoModule").GetValue(gameManager);
-		PromoField(module, "PopUpPrefab").SetValue(module, PromoPopUp());
-		PromoField(module, "EventSystemPrefab").SetValue(module, Prefab("EventSystem", typeof(EventSystem)));
+		SetShowField(module, "PopUpPrefab", PromoPopUp());
+		SetShowField(module, "EventSystemPrefab", Prefab("EventSystem", typeof(EventSystem)));
 	}
 
 	/// <summary>
@@ -61,8 +59,8 @@ public static partial class Prefabs
 		menu.ContainerPrefab = container;
 		if (menu is PromoMenu)
 		{
-			PromoField(menu, "welcomeTextCom").SetValue(menu, PromoObject("WelcomeText", menuGO).AddComponent<TextMeshProUGUI>());
-			PromoField(menu, "emptyTextCom").SetValue(menu, PromoObject("EmptyText", menuGO).AddComponent<TextMeshProUGUI>());
+			SetShowField(menu, "welcomeTextCom", PromoObject("WelcomeText", menuGO).AddComponent<TextMeshProUGUI>());
+			SetShowField(menu, "emptyTextCom", PromoObject("EmptyText", menuGO).AddComponent<TextMeshProUGUI>());
 		}
 		menu.GridGO = PromoObject("Grid", menuGO);
 		if (menu is NewsMenu)
@@ -85,13 +83,13 @@ public static partial class Prefabs
 		GameObject tile = PromoObject("Game Container", null);
 		PromoContainer container = tile.AddComponent<PromoContainer>();
 		tile.AddComponent<WhatsUpPlugin>();
-		PromoField(container, "imageCom").SetValue(container, PromoObject("Image", tile).AddComponent<RawImage>());
-		PromoField(container, "textCom").SetValue(container, PromoObject("Text", tile).AddComponent<TextMeshProUGUI>());
+		SetShowField(container, "imageCom", PromoObject("Image", tile).AddComponent<RawImage>());
+		SetShowField(container, "textCom", PromoObject("Text", tile).AddComponent<TextMeshProUGUI>());
 		container.StartGameButtonGO = PromoObject("StartButton", tile);
 		container.DownloadGameButtonGO = PromoObject("DownloadButton", tile);
 		container.BanderoleGO = PromoObject("Banderole", tile);
-		PromoField(container, "banderoleRewardAmountTextCom").SetValue(container, PromoObject("Amount", container.BanderoleGO).AddComponent<TextMeshProUGUI>());
-		PromoField(container, "banderoleRewardAmountImageCom").SetValue(container, PromoObject("Currency", container.BanderoleGO).AddComponent<RawImage>());
+		SetShowField(container, "banderoleRewardAmountTextCom", PromoObject("Amount", container.BanderoleGO).AddComponent<TextMeshProUGUI>());
+		SetShowField(container, "banderoleRewardAmountImageCom", PromoObject("Currency", container.BanderoleGO).AddComponent<RawImage>());
 		return PromoAsset(tile);
 	}
 
@@ -105,7 +103,7 @@ public static partial class Prefabs
 		NewsContainer container = article.AddComponent<NewsContainer>();
 		GameObject icon = PromoObject("Icon", article);
 		icon.AddComponent<RawImage>();
-		PromoField(container, "iconGO").SetValue(container, icon);
+		SetShowField(container, "iconGO", icon);
 		container.HeaderGO = PromoObject("Header", article);
 		container.HeaderGO.AddComponent<TextMeshProUGUI>();
 		container.FoldOutButtonGO = PromoObject("FoldOut", article);
@@ -123,8 +121,8 @@ public static partial class Prefabs
 		image.AddComponent<LayoutElement>();
 		image.AddComponent<Button>().enabled = false;
 		GameObject picture = PromoObject("Picture", image);
-		PromoField(newsImage, "layoutEleCom").SetValue(newsImage, picture.AddComponent<LayoutElement>());
-		PromoField(newsImage, "imageCom").SetValue(newsImage, picture.AddComponent<RawImage>());
+		SetShowField(newsImage, "layoutEleCom", picture.AddComponent<LayoutElement>());
+		SetShowField(newsImage, "imageCom", picture.AddComponent<RawImage>());
 		newsImage.OverlayPrefab = PromoAsset(PromoObject("Video Overlay", null));
 		container.ImagePrefab = PromoAsset(image);
 		return PromoAsset(article);
@@ -149,18 +147,5 @@ public static partial class Prefabs
 	{
 		Engine.MakeAsset(root);
 		return root;
-	}
-
-	private static FieldInfo PromoField(object target, string name)
-	{
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return field;
-			}
-		}
-		throw new System.ArgumentException(target.GetType().Name + " has no field " + name);
 	}
 }
