@@ -239,10 +239,7 @@ public class EventsJobTests
 		using (GameRun game = new GameRun())
 		{
 			Assert.True(game.Load());
-			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
-			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
-			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
-			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+			GUIPayment window = BuyFirstPackage(game);
 			game.Until(() => false, 1f);
 			Assert.False(window.IsOpen);
 			Assert.Equal(TranslationManager.GetTranslation("payment_errorPaymentDeclined"), Object.FindObjectsOfType<Popup>().Single().Label.text);
@@ -259,10 +256,7 @@ public class EventsJobTests
 		{
 			Assert.True(game.Load());
 			StandInStore.NextPurchaseSucceeds("diamonds01");
-			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
-			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
-			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
-			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+			BuyFirstPackage(game);
 			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIPaymentInfo>().IsOpen, 20f));
 			Assert.Equal(40, GameManager.Player.Coins);
 			Assert.Equal(40, game.Server.Player.Coins);
@@ -284,10 +278,7 @@ public class EventsJobTests
 		{
 			Assert.True(game.Load());
 			StandInStore.NextPurchaseSucceeds("diamonds01");
-			GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
-			GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
-			Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
-			window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+			BuyFirstPackage(game);
 
 			Assert.True(game.Until(() => game.Server.ErrorReports.Count > 0, 10f));
 			Assert.StartsWith("ERROR: Got a WWW error", game.Server.ErrorReports[0]);
@@ -311,5 +302,14 @@ public class EventsJobTests
 			Assert.Equal(20, GameManager.Player.Coins);
 			Assert.False(GameManager.Player.HasFirstPayment);
 		}
+	}
+
+	private static GUIPayment BuyFirstPackage(GameRun game)
+	{
+		GameManager.GetGUIElement<GUIPlayerData>().OnClickPayment();
+		GUIPayment window = GameManager.GetGUIElement<GUIPayment>();
+		Assert.True(game.Until(() => window.IsOpen && GameManager.Payment.IsInitialized, 10f));
+		window.GetComponentsInChildren<GUIPaymentItem>().First().OnClickPurchase();
+		return window;
 	}
 }
