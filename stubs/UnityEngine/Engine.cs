@@ -130,11 +130,11 @@ namespace UnityEngine
 
 		/// <summary>
 		/// The application goes to the background (true) or comes back (false): OnApplicationPause
-		/// on every script.
+		/// on every script of an active object.
 		/// </summary>
 		public static void Pause(bool paused)
 		{
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in Behaviours().Where(b => b.gameObject.activeInHierarchy))
 			{
 				CallWithArgument(mb, "OnApplicationPause", paused);
 			}

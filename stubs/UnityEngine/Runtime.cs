@@ -588,7 +588,7 @@ namespace UnityEngine
 			}
 		}
 
-		private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
+		private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly(), ObjectCreationHandling = ObjectCreationHandling.Replace };
 
 		public static string ToJson(object obj)
 		{

@@ -476,11 +476,23 @@ public class AccountCrossPromotionTests
 			Assert.True(popUp.gameObject.activeSelf);
 			Assert.Equal(3, popUp.MenuList.Count);
 			Assert.Equal(11, news.GridGO.transform.childCount);
+
+			// Once the refresh cooldown has run out, the games menu loads its list again in place of the old one.
+			game.Until(() => false, popUp.CrossPromotionModule.RefreshCooldownSeconds + 1f);
+			popUp._MenuButtonPressed(games);
+			Assert.True(game.Until(() => games.IsSetupRoutineComplete && !games.Refreshing, 5f));
+			Assert.Equal(game.Server.PromoGames.Where(g => g.ID != GameServer.OwnGameID).Select(g => g.Text), games.GridGO.GetComponentsInChildren<PromoContainer>().Select(t => t.TextCom.text));
 			popUp._CloseButtonPressed();
 			Assert.False(popUp.gameObject.activeSelf);
 			Assert.True(main.enabled);
 			Assert.True(ui.gameObject.activeSelf);
 			Assert.False(InputManager.BlockInput);
+
+			// The hidden menus take no part when the app goes to the background and back.
+			Engine.Pause(true);
+			Engine.Pause(false);
+			game.Until(() => false, 1f);
+			Assert.Empty(game.Errors);
 		}
 	}
 

@@ -264,12 +264,13 @@ public class ShowCircusTests
 			levelup.OnClickClose();
 			Assert.True(game.Until(() => BuildingCircus.Instance.ExpansionLevel == PlayerState.TentModels[5], 10f));
 
+			game.Server.Player.Other(5001).Farm.Points = PlayerState.LevelThresholds[9];
 			GameManager.GetGUIElement<GUIActionBar>().OnClickRelations();
 			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIRelations>().IsOpen && RelationsManager.PlayersFriend != null, 5f));
 			GameManager.GetGUIElement<GUIRelations>().RelationsElements.Single(e => e.LabelName.text == "Clara").OnClickVisitFriend();
 			Assert.True(game.Until(() => GameManager.GetGUIElement<GUIVisitFriendHUD>().IsOpen, 30f));
-			Assert.Equal(9, game.Server.Player.Other(5001).Level);
-			Assert.Equal(PlayerState.TentModels[5], BuildingCircus.Instance.ExpansionLevel);
+			Assert.Equal(10, game.Server.Player.Other(5001).Level);
+			Assert.Equal(PlayerState.TentModels[10], BuildingCircus.Instance.ExpansionLevel);
 		}
 	}
 
