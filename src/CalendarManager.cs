@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CalendarManager : MonoBehaviour {
 
-    private static Coroutine actualLoadTexturesCoroutine;
+    private static bool loadingTextures;
     public static CalendarData ActualCalendar { get; private set; }
     public static Texture2D BackgroundPicture { get; private set; }
     /// <summary>
@@ -72,17 +72,17 @@ public class CalendarManager : MonoBehaviour {
             return;
         GUIAdventCalendarButton.EnableButton();
         ActualCalendar = calendar;
-        actualLoadTexturesCoroutine = Instance.StartCoroutine(Instance.LoadTexturesCoroutine(false));
+        Instance.StartCoroutine(Instance.LoadTexturesCoroutine(false));
     }
 
     /// <summary>
     /// Does nothing while a load is already running, so a tap during loading opens nothing later; a
-    /// finished load clears the field and allows the next call.
+    /// finished load clears the flag and allows the next call.
     /// </summary>
     public static void OpenCalendar()
     {
-        if (actualLoadTexturesCoroutine == null)
-            actualLoadTexturesCoroutine = Instance.StartCoroutine(Instance.LoadTexturesCoroutine());
+        if (!loadingTextures)
+            Instance.StartCoroutine(Instance.LoadTexturesCoroutine());
     }
 
     void Awake() {
@@ -98,6 +98,7 @@ public class CalendarManager : MonoBehaviour {
     /// again, and the calendar opens even when the pictures are missing.
     /// </summary>
     IEnumerator LoadTexturesCoroutine(bool openCalendar = true) {
+        loadingTextures = true;
         if(BackgroundPicture == null) {
             var wwwBackground = new WWW(NetworkManager.CDN_URL + ActualCalendar.BackgroundPicturePath);
             yield return wwwBackground;
@@ -120,7 +121,7 @@ public class CalendarManager : MonoBehaviour {
         if(openCalendar)
             GameManager.GetGUIElement(typeof(GUICalendar)).Open();
 
-        actualLoadTexturesCoroutine = null;
+        loadingTextures = false;
     }
 
     /// <summary>

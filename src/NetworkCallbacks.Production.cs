@@ -14,7 +14,8 @@ public static partial class NetworkCallbacks
 {
 	/// <summary>
 	/// The item catalogue and the circus tent's model by player level ("tentModels": [{"level",
-	/// "model"}]). The player's amounts are asked for next, since they belong to these items.
+	/// "model"}]); a player already loaded gets the tent of their level. The player's amounts are
+	/// asked for next, since they belong to these items.
 	/// </summary>
 	public static void GetConfigCallback(IJsonResult result)
 	{
@@ -23,6 +24,10 @@ public static partial class NetworkCallbacks
 		foreach (JsonObject entry in data.GetArray("tentModels") ?? new JsonArray())
 		{
 			CircusShowManager.CircusTentModelConfig[entry.GetInt("level").Value] = entry.GetInt("model").Value;
+		}
+		if (GameManager.Player != null && !GameManager.ActualVisitedFriendID.HasValue)
+		{
+			CircusShowManager.UpdateCircusTentModel(GameManager.Player.Level);
 		}
 		List<ProductionManager.Item> items = new List<ProductionManager.Item>();
 		foreach (JsonObject entry in data.GetArray("items") ?? new JsonArray())

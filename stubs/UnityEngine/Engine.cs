@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's player loop. Not a Unity type: the host and the tests drive the game
-// through it. It holds the scene, runs one frame per Step (Start, FixedUpdate, Invoke, Update,
-// coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy), and advances Time by a
-// fixed step. Exceptions thrown by a script are logged and the frame goes on, as in the engine.
+// through it. It holds the scene, runs one frame per Step (Start, FixedUpdate once per fixed step,
+// Invoke, Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy), and
+// advances Time by a fixed frame step. Exceptions thrown by a script are logged and the frame goes
+// on, as in the engine.
 // It also stands in for the asset and scene files: prefab assets (CreateAsset) live outside the
 // scene, and objects the host marks as placeholders carry whatever the code looks for on them.
 using System;
@@ -57,8 +58,12 @@ namespace UnityEngine
 					Call(mb, "Start");
 				}
 			}
-			CallEach(scripts, "FixedUpdate");
-			ResumeCoroutines(c => c.Wait is WaitForFixedUpdate);
+			// One fixed step for each fixedDeltaTime of game time passed: none or several a frame.
+			while (Time.NextFixedStep())
+			{
+				CallEach(scripts, "FixedUpdate");
+				ResumeCoroutines(c => c.Wait is WaitForFixedUpdate);
+			}
 			RunInvokes();
 			CallEach(scripts, "Update");
 			foreach (AI.NavMeshAgent agent in agents)

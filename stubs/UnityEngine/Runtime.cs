@@ -13,6 +13,8 @@ namespace UnityEngine
 	public static class Time
 	{
 		private static float unscaledFrameTime;
+		private static float frameDeltaTime;
+		private static float fixedTime;
 
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
@@ -30,12 +32,30 @@ namespace UnityEngine
 			unscaledFrameTime = step;
 			unscaledTime += step;
 			deltaTime = step * timeScale;
+			frameDeltaTime = deltaTime;
 			time += deltaTime;
+		}
+
+		/// <summary>
+		/// Starts the next fixed step when game time has reached it; deltaTime reads fixedDeltaTime inside
+		/// it, and the frame's own again once the frame's steps are done.
+		/// </summary>
+		internal static bool NextFixedStep()
+		{
+			if (fixedTime + fixedDeltaTime > time)
+			{
+				deltaTime = frameDeltaTime;
+				return false;
+			}
+			fixedTime += fixedDeltaTime;
+			deltaTime = fixedDeltaTime;
+			return true;
 		}
 
 		internal static void Reset()
 		{
 			time = 0f;
+			fixedTime = 0f;
 			unscaledTime = 0f;
 			deltaTime = 0f;
 			frameCount = 0;

@@ -34,7 +34,30 @@ public class EventsJobTests
 			Assert.Equal(money + 125, GameManager.Player.Money);
 			Assert.Equal(game.Server.Player.Money, GameManager.Player.Money);
 			Assert.True(game.Server.Player.Calendars[0].Doors[door.ID - 1].Opened);
+			Assert.True(CalendarManager.ClicksBlocked);
+			float blocked = Time.time;
+			Assert.True(game.Until(() => !CalendarManager.ClicksBlocked, 10f));
+			Assert.InRange(Time.time - blocked, 5f - Engine.FrameStep, 5f + Engine.FrameStep);
 			Assert.Empty(game.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheCalendarOpensAgainFromItsButtonAfterClosing()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = 450;
+			Assert.True(game.Load());
+			Assert.True(game.Until(() => CalendarManager.ActualCalendar != null && CalendarManager.ForegroundPicture != null, 10f));
+			GUICalendar calendar = GameManager.GetGUIElement<GUICalendar>();
+			for (int i = 0; i < 2; i++)
+			{
+				Object.FindObjectOfType<GUIAdventCalendarButton>().OnClickButton();
+				Assert.True(game.Until(() => calendar.IsOpen, 5f));
+				calendar.Close();
+				Assert.True(game.Until(() => !calendar.IsOpen, 5f));
+			}
 		}
 	}
 

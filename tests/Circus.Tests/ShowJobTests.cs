@@ -249,6 +249,18 @@ public class ShowCircusTests
 	}
 
 	[Fact]
+	public void APlayerLoadedAtLevelNineHasTheTentOfThatLevel()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Server.Player.Points = PlayerState.LevelThresholds[8];
+			Assert.True(game.Load());
+			Assert.Equal(9, GameManager.Player.Level);
+			Assert.True(game.Until(() => BuildingCircus.Instance.ExpansionLevel == PlayerState.TentModels[5], 5f));
+		}
+	}
+
+	[Fact]
 	public void TheTentTakesTheNextModelAtItsLevelAndAFriendsTentShowsTheFriendsLevel()
 	{
 		using (GameRun game = new GameRun())
