@@ -496,6 +496,33 @@ public class AccountCrossPromotionTests
 		}
 	}
 
+	[Fact]
+	public void AMenuWhoseListCannotBeFetchedHidesItsLoadingCircle()
+	{
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		string closed = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		try
+		{
+			using (GameRun game = new GameRun(() => Environment.SetEnvironmentVariable("CIRCUS_PROMO_URL", closed)))
+			{
+				game.Server.Player.Points = PlayerState.LevelThresholds[6];
+				Assert.True(game.Load());
+				GameManager.GetGUIElement<GUIActionBar>().OnClickCrossPromotion();
+				CrossPromotionPopUp popUp = ((CrossPromotionModule)ModuleManager.GetModule<ICrossPromotionModule>()).PopUp;
+				GamesMenu games = Assert.IsType<GamesMenu>(popUp.MenuList[0]);
+				Assert.True(games.Refreshing);
+				Assert.True(game.Until(() => !games.Refreshing, 5f));
+				Assert.False(popUp.LoadingCircleBackgroundGO.activeSelf);
+			}
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("CIRCUS_PROMO_URL", null);
+		}
+	}
+
 	/// <summary>The titles of the news menu's articles, as their headers show them under the date.</summary>
 	private static string[] Titles(NewsMenu news)
 	{

@@ -103,6 +103,10 @@ namespace Alvario.Modules.CrossPromotion
                 {
                     menu.ProcessJSONData(list, www.text, getAdditionalNewsData);
                 }
+                else
+                {
+                    Refreshing = false;
+                }
                 
                 SecondsUntilRefresh = PopUp.CrossPromotionModule.RefreshCooldownSeconds;
             }
@@ -229,9 +233,10 @@ namespace Alvario.Modules.CrossPromotion
                     {
                         // Shows a point-sampled copy at half size, for example 512x256 becomes
                         // 256x128. The full-size original goes into the cache.
-                        Texture2D scaledTexture = TextureScale.ScalePoint(www.texture, www.texture.width / 2, www.texture.height / 2);
+                        Texture2D downloadedTexture = www.texture;
+                        Texture2D scaledTexture = TextureScale.ScalePoint(downloadedTexture, downloadedTexture.width / 2, downloadedTexture.height / 2);
                         targetImage.texture = scaledTexture;
-                        StartCoroutine(CacheImage(www.url, www.texture));
+                        StartCoroutine(CacheImage(www.url, downloadedTexture));
                     }
                 }
 
