@@ -146,10 +146,11 @@ public class AudioManager : MonoBehaviour
 
     private void LoadAudioSettings()
     {
-        // With no saved key the volume defaults to full.
-        volumeMusic = PlayerPrefs.GetFloat(playerPrefsSaveIndexMusic, 1.0f);
+        // With no saved key the volume defaults to full. A saved 0 mutes from full, so tracks
+        // started while muted keep their target.
+        volumeMusic = 1.0f;
         volumeSound = PlayerPrefs.GetFloat(playerPrefsSaveIndexSound, 1.0f);
-        ChangeMusicVolume(volumeMusic);
+        ChangeMusicVolume(PlayerPrefs.GetFloat(playerPrefsSaveIndexMusic, 1.0f));
         ChangeSoundVolume(volumeSound);
     }
 
@@ -334,8 +335,9 @@ public class AudioManager : MonoBehaviour
         AudioManagerSource ms2 = new AudioManagerSource();
         ms2.Id = Instance.newId;
         ms2.Source = as2;
-        // While music is off the target is 0, so a new track plays silently at zero volume.
-        ms2.VolumeValue = (musicActive) ? volumeModification * volumeMusic * Instance.musicMasterVolumeFactor : 0.0f;
+        // While music is off the source is disabled like the other music sources and keeps its target.
+        ms2.VolumeValue = volumeModification * volumeMusic * Instance.musicMasterVolumeFactor;
+        as2.enabled = musicActive;
         ms2.DestroyAfterFading = false;
         Instance.audioManagerMusicSources.Add(ms2);
         Instance.newId++;
