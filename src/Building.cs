@@ -98,7 +98,7 @@ public abstract class Building : MonoBehaviour
                             // The level-up effect plays only for a real upgrade on the player's
                             // own park after the first assignment; the first call from Initialize
                             // just sets the model.
-                            if (GameManager.GameInitialized)
+                            if (GameManager.GameInitialized && i == value - 1)
                                 if (!GameManager.ActualVisitedFriendID.HasValue)
                                     if (structureInitialized && value > expansionLevel)
                                         if (ProductionManager.StructureLevelUpParticle != null)
@@ -119,7 +119,8 @@ public abstract class Building : MonoBehaviour
 
                             // Marks that the first assignment is done, so later higher levels
                             // count as upgrades.
-                            structureInitialized = true;
+                            if (i == value - 1)
+                                structureInitialized = true;
                         }
 
             expansionLevel = value;
