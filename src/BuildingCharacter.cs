@@ -132,7 +132,7 @@ public class BuildingCharacter : Building
 		navAgent.enabled = true;
 		navAgent.Resume();
 		movementState = MovementState.GoToCircusAndWait;
-		currentWaypoint = 0;
+		currentWaypoint = -1;
 		SetNewAction();
 	}
 
