@@ -61,7 +61,11 @@ public class BuildingDolphinShow : Building {
         get {
             // The first non-null pin in this order wins, so a finished pin hides any timer or
             // ready pin behind it.
-            return finishedDisplay ?? ConstructionDisplay ?? EndConstructionDisplay ?? _timeDisplay ?? _readyDisplay;
+            return finishedDisplay != null ? finishedDisplay
+                : ConstructionDisplay != null ? ConstructionDisplay
+                : EndConstructionDisplay != null ? EndConstructionDisplay
+                : _timeDisplay != null ? _timeDisplay
+                : _readyDisplay;
         }
     }
 
