@@ -457,10 +457,10 @@ public class CameraController : MonoBehaviour
         RaycastHit hit;
         Vector3 origin;
         // Height above ground comes from a 20 unit downward ray. When nothing is hit, 8 is used.
-        if (Physics.Raycast(new Vector3(0, transform.position.y, 0), Vector3.down, out hit, 20f))
-			origin = new Vector3(0, transform.position.y - Vector3.Distance(hit.point, transform.position), 0);
+        if (Physics.Raycast(transform.position, Vector3.down, out hit, 20f))
+			origin = new Vector3(transform.position.x, transform.position.y - Vector3.Distance(hit.point, transform.position), transform.position.z);
         else
-			origin = new Vector3(0, transform.position.y - 8, 0);
+			origin = new Vector3(transform.position.x, transform.position.y - 8, transform.position.z);
 
 		if (origin.x < MoveArea.xMin)
             transform.position += new Vector3(MoveArea.xMin - origin.x, 0, 0);

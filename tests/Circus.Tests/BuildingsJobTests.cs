@@ -428,6 +428,15 @@ public class BuildingsJobTests : IDisposable
 			game.Until(() => false, 1f);
 			Assert.Equal(start.y, rig.position.y, 3);
 			Assert.True(Vector3.Dot(rig.position - start, rig.right) > 5f);
+			// Panning on stops at the edge of the move area.
+			for (int i = 0; i < 6; i++)
+			{
+				Mouse.Press(new Vector3(900f, 300f, 0f), 0);
+				Mouse.Drag(new Vector3(100f, 300f, 0f), 10);
+				Mouse.Release(0);
+			}
+			game.Until(() => false, 1f);
+			Assert.Equal(camera.MoveArea.yMin, rig.position.z, 3);
 
 			// The wheel zooms a step along the view each notch; the camera stops once it has
 			// reached a limit, less than one step (1.4 high) past it.
