@@ -104,7 +104,7 @@ namespace Characters.Artists
                 return i != null && i == view.ID;
             });
 
-            var cameraVector = new Vector3(CameraController.CameraTransform.forward.x, 0, CameraController.CameraTransform.forward.z);
+            var cameraVector = new Vector3(CameraController.CameraTransform.forward.x, 0, CameraController.CameraTransform.forward.z).normalized;
             // The constant turns radians into degrees; the angle is taken between the trailer's
             // right axis and the camera heading flattened onto the ground.
             var angle = 57.2957795f * Mathf.Acos(Vector3.Dot(building.transform.right, cameraVector));
