@@ -73,6 +73,8 @@ namespace Characters.Balloons
         private static void DestroyBalloon(BalloonView view)
         {
             Instantiate(_instance._explodeBalloonFx, view.transform.position, Quaternion.identity);
+            if (_viewModelDic == null)
+                return;
             _viewModelDic.Remove(view);
 
             // The round ends when the last view is removed. EndMinigame sets _viewModelDic to
@@ -87,7 +89,7 @@ namespace Characters.Balloons
         {
             BalloonModel model;
 
-            if (_viewModelDic.TryGetValue(view, out model))
+            if (_viewModelDic.TryGetValue(view, out model) && model != null)
             {
                 model.Collect();
                 AudioManager.PlaySound(_instance.soundCollect, 1f, false);
@@ -165,7 +167,7 @@ namespace Characters.Balloons
                 BalloonModel balloonModel = null;
 
                 // A type other than money, item or points leaves the model null. The view is still
-                // stored and counted, and the hint handlers skip it.
+                // stored and counted, and the hint handlers only unpause it.
                 if (String.Equals(b.GetString("type"), "money"))
                 {
                     balloonModel = new MoneyBalloonModel(b.GetInt("amount").Value, b.GetInt("bonusID").Value, buildingId);
@@ -234,9 +236,9 @@ namespace Characters.Balloons
             PlayerPrefs.SetInt(ReceivedHintKey, 1);
             foreach (BalloonView balloonView in _viewModelDic.Keys)
             {
+                balloonView.Paused = false;
                 if (_viewModelDic[balloonView] != null)
                 {
-                    balloonView.Paused = false;
                     balloonView.CanClick = true;
                 }
             }
@@ -255,9 +257,9 @@ namespace Characters.Balloons
             PlayerPrefs.SetInt(ReceivedHintKey, 1);
             foreach (BalloonView balloonView in _viewModelDic.Keys)
             {
+                balloonView.Paused = false;
                 if (_viewModelDic[balloonView] != null)
                 {
-                    balloonView.Paused = false;
                     balloonView.CanClick = true;
                 }
             }
@@ -303,10 +305,10 @@ namespace Characters.Balloons
         public static void OnCollectCallback()
         {
             // This counter is kept separately from the dictionary, so either path can end the
-            // round. Going to zero or below ends it.
+            // round. Going to zero or below ends it if it is still running.
             _balloonsleft--;
 
-            if (_balloonsleft <= 0)
+            if (_balloonsleft <= 0 && MinigameActive)
             {
                 EndMinigame();
             }
