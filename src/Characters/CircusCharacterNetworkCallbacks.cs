@@ -170,9 +170,10 @@ namespace Characters
 
             if (data.ContainsKey("inhabitant"))
             {
-                // A warning in the reply makes this null, and the next line then throws.
+                // A warning in the reply makes this null.
                 var inhabitant = GetInhabitantFromResponse(response);
-                CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
+                if (inhabitant != null)
+                    CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
             }
 
             NetworkCallbacks.UpdateRepeatingData(data, levelUpProgress: true, level: true, popUpdates: true);
@@ -328,7 +329,8 @@ namespace Characters
             NetworkCallbacks.UpdateRepeatingData(data, true, true, true);
 
             var inhabitant = GetInhabitantFromResponse(callback);
-            CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
+            if (inhabitant != null)
+                CircusCharacterManager.UpdateModel(inhabitant, inhabitant.GetInt("uniqueID").Value);
         }
     }
 }
