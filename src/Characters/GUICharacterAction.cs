@@ -21,6 +21,7 @@ namespace Characters
         private float _seconds;
         private float _duration;
         private bool _timerSet;
+        private bool _finishPending;
         private OnFinish _onFinishDel;
         private CircusCharacterModel _model;
         public TooltipCaster TCaster;
@@ -52,6 +53,7 @@ namespace Characters
             _timerSet = true;
             _onFinishDel = del;
             _model = model;
+            _finishPending = false;
             StopAllCoroutines();
             // Coroutines cannot run on an inactive object; OnEnable restarts the timer later.
             if (_timerSet && _seconds >= 0 && gameObject.activeInHierarchy)
@@ -74,7 +76,9 @@ namespace Characters
                 yield return new WaitForFixedUpdate();
                 _seconds -= Time.fixedDeltaTime;
             }
+            _finishPending = true;
             yield return new WaitForSeconds(1);
+            _finishPending = false;
             if (_onFinishDel != null) _onFinishDel(_model);
         }
 
@@ -84,7 +88,7 @@ namespace Characters
         private void OnEnable()
         {
             StopAllCoroutines();
-            if (_timerSet && _seconds >= 0)
+            if (_timerSet && (_seconds >= 0 || _finishPending))
             {
                 StartCoroutine("ButtonUpdate");
             }
