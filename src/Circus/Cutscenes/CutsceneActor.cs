@@ -117,10 +117,15 @@ namespace Circus.Cutscenes
 
         internal override void EndCutscene()
         {
-            // Every slot is restored, skipped ones included, which then get a default snapshot
-            // with no parent.
+            // Every slot is restored except those skipped in StartCutscene, which hold no
+            // snapshot.
             for (int i = 0; i < Anchors.Length; i++)
             {
+                if (Anchors[i].transform == Actors[i].transform)
+                {
+                    continue;
+                }
+
                 _oldTransformDatas[i].Get(Actors[i].transform);
             }
 
