@@ -174,11 +174,11 @@ namespace Circus.Dialogs
             _actDialog = dialog;
             _oldDialog = null;
 
+            // Removing the handler before adding it keeps it registered once even if
+            // ShowDialog runs again.
+            InputManager.Click -= InputManagerOnClick;
             if(dialog.DialogMode == Dialog.InteractionMode.TapToContinue)
             {
-                // Removing the handler before adding it keeps it registered once even if
-                // ShowDialog runs again.
-                InputManager.Click -= InputManagerOnClick;
                 InputManager.Click += InputManagerOnClick;
             }
         }
@@ -273,6 +273,7 @@ namespace Circus.Dialogs
         public static void CloseDialog()
         {
             _instance._clickBlocker.SetActive(false);
+            InputManager.Click -= InputManagerOnClick;
 
             if (_actDialog == null)
             {
