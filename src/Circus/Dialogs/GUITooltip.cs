@@ -45,7 +45,7 @@ namespace Circus.Dialogs
             // Drops a pending Subcribe or Destroy from an earlier show, so a reused tooltip is not
             // destroyed mid-display.
             CancelInvoke();
-            if (_actTooltip != null)
+            if (_actTooltip != null && _actTooltip != this)
             {
                 _actTooltip.Close();
             }
