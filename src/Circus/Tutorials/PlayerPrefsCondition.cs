@@ -98,14 +98,12 @@ namespace Circus.Tutorials
           switch (this.VariableType)
           {
             case PlayerPrefsCondition.PlayerPrefType.Float:
-              // Here the fallback is ExpectedValue rather than DefaultValue, so a missing key
-              // always passes (for example, with no key and ExpectedValue "3" the check is 3 >=
-              // 3).
-              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.ExpectedValue)) >= (double) float.Parse(this.ExpectedValue);
+              // A missing key falls back to DefaultValue, as in the other comparisons.
+              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) >= (double) float.Parse(this.ExpectedValue);
             case PlayerPrefsCondition.PlayerPrefType.String:
               throw new NotSupportedException();
             case PlayerPrefsCondition.PlayerPrefType.Int:
-              return PlayerPrefs.GetInt(key, int.Parse(this.ExpectedValue)) >= int.Parse(this.ExpectedValue);
+              return PlayerPrefs.GetInt(key, int.Parse(this.DefaultValue)) >= int.Parse(this.ExpectedValue);
           }
           break;
         default:
