@@ -103,10 +103,10 @@ namespace Circus.Tutorials
             while (_timer < Time)
             {
                 // Adds the fixed step each physics tick, e.g. 0.02 s per tick reaches a Time of 1
-                // after 50 ticks; the time scale is applied to this wait, and IgnoreTimescale is
-                // not read.
-                _timer += UnityEngine.Time.fixedDeltaTime;
-                yield return new WaitForFixedUpdate();
+                // after 50 ticks; the time scale is applied to this wait, unless IgnoreTimescale is
+                // set, which counts unscaled frame time instead.
+                _timer += IgnoreTimescale ? UnityEngine.Time.unscaledDeltaTime : UnityEngine.Time.fixedDeltaTime;
+                yield return IgnoreTimescale ? null : new WaitForFixedUpdate();
             }
         }
 

@@ -277,13 +277,13 @@ namespace Circus.Tutorials
         }
 
         /// <summary>
-        /// Polls the current condition every 0.5 s and advances once it becomes true.
+        /// Polls the current condition every 0.5 s of real time and advances once it becomes true.
         /// </summary>
         private IEnumerator CheckforStepExpression()
         {
             while (!_actualCondition.CheckCondition())
             {
-                yield return new WaitForSeconds(0.5f);
+                yield return new WaitForSecondsRealtime(0.5f);
             }
 
             Instance.StartNextStep();
