@@ -227,7 +227,7 @@ public class CircusOverviewSlot : MonoBehaviour
 	    }
 	    else
 	    {
-		    ShopManager.ShopEntry shopEntry = ShopManager.ShopEntries.Find(obj => obj.BuildingID == currentActor.Building.Data.Type);
+		    ShopManager.ShopEntry shopEntry = ShopManager.ShopEntries.Find(obj => obj.BuildingID == currentActor.StructureType);
 		    if (shopEntry != null)
 		    {
 			    GameManager.GetGUIElement<GUICircusOverview>().Close();
