@@ -19,14 +19,20 @@ public class Culling : MonoBehaviour
 		{
 			scripsToDeactivate.ForEach(delegate (MonoBehaviour obj)
 			{
-				obj.enabled = true;
+				if (obj != null)
+				{
+					obj.enabled = true;
+				}
 			});
 		}
 		if (gameObjectsToDeactivate != null)
 		{
 			gameObjectsToDeactivate.ForEach(delegate (GameObject obj)
 			{
-				obj.SetActive(true);
+				if (obj != null)
+				{
+					obj.SetActive(true);
+				}
 			});
 		}
 	}
