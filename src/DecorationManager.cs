@@ -296,14 +296,14 @@ public class DecorationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first building whose decoration can be collected. Refillables only need their
+    /// Returns the first building whose decoration can be collected. Trees only need their
     /// timer to have run out, while the others also need Cycles below CyclesMax.
     /// </summary>
     public static Building IsAnyDecorationReadyToCollect()
     {
         foreach (Decoration decoration in Decorations)
         {
-            if (decoration is RefillableDecoration)
+            if (decoration is TreeDecoration)
             {
                 if (decoration.Duration <= 0)
                 {
