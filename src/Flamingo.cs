@@ -138,8 +138,8 @@ public class Flamingo : MonoBehaviour
 		}
 
 		time = 0f;
-		// Loops until it reaches the waypoint exactly. The clamp keeps t at 1 once time passes 1,
-		// so the last step lands precisely on CurrentWaypoint.
+		// Loops until it reaches the waypoint or finishes the step at t = 1. The clamp keeps t at 1
+		// once time passes 1, so the last step lands on the end of the curve at CurrentWaypoint.
 		while ((transform.position - CurrentWaypoint.position).sqrMagnitude > float.Epsilon)
 		{
 			float clamped = Mathf.Clamp01(time);
@@ -157,6 +157,10 @@ public class Flamingo : MonoBehaviour
 			transform.position = newPosition;
 			time += DistanceGainRelative;
 			yield return new WaitForEndOfFrame();
+			if (clamped >= 1f)
+			{
+				break;
+			}
 		}
 
 		Anim.SetInteger("AnimationState", 1);

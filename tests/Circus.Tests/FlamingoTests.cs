@@ -34,4 +34,27 @@ public class FlamingoTests
 		Vector3 toCenter = (center.position - b.position).normalized;
 		Assert.True(Vector3.Angle(bird.transform.forward, toCenter) < 0.1f);
 	}
+
+	[Fact]
+	public void WalkEndsWhereTheCurveMissesTheWaypointByARoundingStep()
+	{
+		Engine.Reset();
+		Transform a = new GameObject("A").transform;
+		Transform b = new GameObject("B").transform;
+		b.position = new Vector3(4f, 0f, 0.1f);
+		Transform center = new GameObject("Center").transform;
+		center.position = new Vector3(2f, 0f, 3f);
+
+		GameObject bird = new GameObject("Flamingo");
+		bird.SetActive(false);
+		Animator animator = bird.AddComponent<Animator>();
+		Flamingo flamingo = bird.AddComponent<Flamingo>();
+		flamingo.Center = center;
+		flamingo.Waypoints = new List<Transform> { a, b };
+		bird.SetActive(true);
+
+		flamingo.StartWalkingAround();
+		Assert.True(Engine.RunUntil(() => animator.GetInteger("AnimationState") == 2, 3000));
+		Assert.True(Vector3.Distance(b.position, bird.transform.position) < 1e-5f);
+	}
 }
