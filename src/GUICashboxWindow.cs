@@ -45,8 +45,8 @@ public class GUICashboxWindow : GUIBase
         // The bar sits at x 77 when the upgrade button is shown and at x 89 when there is no next
         // upgrade.
         this.barCapacity.gameObject.transform.localPosition = new Vector3(UpgradeManager.CashDeskNextUpgrade != null ? 77 : 89, this.barCapacity.gameObject.transform.localPosition.y, this.barCapacity.gameObject.transform.localPosition.z);
-        this.barCapacity.MaxValue = UpgradeManager.CashDeskCapacity.Value;
-        this.barCapacity.CurrentValue = UpgradeManager.CashDeskCurrentAmount.Value;
+        this.barCapacity.MaxValue = UpgradeManager.CashDeskCapacity != null ? UpgradeManager.CashDeskCapacity.Value : 0;
+        this.barCapacity.CurrentValue = UpgradeManager.CashDeskCurrentAmount != null ? UpgradeManager.CashDeskCurrentAmount.Value : 0;
         // Collect is enabled only when the desk holds money. A null amount also disables it.
         this.buttonCollect.isEnabled = UpgradeManager.CashDeskCurrentAmount != null && UpgradeManager.CashDeskCurrentAmount.Value > 0;
         // Upgrade is hidden once there is no next upgrade level.
