@@ -175,6 +175,7 @@ public class GUICircusShowSelectedCharacterSlot : MonoBehaviour
         }
         else
         {
+            character = null;
             containerActive.SetActive(false);
             containerNotActive.SetActive(true);
         }
