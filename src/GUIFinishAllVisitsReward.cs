@@ -66,9 +66,10 @@ public class GUIFinishAllVisitsReward : GUIBase
 
     public override void Close()
     {
-        // Destroys every row this window created; the list keeps the destroyed references, so a
-        // later Initialize adds to a list that still holds them.
+        // Destroys every row this window created and empties the list, so a later Initialize
+        // starts from no rows.
         this.itemDisplays.ForEach(obj => GameObject.Destroy(obj.gameObject));
+        this.itemDisplays.Clear();
 
         base.Close();
     }
