@@ -99,6 +99,7 @@ public class GUIFinishImmediately : GUIBase
         this.labelDiamondAmount.text = _coinCosts.ToString();
         this.finishAllButton.SetActive(false);
         _onSubmitDel = submitDelegate;
+        this._onSubmit = null;
 
         if (bgSpriteName != null)
         {

@@ -47,6 +47,8 @@ public class ShowCareTests
 	{
 		using (GameRun game = new GameRun())
 		{
+			BuildingState bakery = new BuildingState { ID = 21, Type = 23, X = 21, Y = 20, Constructed = false, ConstructionEnd = game.Server.Clock() + 60 };
+			game.Server.Player.Buildings.Add(bakery);
 			Assert.True(game.Load());
 			game.Server.Player.Points = PlayerState.LevelThresholds[1];
 			game.Server.Player.Inhabitants[Stable].TrainingValue = 3;
@@ -64,12 +66,18 @@ public class ShowCareTests
 			Assert.Equal(500 - price, GameManager.Player.Money);
 
 			window.OnClickClose();
-			BuildingManager.GetBuilding(Stable).ClickAction(false);
+			// The building's offer, closed unused, leaves nothing behind for the training's.
 			GUIFinishImmediately finish = GameManager.GetGUIElement<GUIFinishImmediately>();
+			BuildingManager.GetBuilding(21).ClickAction();
+			Assert.True(game.Until(() => finish.IsOpen, 5f));
+			finish.OnClickClose();
+			Assert.True(game.Until(() => !finish.IsOpen, 5f));
+			BuildingManager.GetBuilding(Stable).ClickAction(false);
 			Assert.True(game.Until(() => finish.IsOpen, 5f));
 			finish.OnClickFinish();
 			CircusCharacterModel model = CircusCharacterManager.FindCharacterModel(Stable);
 			Assert.True(game.Until(() => model.Level == 2 && !NetworkManager.RequestInProgress, 5f));
+			Assert.False(bakery.Constructed);
 			Assert.Equal(2, animal.Level);
 			Assert.False(animal.InTraining);
 			Assert.Equal(CircusCharacterModel.TrainingState.NotTraining, model.ModelTrainingState);
