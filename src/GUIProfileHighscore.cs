@@ -60,10 +60,15 @@ public class GUIProfileHighscore : GUIBase
 
         if (!string.IsNullOrEmpty(HighscoreManager.PlayerNameSearched) && element != null)
         {
-            // The centering component is added disabled, so it is attached to the matching row but
-            // does not recenter on its own.
-            UICenterOnChild centerOnObjects = element.gameObject.AddComponent<UICenterOnChild>();
+            // The centering component sits on the table and stays disabled, so it centers on the
+            // matching row once here and does not snap the view after later drags.
+            UICenterOnChild centerOnObjects = table.gameObject.GetComponent<UICenterOnChild>();
+            if (centerOnObjects == null)
+            {
+                centerOnObjects = table.gameObject.AddComponent<UICenterOnChild>();
+            }
             centerOnObjects.enabled = false;
+            centerOnObjects.CenterOn(element.transform);
         }
         else
         {
