@@ -189,7 +189,7 @@ public class GUIRingMenuProduction : MonoBehaviour
 		// prevent fast clicking
 		if (NetworkRequests.RequestBatchInProgress)
         {
-            if (ProductionManager.Productions.Find((obj) => { return (obj.BuildingID == this.dataProduction.BuildingID) && obj.Duration >  0;  }) != null)
+            if (this.dataProduction != null && ProductionManager.Productions.Find((obj) => { return (obj.BuildingID == this.dataProduction.BuildingID) && obj.Duration >  0;  }) != null)
             {
                 return;
             }
@@ -326,7 +326,7 @@ public class GUIRingMenuProduction : MonoBehaviour
                     GameManager.GetGUIElement<GUIFinishImmediately>().gameObject.activeSelf)
                 {
                     if ((GameManager.GetGUIElement<GUIFinishImmediately>().Production == null) || 
-                        (GameManager.GetGUIElement<GUIFinishImmediately>().Production.ID == dataProduction.ID))
+                        (dataProduction != null && GameManager.GetGUIElement<GUIFinishImmediately>().Production.ID == dataProduction.ID))
                     {
                         GameManager.GetGUIElement<GUIFinishImmediately>().Close();
                     }
