@@ -42,12 +42,14 @@ public class GUITraderWarning : GUIBase
 			labelMessage.text = TranslationManager.GetTranslation("popup_trader_warning_no_money");
 			warningSprite.spriteName = "upcoin";
 			_btnBuyNow.gameObject.SetActive(true);
+			_btnBuyNow.isEnabled = true;
 			_lblButtonBuyNow.text = TranslationManager.GetTranslation("Yes");
 			break;
 		case 2:
 			labelMessage.text = TranslationManager.GetTranslation("popup_trader_warning_no_diamonds");
 			warningSprite.spriteName = "Diamant";
 			_btnBuyNow.gameObject.SetActive(true);
+			_btnBuyNow.isEnabled = true;
 			_lblButtonBuyNow.text = TranslationManager.GetTranslation("Yes");
 			break;
 		case 3:
