@@ -829,6 +829,8 @@ public class GameManager : MonoBehaviour
 				Circus.Cutscenes.CutsceneManager.DeletePrefs();
 
 				Characters.Balloons.BalloonManager.DeleteData();
+
+				PlayerPrefs.SetString("deviceAccountName", name);
 			}
 		}
 
