@@ -38,8 +38,8 @@ public class Need
 
     public float Value
     {
-        // Divides by the range without subtracting Min first. With Min 0 and Max 10, Current 5
+        // Subtracts Min, then divides by the range. With Min 0 and Max 10, Current 5
         // gives 0.5. Equal Min and Max divides by zero.
-        get { return Current/(Max - Min); }
+        get { return (Current - Min)/(Max - Min); }
     }
 }
