@@ -1790,6 +1790,12 @@ public class ProductionManager : MonoBehaviour
 		if(guiFullStorage.IsOpen)
 			return;
 
+		if ((DateTime.Now - instance._lastTimeShowed).TotalSeconds >= (6 * 60))
+		{
+			instance._timesShowed = 0;
+			instance._lastTimeShowed = DateTime.Now;
+		}
+
 		if ((DateTime.Now - instance._lastTimeShowed).TotalSeconds < (6 * 60) && instance._timesShowed >= 5)
 		{
 			ShowDoubleUpgradePopup(isSilo);
