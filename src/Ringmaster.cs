@@ -71,6 +71,12 @@ public class Ringmaster : MonoBehaviour
     /// </summary>
     public void Hide()
     {
+        if (circusShowReadyPin != null)
+        {
+            circusShowReadyPin.TotallyDisabled = true;
+            circusShowReadyPin.gameObject.SetActive(false);
+        }
+
         if (circusShowNotReadyPin != null)
         {
             circusShowNotReadyPin.TotallyDisabled = true;
@@ -94,6 +100,12 @@ public class Ringmaster : MonoBehaviour
 
     public void Show()
     {
+        if (circusShowReadyPin != null)
+        {
+            circusShowReadyPin.TotallyDisabled = false;
+            circusShowReadyPin.gameObject.SetActive(true);
+        }
+
         if (circusShowNotReadyPin != null)
         {
             circusShowNotReadyPin.TotallyDisabled = false;
