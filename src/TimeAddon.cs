@@ -38,7 +38,7 @@ public class TimeAddon
 
 	public static int GetUnixTimeNow()
 	{
-		return ConvertDateTimeToUnix(DateTime.Now);
+		return ConvertDateTimeToUnix(DateTime.UtcNow);
 	}
 
 	public static float GetSecondsSinceToday()
@@ -170,9 +170,8 @@ public class TimeAddon
 
 	public static string ConvertUnixToDateString(int unixTime, string format)
 	{
-		// ToString() follows the current culture. If its output does not match "M/d/yyyy h:mm:ss
-		// tt", the unformatted string is returned.
-		return ConvertDateString(ConvertUnixToDateTime(unixTime).ToString(), "M/d/yyyy h:mm:ss tt", format);
+		// The local date is formatted directly with the requested format.
+		return string.Format("{0:" + format + "}", ConvertUnixToDateTime(unixTime));
 	}
 
 	/// <summary>
