@@ -57,7 +57,7 @@ public class UIButtonPressed : UIButton
 				// Each repeat divides the interval by timeReduction, down to timeMin. Example:
 				// first interval 1, reduction 2, minimum 0.2 gives repeats after 1, 0.5, 0.25,
 				// then 0.2 each time.
-				if (Mathf.Abs(timeReduction) >= 0f && pressValue > timeMin)
+				if (Mathf.Abs(timeReduction) > 0f && pressValue > timeMin)
 				{
 					pressValue /= timeReduction;
 					if (pressValue < timeMin)
