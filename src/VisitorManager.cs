@@ -278,15 +278,10 @@ public class VisitorManager : MonoBehaviour
             activeCharacter[i].ShadowQuality = highQuality;
         for (int i = activeConfettiCharacter.Count - 1; i >= 0; i--)
             activeConfettiCharacter[i].ShadowQuality = highQuality;
-        // Resets the decorative cap and spawn timer, and clears Initialized, so later server
-        // visitors start tutorial-locked.
-        instance.maxCountDummyVisitor = 6;
-        instance.updateNewCircusVisitorTimer = 0;
         for (int i = activeCircusVisitorEntering.Count - 1; i >= 0; i--)
             activeCircusVisitorEntering[i].ShadowQuality = highQuality;
         for (int i = activeCircusVisitorLeaving.Count - 1; i >= 0; i--)
             activeCircusVisitorLeaving[i].ShadowQuality = highQuality;
-        Initialized = false;
     }
 
     public static void UpdateItemAvailability() { instance.updateItemAvailabilityTimer = 0; }
