@@ -55,7 +55,12 @@ public abstract class Building : MonoBehaviour
     {
         // The finished pin wins over the construction timer, which wins over the end-construction
         // pin; all pin toggling goes through whichever of these exists.
-        get { return finishedDisplay ?? ConstructionDisplay ?? EndConstructionDisplay; }
+        get
+        {
+            return finishedDisplay != null ? finishedDisplay
+                : ConstructionDisplay != null ? ConstructionDisplay
+                : EndConstructionDisplay;
+        }
     }
 
     public EventDelegate ClickEvent { get; set; }

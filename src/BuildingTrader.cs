@@ -25,7 +25,12 @@ public class BuildingTrader : Building {
     /// Gets current pin that is active
     /// </summary>
     public override UIObjectInfoDisplay ActualDisplay {
-        get { return finishedDisplay ?? ConstructionDisplay ?? EndConstructionDisplay ?? notYetActivePin; }
+        get {
+            return finishedDisplay != null ? finishedDisplay
+                : ConstructionDisplay != null ? ConstructionDisplay
+                : EndConstructionDisplay != null ? EndConstructionDisplay
+                : notYetActivePin;
+        }
     }
 
     /// <summary>
