@@ -103,8 +103,9 @@ public class CalendarManager : MonoBehaviour {
             var wwwBackground = new WWW(NetworkManager.CDN_URL + ActualCalendar.BackgroundPicturePath);
             yield return wwwBackground;
 
-            if(string.IsNullOrEmpty(wwwBackground.error) && wwwBackground.texture != null) {
-                BackgroundPicture = wwwBackground.texture;
+            Texture2D background = wwwBackground.texture;
+            if(string.IsNullOrEmpty(wwwBackground.error) && background != null) {
+                BackgroundPicture = background;
             }
            
         }
@@ -113,8 +114,9 @@ public class CalendarManager : MonoBehaviour {
             var wwwForeground = new WWW(NetworkManager.CDN_URL + ActualCalendar.ForegroundPicturePath);
             yield return wwwForeground;
 
-            if(string.IsNullOrEmpty(wwwForeground.error) && wwwForeground.texture != null) {
-                ForegroundPicture = wwwForeground.texture;
+            Texture2D foreground = wwwForeground.texture;
+            if(string.IsNullOrEmpty(wwwForeground.error) && foreground != null) {
+                ForegroundPicture = foreground;
             }
         }
 

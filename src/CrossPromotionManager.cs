@@ -119,9 +119,10 @@ public class CrossPromotionManager : MonoBehaviour
 
         // The popup is queued only if the image loaded. On failure the promo data stays set but
         // nothing is shown.
-        if (string.IsNullOrEmpty(www.error) && www.texture != null)
+        Texture2D texture = www.texture;
+        if (string.IsNullOrEmpty(www.error) && texture != null)
         {
-            BackgroundTexture = www.texture;
+            BackgroundTexture = texture;
             GameManager.GetPopupStack(GameManager.PopupStacks.GameStart).Add(GameManager.GetGUIElement<GUICrossPromotion>(), GameManager.GameInitialized);
         }
     }

@@ -77,10 +77,11 @@ public class GUINews : GUIBase
         yield return www;
         // The activity check skips assigning a texture after the window has been closed during the
         // download.
-        if (string.IsNullOrEmpty(www.error) && www.texture != null && gameObject.activeInHierarchy)
+        Texture2D texture = www.texture;
+        if (string.IsNullOrEmpty(www.error) && texture != null && gameObject.activeInHierarchy)
         {
             textureBackground.gameObject.SetActive(true);
-            textureBackground.mainTexture = www.texture;
+            textureBackground.mainTexture = texture;
         }
     }
 }

@@ -91,10 +91,11 @@ public class GUIPaymentBonus : GUIBase
 		WWW www = new WWW(url);
 		yield return www;
 		// The window may have been closed during the download.
-		if (string.IsNullOrEmpty(www.error) && www.texture != null && gameObject.activeInHierarchy)
+		Texture2D texture = www.texture;
+		if (string.IsNullOrEmpty(www.error) && texture != null && gameObject.activeInHierarchy)
 		{
 			textureImage.gameObject.SetActive(true);
-			textureImage.mainTexture = www.texture;
+			textureImage.mainTexture = texture;
 		}
 	}
 }
