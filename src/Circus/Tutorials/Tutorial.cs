@@ -23,14 +23,14 @@ namespace Circus.Tutorials
     /// </summary>
     internal void StartTutorial()
     {
-      if ((UnityEngine.Object) this.Events != (UnityEngine.Object) null)
+      if (this.Events != null)
         this.Events.OnStart.Invoke();
       using (List<GameObject>.Enumerator enumerator = this.DisabledObjects.GetEnumerator())
       {
         while (enumerator.MoveNext())
         {
           GameObject current = enumerator.Current;
-          if ((UnityEngine.Object) current.GetComponent<UIButton>() != (UnityEngine.Object) null)
+          if (current.GetComponent<UIButton>() != null)
             current.gameObject.AddComponent<UIChangeTutorialButtonDisable>();
         }
       }
@@ -42,7 +42,7 @@ namespace Circus.Tutorials
     /// </summary>
     internal void EndTutorial()
     {
-      if ((UnityEngine.Object) this.Events != (UnityEngine.Object) null)
+      if (this.Events != null)
         this.Events.OnEnd.Invoke();
       using (List<GameObject>.Enumerator enumerator = this.DisabledObjects.GetEnumerator())
       {
@@ -50,7 +50,7 @@ namespace Circus.Tutorials
         {
           GameObject current = enumerator.Current;
           UIChangeTutorialButtonDisable component = current.gameObject.GetComponent<UIChangeTutorialButtonDisable>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          if (component != null)
             component.Delete();
         }
       }
