@@ -16,8 +16,7 @@ namespace Circus.Tutorials
     /// </summary>
     internal virtual bool CheckCondition()
     {
-      bool flag = ((IEnumerable<TutorialCondition>) this.Conditions).Aggregate<TutorialCondition, bool>(true, (Func<bool, TutorialCondition, bool>) ((current, tutorialCondition) => current & tutorialCondition.CheckCondition()));
-      return flag;
+      return ((IEnumerable<TutorialCondition>) this.Conditions).Aggregate<TutorialCondition, bool>(true, (Func<bool, TutorialCondition, bool>) ((current, tutorialCondition) => current & tutorialCondition.CheckCondition()));
     }
   }
 }
