@@ -30,8 +30,8 @@ public class GUIRenovateRuin : GUIBase
 		Open();
 		spriteIcon.spriteName = "Icon_b_" + buildingData.Type;
 		labelDescription.text = TranslationManager.GetTranslation("popup_renovateRuin_desc").Replace("%%VARIABLE%%", TranslationManager.GetTranslation(buildingData.Name));
-		bool flag = false;
-		bool flag2 = false;
+		bool moneyShown = false;
+		bool coinsShown = false;
 		// Slots fill in order: item costs first, then one money slot, then one coin slot; unused
 		// slots are hidden. Four slots with two items, money and coins use all four; with fewer
 		// slots the later costs are not shown.
@@ -45,14 +45,14 @@ public class GUIRenovateRuin : GUIBase
 				ProductionManager.Item item = ProductionManager.Items.Find((ProductionManager.Item obj) => obj.ID == obstacleType.Items[i].ID);
 				items[i].Initialize("Icon_" + item.ID, item.Amount, obstacleType.Items[i].Amount, string.Empty);
 			}
-			else if (!flag && obstacleType.MoneyCost > 0)
+			else if (!moneyShown && obstacleType.MoneyCost > 0)
 			{
-				flag = true;
+				moneyShown = true;
 				items[i].Initialize("upcoin", GameManager.Player.Money, obstacleType.MoneyCost, string.Empty);
 			}
-			else if (!flag2 && obstacleType.CoinCost > 0)
+			else if (!coinsShown && obstacleType.CoinCost > 0)
 			{
-				flag2 = true;
+				coinsShown = true;
 				items[i].Initialize("Diamant", GameManager.Player.Coins, obstacleType.CoinCost, string.Empty);
 			}
 			else
