@@ -80,29 +80,29 @@ public class GUILeaseTruck : GUIBase
 		// Expects at least as many leasing types as buttons; fewer would throw on the index.
 		for (int i = 0; i < this.leaseButtons.Count; i++)
 		{
-			string text = string.Empty;
+			string timeText = string.Empty;
 			// Parses the days:hours string; only the larger unit is shown, so 1 day 5 hours shows
 			// as "1 day".
-			string text2 = TimeAddon.ConvertSecondsToTimeString(leasingTypes[i].Duration, TimeAddon.TimeFormatOptions.DaysHours, false);
-			int num = int.Parse(text2.Split(new char[]
+			string daysHours = TimeAddon.ConvertSecondsToTimeString(leasingTypes[i].Duration, TimeAddon.TimeFormatOptions.DaysHours, false);
+			int days = int.Parse(daysHours.Split(new char[]
 			{
 				':'
 			})[0]);
-			int num2 = int.Parse(text2.Split(new char[]
+			int hours = int.Parse(daysHours.Split(new char[]
 			{
 				':'
 			})[1]);
-			if (num > 0)
+			if (days > 0)
 			{
-				text = text + num + " ";
-				text += ((num != 1) ? TranslationManager.GetTranslation("days") : TranslationManager.GetTranslation("day"));
+				timeText = timeText + days + " ";
+				timeText += ((days != 1) ? TranslationManager.GetTranslation("days") : TranslationManager.GetTranslation("day"));
 			}
-			else if (num2 > 0)
+			else if (hours > 0)
 			{
-				text = text + num2 + " ";
-				text += ((num2 != 1) ? TranslationManager.GetTranslation("hours") : TranslationManager.GetTranslation("hour"));
+				timeText = timeText + hours + " ";
+				timeText += ((hours != 1) ? TranslationManager.GetTranslation("hours") : TranslationManager.GetTranslation("hour"));
 			}
-			this.leaseButtons[i].LabelTime.text = text;
+			this.leaseButtons[i].LabelTime.text = timeText;
 			this.leaseButtons[i].LabelCost.text = leasingTypes[i].Cost.ToString();
 			// A zero or negative discount hides the label.
 			if (leasingTypes[i].Discount > 0)
