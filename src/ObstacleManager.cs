@@ -35,7 +35,7 @@ public class ObstacleManager : MonoBehaviour {
         ObstacleEvents = obstacleEvents;
 
         BuildingManager.Buildings.FindAll(obj => obj is BuildingObstacle || obj is BuildingRuin)
-            .ForEach(obj2 => obj2.ChangeState(Building.BuildingActionState.Production));
+            .ForEach(building => building.ChangeState(Building.BuildingActionState.Production));
     }
 
     public static void SetEventValues(ObstacleEvent obstacleEvent) {
