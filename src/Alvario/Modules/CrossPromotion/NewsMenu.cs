@@ -250,9 +250,9 @@ namespace Alvario.Modules.CrossPromotion
         public override void AddJSONData(JSONDataList list)
         {
             Refreshing = true;
-            for (int i = 0; i < ((object)list as NewsArticleList).Items.Count; i++)
+            for (int i = 0; i < (list as NewsArticleList).Items.Count; i++)
             {
-                NewsArticle newsArticle = ((object)list as NewsArticleList).Items[i];
+                NewsArticle newsArticle = (list as NewsArticleList).Items[i];
                 SetupNewsArticle(newsArticle);
             }
             // Resetting the index makes the next plain refresh request the first page again.
