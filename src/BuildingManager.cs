@@ -700,15 +700,15 @@ public class BuildingManager : MonoBehaviour
 
         if (Physics.Raycast(ray, out hit, Mathf.Infinity) && hit.collider.gameObject.layer == LayerMask.NameToLayer("Floor"))
         {
-            // x is true for odd rotations, where the footprint's width and depth are swapped.
-            var x = GameManager.SelectedBuilding.Data.Rotation % 2 == 0 ? false : true;
+            // isRotated is true for odd rotations, where the footprint's width and depth are swapped.
+            var isRotated = GameManager.SelectedBuilding.Data.Rotation % 2 == 0 ? false : true;
 
             // Searches outward from the clicked cell, one step per footprint cell, and tries four
             // mirrored offsets: (+a,+i), (-a,+i), (-a,-i) and (+a,-i). The first valid cell found
             // is used, and the method returns straight after moving there.
-            for (int a = 0; a < (x ? GameManager.SelectedBuilding.Data.Size.y : GameManager.SelectedBuilding.Data.Size.x); a++)
+            for (int a = 0; a < (isRotated ? GameManager.SelectedBuilding.Data.Size.y : GameManager.SelectedBuilding.Data.Size.x); a++)
             {
-                for (int i = 0; i < (x ? GameManager.SelectedBuilding.Data.Size.x : GameManager.SelectedBuilding.Data.Size.y); i++)
+                for (int i = 0; i < (isRotated ? GameManager.SelectedBuilding.Data.Size.x : GameManager.SelectedBuilding.Data.Size.y); i++)
                 {
 
                     // Cells are whole grid units. Hit points are floored, so 4.7 and 4.1 both map
@@ -719,19 +719,19 @@ public class BuildingManager : MonoBehaviour
                     var pos3 = new Vector2(Mathf.FloorToInt(hit.point.x) + a, Mathf.FloorToInt(hit.point.z) - i);
                     Vector2? validPos = null;
 
-                    if (BuildingMoveable.IsValidPosition(pos, x ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
+                    if (BuildingMoveable.IsValidPosition(pos, isRotated ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
                     {
                         validPos = pos;
                     }
-                    else if (BuildingMoveable.IsValidPosition(pos1, x ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
+                    else if (BuildingMoveable.IsValidPosition(pos1, isRotated ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
                     {
                         validPos = pos1;
                     }
-                    else if (BuildingMoveable.IsValidPosition(pos2, x ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
+                    else if (BuildingMoveable.IsValidPosition(pos2, isRotated ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
                     {
                         validPos = pos2;
                     }
-                    else if (BuildingMoveable.IsValidPosition(pos3, x ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
+                    else if (BuildingMoveable.IsValidPosition(pos3, isRotated ? new Vector2(GameManager.SelectedBuilding.Data.Size.y, GameManager.SelectedBuilding.Data.Size.x) : GameManager.SelectedBuilding.Data.Size, GameManager.SelectedBuilding) && !pos.Equals(GameManager.SelectedBuilding.Data.Coords))
                     {
                         validPos = pos3;
                     }
