@@ -235,7 +235,7 @@ public class GUIWholesaleCustomer : GUIBase
 
         // Starts true and is ANDed with every slot's result, so the deliver button is enabled only
         // if every requested item can be covered.
-        bool tmpIsActive = true;
+        bool canDeliver = true;
         
         for (int i = 0; i < itemList.Count; i++)
         {
@@ -260,14 +260,14 @@ public class GUIWholesaleCustomer : GUIBase
                 }
 
                 itemList[i].gameObject.SetActive(true);
-                tmpIsActive &= itemList[i].Initialize("Icon_" + WholesaleCustomerManager.RequestedItems[i].ID, amountInShippingStorage, WholesaleCustomerManager.RequestedItems[i].Amount, string.Empty);
+                canDeliver &= itemList[i].Initialize("Icon_" + WholesaleCustomerManager.RequestedItems[i].ID, amountInShippingStorage, WholesaleCustomerManager.RequestedItems[i].Amount, string.Empty);
                 // When delivering would use up the last unit of an agriculture item, the slot is
                 // redrawn with one unit fewer and delivery is blocked, so at least one unit is
                 // always kept back.
                 if (ProductionManager.IsLastAgricultureItem(WholesaleCustomerManager.RequestedItems[i].ID, WholesaleCustomerManager.RequestedItems[i].Amount))
                 {
                     itemList[i].Initialize("Icon_" + WholesaleCustomerManager.RequestedItems[i].ID, amountInShippingStorage - 1, WholesaleCustomerManager.RequestedItems[i].Amount, string.Empty);
-                    tmpIsActive = false;
+                    canDeliver = false;
                 }
                 // Every active slot is expected to carry a GUIJumpToBuilding component next to its
                 // GUIItemCost.
@@ -299,7 +299,7 @@ public class GUIWholesaleCustomer : GUIBase
         // Only update active state, when item list is enabled
         if (isActive)
         {
-            this.buttonDeliver.isEnabled = tmpIsActive;
+            this.buttonDeliver.isEnabled = canDeliver;
         }
         
         this.buttonDismiss.gameObject.SetActive(isActive);
