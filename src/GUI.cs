@@ -421,7 +421,7 @@ public class GUIWildlifeQuestInfo : GUIBase
             spriteAnimal.gameObject.SetActive(false);
             animalRenderTexture.gameObject.SetActive(true);
 
-            GUIWildlifeQuestInfo.instantiatedAnimalModel = (GameObject)GameObject.Instantiate((GameObject)loadedObject);
+            GUIWildlifeQuestInfo.instantiatedAnimalModel = GameObject.Instantiate((GameObject)loadedObject);
 
             if (GUIWildlifeQuestInfo.instantiatedAnimalModel.GetComponent<AmbientAnimalPet>().CharacterCamera != null)
             {
@@ -541,7 +541,7 @@ public class GUIWildlifeQuestPetFinish : GUIBase
         {
             animalRenderTexture.gameObject.SetActive(true);
 
-            GUIWildlifeQuestPetFinish.instantiatedAnimalModel = (GameObject)GameObject.Instantiate((GameObject)loadedObject);
+            GUIWildlifeQuestPetFinish.instantiatedAnimalModel = GameObject.Instantiate((GameObject)loadedObject);
 
             if (GUIWildlifeQuestPetFinish.instantiatedAnimalModel.GetComponent<AmbientAnimalPet>().CharacterCamera != null)
             {
@@ -651,7 +651,7 @@ public class GUIWildlifeQuestPetInfo : GUIBase
                 spriteIcon.gameObject.SetActive(false);
                 animalRenderTexture.gameObject.SetActive(true);
 
-                GUIWildlifeQuestPetInfo.instantiatedAnimalModel = (GameObject)GameObject.Instantiate((GameObject)loadedObject);
+                GUIWildlifeQuestPetInfo.instantiatedAnimalModel = GameObject.Instantiate((GameObject)loadedObject);
 
                 if (GUIWildlifeQuestPetInfo.instantiatedAnimalModel.GetComponent<AmbientAnimalPet>().CharacterCamera != null)
                 {
@@ -765,7 +765,7 @@ public class GUIWildlifeQuestPetName : GUIBase
             spriteAnimal.gameObject.SetActive(false);
             animalRenderTexture.gameObject.SetActive(true);
 
-            GUIWildlifeQuestPetName.instantiatedAnimalModel = (GameObject)GameObject.Instantiate((GameObject)loadedObject);
+            GUIWildlifeQuestPetName.instantiatedAnimalModel = GameObject.Instantiate((GameObject)loadedObject);
 
             if (GUIWildlifeQuestPetName.instantiatedAnimalModel.GetComponent<AmbientAnimalPet>().CharacterCamera != null)
             {
