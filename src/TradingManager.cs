@@ -149,9 +149,9 @@ public class TradingManager : MonoBehaviour
     private void UpdateLeasingButton()
     {
         var hasTruckTransit = false;
-        foreach (var i in Trucks)
+        foreach (var truck in Trucks)
         {
-            if (i.TransitDuration <= 0)
+            if (truck.TransitDuration <= 0)
             {
                 hasTruckTransit = true;
                 break;
@@ -163,7 +163,7 @@ public class TradingManager : MonoBehaviour
             // With no truck parked, the button flag becomes true only when no customer's first
             // item is held in a larger amount than asked; only Items[0] is checked, so each
             // customer needs at least one item.
-            hasTruckTransit = !Customers.Exists(i => ProductionManager.GetItemAmount(i.Items[0].ID) > i.Items[0].Amount);
+            hasTruckTransit = !Customers.Exists(customer => ProductionManager.GetItemAmount(customer.Items[0].ID) > customer.Items[0].Amount);
         }
 
         GameManager.GetGUIElement<GUICustomer>().UpdateLeasingButton(hasTruckTransit);
@@ -294,7 +294,7 @@ public class TradingManager : MonoBehaviour
             {
                 var buildingField = BuildingManager.Buildings.Find(
                     obj => (obj is BuildingField) &&
-                    ProductionManager.Productions.FindAll(obj2 => obj.Data != null && obj2.BuildingID == obj.Data.ID.Value).Count < 4);
+                    ProductionManager.Productions.FindAll(production => obj.Data != null && production.BuildingID == obj.Data.ID.Value).Count < 4);
 
                 (GameManager.GetGUIElement(typeof(GUILastItem)) as GUILastItem).Initialize(milkItem, buildingField);
                 
@@ -359,11 +359,11 @@ public class TradingManager : MonoBehaviour
     {
         // Skips only the first truck in transit that is truck 1 or still leased; the others stay
         // as they are.
-        foreach (var i in Trucks)
+        foreach (var truck in Trucks)
         {
-            if (i.TransitDuration > 0 && (i.ID == 1 || i.LeasingDuration > 0))
+            if (truck.TransitDuration > 0 && (truck.ID == 1 || truck.LeasingDuration > 0))
             {
-                NetworkRequests.SkipTruckTravelTime(i.ID);
+                NetworkRequests.SkipTruckTravelTime(truck.ID);
                 break;
             }
         }
