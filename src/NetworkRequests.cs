@@ -468,10 +468,10 @@ public class NetworkRequests : MonoBehaviour
 				jsonArray.Add(jsonTable);
 			}
 		}
-		JsonTable jsonTable2 = new JsonTable();
-		jsonTable2.Add("ssid", GameManager.TestuserID);
-		jsonTable2.Add("items", jsonArray);
-		NetworkManager.AddRequest("trader__buyItems", jsonTable2, NetworkCallbacks.TraderBuyItemsCallback, NetworkManager.RequestCancelCheckTypes.Similar);
+		JsonTable requestTable = new JsonTable();
+		requestTable.Add("ssid", GameManager.TestuserID);
+		requestTable.Add("items", jsonArray);
+		NetworkManager.AddRequest("trader__buyItems", requestTable, NetworkCallbacks.TraderBuyItemsCallback, NetworkManager.RequestCancelCheckTypes.Similar);
 	}
 
 	public static void TraderSkipWaitingTime()
