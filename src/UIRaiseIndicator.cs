@@ -46,14 +46,14 @@ public class UIRaiseIndicator : MonoBehaviour
 		{
 			return;
 		}
-		float num = 0f;
-		float num2 = _height * value;
+		float heightSoFar = 0f;
+		float targetHeight = _height * value;
 		for (int i = 0; i < _sprParts.Length; i++)
 		{
-			num += _sprParts[i].height;
-			if (num2 < num)
+			heightSoFar += _sprParts[i].height;
+			if (targetHeight < heightSoFar)
 			{
-				_sprParts[i].fillAmount = 1f - (num - num2) / _sprParts[i].height;
+				_sprParts[i].fillAmount = 1f - (heightSoFar - targetHeight) / _sprParts[i].height;
 				break;
 			}
 			_sprParts[i].fillAmount = 1f;
