@@ -16,9 +16,9 @@ namespace Circus.Tutorials
     internal override void StartStep()
     {
       base.StartStep();
-      if ((UnityEngine.Object) this.CameraTarget == (UnityEngine.Object) null)
+      if (this.CameraTarget == null)
       {
-        Debug.LogError((object) "No camera target!!!!!");
+        Debug.LogError("No camera target!!!!!");
         Application.Quit();
       }
       this.Invoke("StartTracking", this.TrackingDelay);
@@ -30,7 +30,7 @@ namespace Circus.Tutorials
     /// </summary>
     protected virtual void StartTracking()
     {
-      if (!(this.CameraTarget != (UnityEngine.Object) null))
+      if (!(this.CameraTarget != null))
         return;
       CameraController.StopMovement();
       CameraController.CenterOnPoint(this.CameraTarget.transform.position.xz(), 1.4f, 5f, new Quaternion?());
