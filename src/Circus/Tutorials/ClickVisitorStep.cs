@@ -25,19 +25,19 @@ namespace Circus.Tutorials
         VisitorManager.activeCharacter[index].HidePin();
       }
       VisitorManager.activeCharacter[0].IsEnabled = true;
-      NavMeshAgent component = VisitorManager.activeCharacter[0].GetComponent<NavMeshAgent>();
-      if (component.isOnNavMesh)
+      NavMeshAgent agent = VisitorManager.activeCharacter[0].GetComponent<NavMeshAgent>();
+      if (agent.isOnNavMesh)
       {
-        component.ResetPath();
-        component.Stop();
-        component.Warp(VisitorManager.instance.EnteringCircusWaypoints[1].transform.position);
+        agent.ResetPath();
+        agent.Stop();
+        agent.Warp(VisitorManager.instance.EnteringCircusWaypoints[1].transform.position);
       }
       else
         VisitorManager.activeCharacter[0].transform.position = VisitorManager.instance.EnteringCircusWaypoints[1].transform.position;
       VisitorManager.activeCharacter[0].WanderAround();
       // When the visitor has no info display yet, a coroutine waits for the pin, and any earlier
       // wait is cancelled first.
-      if ((UnityEngine.Object) VisitorManager.activeCharacter[0].infoDisplay != (UnityEngine.Object) null)
+      if (VisitorManager.activeCharacter[0].infoDisplay != null)
       {
         this.SetClickableObject(VisitorManager.activeCharacter[0].infoDisplay.gameObject);
         this.Invoke("StartTracking", this.TrackingDelay);
@@ -57,7 +57,7 @@ namespace Circus.Tutorials
     /// </summary>
     protected override void StartTracking()
     {
-      if (!this.TargetTracking || !((UnityEngine.Object) VisitorManager.activeCharacter[0] != (UnityEngine.Object) null))
+      if (!this.TargetTracking || !(VisitorManager.activeCharacter[0] != null))
         return;
       CameraController.StopMovement();
       CameraController.StorePosition();
