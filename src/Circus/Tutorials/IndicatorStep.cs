@@ -18,9 +18,9 @@ namespace Circus.Tutorials
     internal override void EndStep()
     {
       base.EndStep();
-      if ((UnityEngine.Object) this._indicator == (UnityEngine.Object) null)
+      if (this._indicator == null)
         return;
-      UnityEngine.Object.Destroy((UnityEngine.Object) this._indicator);
+      UnityEngine.Object.Destroy(this._indicator);
     }
 
     /// <summary>
@@ -32,16 +32,16 @@ namespace Circus.Tutorials
       switch (this.Condition)
       {
         case IndicatorStep.ConditionType.Production:
-          return ProductionManager.Productions.FindAll((Predicate<ProductionManager.Production>) (obj => obj.ItemID == this.Id)).Count >= this.Count;
+          return ProductionManager.Productions.FindAll(obj => obj.ItemID == this.Id).Count >= this.Count;
         case IndicatorStep.ConditionType.Items:
-          ProductionManager.Item item = ProductionManager.Items.Find((Predicate<ProductionManager.Item>) (i => i.ID == this.Id));
+          ProductionManager.Item item = ProductionManager.Items.Find(i => i.ID == this.Id);
           if (item == null)
             return false;
           return item.Amount >= this.Count;
         case IndicatorStep.ConditionType.CanTrainAnimal:
-          Building building = BuildingManager.Buildings.Find((Predicate<Building>) (b => b.Data.Type == this.Id));
+          Building building = BuildingManager.Buildings.Find(b => b.Data.Type == this.Id);
           BuildingStable buildingStable = building as BuildingStable;
-          if ((UnityEngine.Object) buildingStable == (UnityEngine.Object) null)
+          if (buildingStable == null)
             return false;
           CircusCharacterModel characterModel = CircusCharacterManager.FindCharacterModel(buildingStable.AnimalViewId);
           if (characterModel == null)
@@ -51,11 +51,11 @@ namespace Circus.Tutorials
           // Passes only when every matching production has Duration of 0 or less and there are at
           // least Count of them. For example, with Count 2, durations {0, -1} pass and {0, 3}
           // fail.
-          var productions = ProductionManager.Productions.FindAll((Predicate<ProductionManager.Production>) (obj => obj.ItemID == this.Id));
-          bool flag = true;
+          var productions = ProductionManager.Productions.FindAll(obj => obj.ItemID == this.Id);
+          bool allFinished = true;
           foreach (ProductionManager.Production production in productions)
-            flag &= (double) production.Duration <= 0.0;
-          return flag && ProductionManager.Productions.FindAll((Predicate<ProductionManager.Production>) (obj => obj.ItemID == this.Id)).Count >= this.Count;
+            allFinished &= production.Duration <= 0f;
+          return allFinished && ProductionManager.Productions.FindAll(obj => obj.ItemID == this.Id).Count >= this.Count;
         default:
           throw new ArgumentOutOfRangeException();
       }
@@ -68,7 +68,7 @@ namespace Circus.Tutorials
     internal override void StartStep()
     {
       base.StartStep();
-      if ((UnityEngine.Object) this.IndicatorPrefab == (UnityEngine.Object) null)
+      if (this.IndicatorPrefab == null)
         return;
       this._indicator = UnityEngine.Object.Instantiate<GameObject>(this.IndicatorPrefab);
       // Setting the parent directly keeps the world transform, which is why the local position and
