@@ -834,13 +834,13 @@ namespace Circus.Tutorials
 
                 if (tutIndex == ActualTutorialStepIndex && tutSubstateIndex == ActualTutorialSubstateIndex)
                 {
-                    UIObjectInfoDisplay tmpInfoDisplay = ((UIObjectInfoDisplay)ActualTutorialStep.IndicatorPrefab.GetComponent<UIObjectInfoDisplay>());
+                    UIObjectInfoDisplay tmpInfoDisplay = ActualTutorialStep.IndicatorPrefab.GetComponent<UIObjectInfoDisplay>();
 
                     if (tmpInfoDisplay == null)
                     {
                         // A prefab without UIObjectInfoDisplay is placed under the arrow root, and
                         // the prefab's world position is used as an offset from the target.
-                        GameObject prefabInstantiation = Instantiate(ActualTutorialStep.IndicatorPrefab.gameObject, ActualTutorialStep.IndicatorPrefab.transform.localPosition, ActualTutorialStep.IndicatorPrefab.transform.rotation) as GameObject;
+                        GameObject prefabInstantiation = Instantiate(ActualTutorialStep.IndicatorPrefab.gameObject, ActualTutorialStep.IndicatorPrefab.transform.localPosition, ActualTutorialStep.IndicatorPrefab.transform.rotation);
                         prefabInstantiation.transform.parent = ArrowRoot;
                         prefabInstantiation.transform.localScale = Vector3.one;
 
