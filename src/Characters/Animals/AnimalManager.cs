@@ -204,7 +204,7 @@ namespace Characters.Animals
             var prefab = (GameObject) Resources.Load("Animals/Animal" + model.Type);
             if (prefab != null)
             {
-                var model3D = ((GameObject) Object.Instantiate(prefab)).GetComponent<AnimalView>();
+                var model3D = Object.Instantiate(prefab).GetComponent<AnimalView>();
                 model3D.transform.parent = stable.transform;
                 // Random spot within 0.3 units of the stable centre and a random heading, so
                 // several animals do not stand on top of each other.
@@ -231,7 +231,7 @@ namespace Characters.Animals
             var prefab = (GameObject) Resources.Load("Animals/Animal" + stable.AnimalId);
             if (prefab != null)
             {
-                var model3D = ((GameObject) Object.Instantiate(prefab)).GetComponent<AnimalView>();
+                var model3D = Object.Instantiate(prefab).GetComponent<AnimalView>();
                 model3D.transform.parent = stable.transform;
                 model3D.transform.localPosition = new Vector3(Random.Range(-.3f,.3f), .02f, Random.Range(-.3f,.3f));
                 model3D.transform.localEulerAngles = new Vector3(0, Random.value * 360f, 0);
