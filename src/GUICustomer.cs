@@ -119,11 +119,11 @@ public class GUICustomer : GUIBase
         else
         {
             this.labelTruckTime.text = TranslationManager.GetTranslation("trading_ready");
-            bool flag = this.selectedCustomerElement != null && this.selectedCustomerElement.HasEnoughItems;
+            bool canDeliver = this.selectedCustomerElement != null && this.selectedCustomerElement.HasEnoughItems;
             // Assigns only on change, so the button state is not rewritten every frame.
-            if (flag != this.buttonDeliverCustomer.isEnabled)
+            if (canDeliver != this.buttonDeliverCustomer.isEnabled)
             {
-                this.buttonDeliverCustomer.isEnabled = flag;
+                this.buttonDeliverCustomer.isEnabled = canDeliver;
             }
         }
     }
