@@ -98,21 +98,21 @@ public class GUIDecoration : GUIBase
         {
             // Rows are created on every Initialize and kept in scrollViewElements; Close destroys
             // them, so a window opened twice without closing would list them twice.
-            GUIItemCount component = UnityEngine.Object.Instantiate(this.decorationItemPercentagePrefab.gameObject).GetComponent<GUIItemCount>();
-            component.transform.parent = this.table.transform;
-            component.transform.localScale = UnityEngine.Vector3.one;
-            component.Initialize("Icon_" + dropChance.ItemID, dropChance.Chance + "%", ProductionManager.GetItemName(dropChance.ItemID), string.Empty);
-            this.scrollViewElements.Add(component);
+            GUIItemCount row = UnityEngine.Object.Instantiate(this.decorationItemPercentagePrefab.gameObject).GetComponent<GUIItemCount>();
+            row.transform.parent = this.table.transform;
+            row.transform.localScale = UnityEngine.Vector3.one;
+            row.Initialize("Icon_" + dropChance.ItemID, dropChance.Chance + "%", ProductionManager.GetItemName(dropChance.ItemID), string.Empty);
+            this.scrollViewElements.Add(row);
         }
         if (decorationType.Confetti > 0)
         {
-            GUIItemCount component2 = UnityEngine.Object.Instantiate(this.decorationItemPercentagePrefab.gameObject).GetComponent<GUIItemCount>();
-            component2.transform.parent = this.table.transform;
+            GUIItemCount confettiRow = UnityEngine.Object.Instantiate(this.decorationItemPercentagePrefab.gameObject).GetComponent<GUIItemCount>();
+            confettiRow.transform.parent = this.table.transform;
             // The confetti row is drawn slightly smaller, at 0.9, to set it apart from the item
             // rows.
-            component2.transform.localScale = new UnityEngine.Vector3(0.9f, 0.9f, 0.9f);
-            component2.Initialize("icon_confetti", decorationType.Confetti.ToString(), "confetti", string.Empty);
-            this.scrollViewElements.Add(component2);
+            confettiRow.transform.localScale = new UnityEngine.Vector3(0.9f, 0.9f, 0.9f);
+            confettiRow.Initialize("icon_confetti", decorationType.Confetti.ToString(), "confetti", string.Empty);
+            this.scrollViewElements.Add(confettiRow);
         }
         // The table rearranges the new rows on its next update.
         this.table.repositionNow = true;
@@ -147,10 +147,10 @@ public class GUIDecoration : GUIBase
         {
             if (this.buttonCollect.gameObject.activeSelf)
             {
-                bool flag = this.data.Duration <= 0.0;
-                if (this.buttonCollect.isEnabled != flag)
+                bool canCollect = this.data.Duration <= 0.0;
+                if (this.buttonCollect.isEnabled != canCollect)
                 {
-                    this.buttonCollect.isEnabled = flag;
+                    this.buttonCollect.isEnabled = canCollect;
                     // The return ends only the rest of this method, which at this point has
                     // nothing left to do.
                     return;
@@ -161,10 +161,10 @@ public class GUIDecoration : GUIBase
         {
             // Non-refillable decorations can be collected only once the timer has run out and
             // cycles remain.
-            bool flag2 = this.data.Duration <= 0.0 && this.data.Cycles < this.data.CyclesMax;
-            if (this.buttonCollect.isEnabled != flag2)
+            bool canCollect = this.data.Duration <= 0.0 && this.data.Cycles < this.data.CyclesMax;
+            if (this.buttonCollect.isEnabled != canCollect)
             {
-                this.buttonCollect.isEnabled = flag2;
+                this.buttonCollect.isEnabled = canCollect;
             }
         }
     }
