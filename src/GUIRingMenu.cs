@@ -68,7 +68,7 @@ public class GUIRingMenu : GUIBase
 		{
 			// Page is kept only when the recipe set has the same count and IDs; any change returns
 			// to page 0.
-			recipePage = ((actualRecipes.Count == recipes.Count && actualRecipes.TrueForAll((ProductionManager.Recipe obj) => recipes.Exists((ProductionManager.Recipe obj2) => obj.ID == obj2.ID))) ? recipePage : 0);
+			recipePage = ((actualRecipes.Count == recipes.Count && actualRecipes.TrueForAll((ProductionManager.Recipe oldRecipe) => recipes.Exists((ProductionManager.Recipe newRecipe) => oldRecipe.ID == newRecipe.ID))) ? recipePage : 0);
 		}
 		// Input stays blocked until Close releases it.
 		InputManager.BlockInput = true;
@@ -154,9 +154,9 @@ public class GUIRingMenu : GUIBase
 	{
 		// Jump buttons show only when another finished building shares the selected building's
 		// base type; base type "0" never counts.
-		List<Building> list = BuildingManager.Buildings.FindAll((Building obj) => obj.Data.ID != GameManager.SelectedBuilding.Data.ID && obj.Data.BaseType != "0" && obj.Data.BaseType == GameManager.SelectedBuilding.Data.BaseType && !obj.UnderConstruction);
-		NextBuildingButton.gameObject.SetActive(list.Count > 0);
-		PrevBuildingButton.gameObject.SetActive(list.Count > 0);
+		List<Building> otherBuildings = BuildingManager.Buildings.FindAll((Building obj) => obj.Data.ID != GameManager.SelectedBuilding.Data.ID && obj.Data.BaseType != "0" && obj.Data.BaseType == GameManager.SelectedBuilding.Data.BaseType && !obj.UnderConstruction);
+		NextBuildingButton.gameObject.SetActive(otherBuildings.Count > 0);
+		PrevBuildingButton.gameObject.SetActive(otherBuildings.Count > 0);
 	}
 
 	private void ShowDropAreaSymbol()
@@ -172,10 +172,10 @@ public class GUIRingMenu : GUIBase
 		for (int i = 0; i < RingMenuRecipes.Count; i++)
 		{
 			// Page 1 with 4 slots shows recipes 4 to 7; slots past the end are cleared with null.
-			int num = recipePage * RingMenuRecipes.Count + i;
-			if (num < actualRecipes.Count)
+			int recipeIndex = recipePage * RingMenuRecipes.Count + i;
+			if (recipeIndex < actualRecipes.Count)
 			{
-				RingMenuRecipes[i].Initialize(actualRecipes[num], _dropArea, true, null, false);
+				RingMenuRecipes[i].Initialize(actualRecipes[recipeIndex], _dropArea, true, null, false);
 			}
 			else
 			{
@@ -188,9 +188,9 @@ public class GUIRingMenu : GUIBase
 	{
 		int availableSlots = ProductionManager.GetAvailableSlots(GameManager.SelectedBuilding);
 		// Set when upgrade buttons are hidden, so no slot becomes the upgrade button.
-		bool flag = _hideUpgradeBtns;
+		bool upgradeSlotTaken = _hideUpgradeBtns;
 		// Only the first production plays the countdown sound.
-		bool flag3 = false;
+		bool firstProductionShown = false;
 		// All slots start Empty so slots not covered below stay Empty for
 		// UpdateEmptyProductionSlots.
 		ClearProductionSlots();
@@ -203,28 +203,28 @@ public class GUIRingMenu : GUIBase
 				if (actualProductions[i].ID > 0 && rememberProductionSlotPosition.ContainsKey(actualProductions[i].ID))
 				{
 					RingMenuProductions[rememberProductionSlotPosition[actualProductions[i].ID]].Initialize(actualProductions[i]);
-					RingMenuProductions[rememberProductionSlotPosition[actualProductions[i].ID]].PlaySoundCountDown = !flag3;
+					RingMenuProductions[rememberProductionSlotPosition[actualProductions[i].ID]].PlaySoundCountDown = !firstProductionShown;
 				}
 				else
 				{
 					RingMenuProductions[i].Initialize(actualProductions[i]);
-					RingMenuProductions[i].PlaySoundCountDown = !flag3;
+					RingMenuProductions[i].PlaySoundCountDown = !firstProductionShown;
 					if (actualProductions[i].ID > 0)
 					{
 						rememberProductionSlotPosition.Add(actualProductions[i].ID, i);
 					}
 				}
-				flag3 = true;
+				firstProductionShown = true;
 			}
 			else if (i >= availableSlots)
 			{
 				// At most one slot past the available count shows the upgrade button, and only
 				// when an upgrade exists.
 				UpgradeManager.Upgrade upgrade = UpgradeManager.GetUpgrade(GameManager.SelectedBuilding.Data.ID.Value);
-				if (upgrade != null && !flag)
+				if (upgrade != null && !upgradeSlotTaken)
 				{
 					RingMenuProductions[i].Initialize(GUIRingMenuProduction.GUIRingMenuProductionState.Upgrade);
-					flag = true;
+					upgradeSlotTaken = true;
 				}
 				else
 				{
