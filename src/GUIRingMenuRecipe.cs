@@ -105,7 +105,7 @@ public class GUIRingMenuRecipe : UIDragDropItem
     {
         get
         {
-            return this.Data.Ingredients.TrueForAll(obj => ProductionManager.Items.Find(obj2 => ((obj2.ID == obj.ID) && (obj2.Amount > 0))) != null);
+            return this.Data.Ingredients.TrueForAll(ingredient => ProductionManager.Items.Find(item => ((item.ID == ingredient.ID) && (item.Amount > 0))) != null);
         }
     }
 
