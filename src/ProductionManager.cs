@@ -532,7 +532,7 @@ public class ProductionManager : MonoBehaviour
 				var isLastIngredientItem = recipe.Ingredients.Find(IsLastAgricultureItem);
 				if (isLastIngredientItem != null)
 				{
-					var fieldToMoveTo = BuildingManager.Buildings.Find(obj => obj is BuildingField && Productions.FindAll(obj2 => obj2.BuildingID == obj.Data.ID.Value).Count < 4);
+					var fieldToMoveTo = BuildingManager.Buildings.Find(obj => obj is BuildingField && Productions.FindAll(production => production.BuildingID == obj.Data.ID.Value).Count < 4);
 					((GUILastItem)GameManager.GetGUIElement(typeof(GUILastItem))).Initialize(isLastIngredientItem, fieldToMoveTo, recipe);
 				}
 				else
@@ -554,7 +554,7 @@ public class ProductionManager : MonoBehaviour
 				var isLastIngredientItem = recipe.Ingredients.Find(IsLastAgricultureItem);
 				if (isLastIngredientItem != null)
 				{
-					var fieldToMoveTo = BuildingManager.Buildings.Find(obj => obj is BuildingField && Productions.FindAll(obj2 => obj2.BuildingID == obj.Data.ID.Value).Count < 4);
+					var fieldToMoveTo = BuildingManager.Buildings.Find(obj => obj is BuildingField && Productions.FindAll(production => production.BuildingID == obj.Data.ID.Value).Count < 4);
 					((GUILastItem)GameManager.GetGUIElement(typeof(GUILastItem))).Initialize(isLastIngredientItem, fieldToMoveTo, recipe);
 				}
 				else
