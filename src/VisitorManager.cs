@@ -207,41 +207,41 @@ public class VisitorManager : MonoBehaviour
     {
         if (hide)
         {
-            foreach (BuildingCharacter obj in activeCharacter)
-                if (obj != null)
-                    obj.Hide(true);
+            foreach (BuildingCharacter visitor in activeCharacter)
+                if (visitor != null)
+                    visitor.Hide(true);
 
-            foreach (BuildingCharacter obj in activeConfettiCharacter)
-                if (obj != null)
-                    obj.Hide(true);
+            foreach (BuildingCharacter visitor in activeConfettiCharacter)
+                if (visitor != null)
+                    visitor.Hide(true);
 
-            foreach (BuildingCharacter obj in activeCircusVisitorEntering)
-                if (obj != null)
-                    obj.Hide(true);
+            foreach (BuildingCharacter visitor in activeCircusVisitorEntering)
+                if (visitor != null)
+                    visitor.Hide(true);
 
-            foreach (BuildingCharacter obj in activeCircusVisitorLeaving)
-                if (obj != null)
-                    obj.Hide(true);
+            foreach (BuildingCharacter visitor in activeCircusVisitorLeaving)
+                if (visitor != null)
+                    visitor.Hide(true);
 
             instance.allHidden = true;
         }
         if (!hide)
         {
-            foreach (BuildingCharacter obj in activeCharacter)
-                if (obj != null)
-                    obj.Hide(false);
+            foreach (BuildingCharacter visitor in activeCharacter)
+                if (visitor != null)
+                    visitor.Hide(false);
 
-            foreach (BuildingCharacter obj in activeConfettiCharacter)
-                if (obj != null)
-                    obj.Hide(false);
+            foreach (BuildingCharacter visitor in activeConfettiCharacter)
+                if (visitor != null)
+                    visitor.Hide(false);
 
-            foreach (BuildingCharacter obj in activeCircusVisitorEntering)
-                if (obj != null)
-                    obj.Hide(false);
+            foreach (BuildingCharacter visitor in activeCircusVisitorEntering)
+                if (visitor != null)
+                    visitor.Hide(false);
 
-            foreach (BuildingCharacter obj in activeCircusVisitorLeaving)
-                if (obj != null)
-                    obj.Hide(false);
+            foreach (BuildingCharacter visitor in activeCircusVisitorLeaving)
+                if (visitor != null)
+                    visitor.Hide(false);
 
             instance.allHidden = false;
         }
@@ -301,14 +301,14 @@ public class VisitorManager : MonoBehaviour
     public void SetConfettiVisitorActive(bool active)
     {
         if (!active)
-            foreach (BuildingCharacter obj in activeConfettiCharacter)
-                if (obj != null)
-                    obj.Hide(true);
+            foreach (BuildingCharacter visitor in activeConfettiCharacter)
+                if (visitor != null)
+                    visitor.Hide(true);
 
         if (active)
-            foreach (BuildingCharacter obj in activeConfettiCharacter)
-                if (obj != null)
-                    obj.Hide(false);
+            foreach (BuildingCharacter visitor in activeConfettiCharacter)
+                if (visitor != null)
+                    visitor.Hide(false);
     }
 
     /// <summary>
