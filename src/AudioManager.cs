@@ -326,22 +326,22 @@ public class AudioManager : MonoBehaviour
     /// <returns>id to fade out something og to fade to something different</returns>
     public static int FadeInMusic(AudioClip audioClip, float volumeModification = 1.0f)
     {
-        AudioSource as2 = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource)) as AudioSource;
-        as2.clip = audioClip;
-        as2.loop = true;
-        as2.volume = 0;
-        as2.priority = 0;
-        as2.Play();
-        AudioManagerSource ms2 = new AudioManagerSource();
-        ms2.Id = Instance.newId;
-        ms2.Source = as2;
+        AudioSource audioSource = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
+        audioSource.clip = audioClip;
+        audioSource.loop = true;
+        audioSource.volume = 0;
+        audioSource.priority = 0;
+        audioSource.Play();
+        AudioManagerSource musicSource = new AudioManagerSource();
+        musicSource.Id = Instance.newId;
+        musicSource.Source = audioSource;
         // While music is off the source is disabled like the other music sources and keeps its target.
-        ms2.VolumeValue = volumeModification * volumeMusic * Instance.musicMasterVolumeFactor;
-        as2.enabled = musicActive;
-        ms2.DestroyAfterFading = false;
-        Instance.audioManagerMusicSources.Add(ms2);
+        musicSource.VolumeValue = volumeModification * volumeMusic * Instance.musicMasterVolumeFactor;
+        audioSource.enabled = musicActive;
+        musicSource.DestroyAfterFading = false;
+        Instance.audioManagerMusicSources.Add(musicSource);
         Instance.newId++;
-        return ms2.Id;
+        return musicSource.Id;
     }
 
     public static void FadeOutMusic(int id)
@@ -502,17 +502,17 @@ public class AudioManager : MonoBehaviour
         Instance.CleanSoundAudioSources();
         if (soundActive)
         {
-            AudioSource as2 = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
-            as2.priority = 1;
-            as2.clip = audioClip;
-            as2.loop = loop;
-            as2.volume = volumeModificator * volumeSound;
+            AudioSource audioSource = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
+            audioSource.priority = 1;
+            audioSource.clip = audioClip;
+            audioSource.loop = loop;
+            audioSource.volume = volumeModificator * volumeSound;
             
-            as2.Play();
+            audioSource.Play();
             // One second of margin past the clip length before the component is removed.
             if (!loop)
-                Destroy(as2, audioClip.length + 1);
-            Instance.soundAudioSources.Add(as2);
+                Destroy(audioSource, audioClip.length + 1);
+            Instance.soundAudioSources.Add(audioSource);
         }
     }
     public void PlaySoundEffect(AudioClip audioClip)
@@ -540,16 +540,16 @@ public class AudioManager : MonoBehaviour
 
         if (soundActive)
         {
-            AudioSource as2 = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
-            as2.priority = 1;
-            as2.clip = audioClip;
-            as2.loop = loop;
-            as2.volume = volumeModificator * volumeSound;
+            AudioSource audioSource = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
+            audioSource.priority = 1;
+            audioSource.clip = audioClip;
+            audioSource.loop = loop;
+            audioSource.volume = volumeModificator * volumeSound;
 
-            as2.Play();
+            audioSource.Play();
             if (!loop)
-                Destroy(as2, audioClip.length + 1);
-            Instance.soundAudioSources.Add(as2);
+                Destroy(audioSource, audioClip.length + 1);
+            Instance.soundAudioSources.Add(audioSource);
         }
     }
 
@@ -584,15 +584,15 @@ public class AudioManager : MonoBehaviour
         Instance.CleanSoundAudioSources();
         if (soundActive)
         {
-            AudioSource as2 = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
-            as2.priority = 1;
-            as2.clip = audioClip;
-            as2.loop = loop;
-            as2.volume = volumeModificator * volumeSound;
-            as2.PlayDelayed(delay);
+            AudioSource audioSource = (AudioSource)Instance.gameObject.AddComponent(typeof(AudioSource));
+            audioSource.priority = 1;
+            audioSource.clip = audioClip;
+            audioSource.loop = loop;
+            audioSource.volume = volumeModificator * volumeSound;
+            audioSource.PlayDelayed(delay);
             if (!loop)
-                Destroy(as2, delay + audioClip.length + 1);
-            Instance.soundAudioSources.Add(as2);
+                Destroy(audioSource, delay + audioClip.length + 1);
+            Instance.soundAudioSources.Add(audioSource);
         }
     }
 
@@ -659,15 +659,15 @@ public class AudioManager : MonoBehaviour
     {
         {
             List<AudioSource> audioSourcesToRemove = new List<AudioSource>();
-            foreach (AudioSource pos in soundAudioSources)
+            foreach (AudioSource audioSource in soundAudioSources)
             {
-                if (pos == null || pos.clip == null)
-                    audioSourcesToRemove.Add(pos);
+                if (audioSource == null || audioSource.clip == null)
+                    audioSourcesToRemove.Add(audioSource);
             }
-            foreach (AudioSource pos in audioSourcesToRemove)
+            foreach (AudioSource audioSource in audioSourcesToRemove)
             {
-                if (soundAudioSources.Contains(pos))
-                    soundAudioSources.Remove(pos);
+                if (soundAudioSources.Contains(audioSource))
+                    soundAudioSources.Remove(audioSource);
             }
         }
     }
