@@ -370,20 +370,20 @@ public class SpecialOfferManager : MonoBehaviour
         for (int i = 0; i < gifts.Count; i++)
         {
             int giftID = gifts[i];
-            BuildingGift component = ActualGifts.Find(obj => obj.GiftID == giftID);
-            bool flag = component == null;
-            if (flag)
+            BuildingGift gift = ActualGifts.Find(obj => obj.GiftID == giftID);
+            bool isNewGift = gift == null;
+            if (isNewGift)
             {
-                component = UnityEngine.Object.Instantiate<GameObject>(Instance.giftPrefab.gameObject).GetComponent<BuildingGift>();
-                component.GiftID = giftID;
-                component.transform.parent = Instance.giftTransformParent;
-                ActualGifts.Add(component);
+                gift = UnityEngine.Object.Instantiate<GameObject>(Instance.giftPrefab.gameObject).GetComponent<BuildingGift>();
+                gift.GiftID = giftID;
+                gift.transform.parent = Instance.giftTransformParent;
+                ActualGifts.Add(gift);
             }
-            component.transform.localPosition = new Vector3((float) i, 0f, 0f);
-            if (flag)
+            gift.transform.localPosition = new Vector3((float) i, 0f, 0f);
+            if (isNewGift)
             {
-                UnityEngine.Object.Instantiate<GameObject>(Instance.particleGiftSpawn, component.transform.position, Quaternion.identity);
-                CameraController.CenterOnPoint((Vector2) component.transform.position, 1f);
+                UnityEngine.Object.Instantiate<GameObject>(Instance.particleGiftSpawn, gift.transform.position, Quaternion.identity);
+                CameraController.CenterOnPoint((Vector2) gift.transform.position, 1f);
             }
         }
     }
