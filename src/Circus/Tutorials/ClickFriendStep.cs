@@ -23,7 +23,7 @@ namespace Circus.Tutorials
       if (GameManager.GetGUIElement<GUIRelations>().RelationsElements.Count <= this.Number || this.Number < 0)
         return;
       GUIRelationsElement relationsElement = GameManager.GetGUIElement<GUIRelations>().RelationsElements[this.Number];
-      if ((UnityEngine.Object) relationsElement == (UnityEngine.Object) null)
+      if (relationsElement == null)
         return;
       GameManager.GetGUIElement<GUIRelations>().RelationsElements.ForEach((Action<GUIRelationsElement>) (i =>
       {
