@@ -24,7 +24,7 @@ namespace Circus.Tutorials
         return;
       Building building = BuildingManager.Buildings.Find((Predicate<Building>) (b => b.Data.Type == this.Id));
       BuildingStable buildingStable = building as BuildingStable;
-      if ((UnityEngine.Object) buildingStable == (UnityEngine.Object) null)
+      if (buildingStable == null)
         return;
       if (GameManager.Player.ID % 2 == 0)
       {
@@ -45,7 +45,7 @@ namespace Circus.Tutorials
     {
       Building building = BuildingManager.Buildings.Find((Predicate<Building>) (b => b.Data.Type == this.Id));
       BuildingStable buildingStable = building as BuildingStable;
-      if ((UnityEngine.Object) buildingStable == (UnityEngine.Object) null)
+      if (buildingStable == null)
         return false;
       CircusCharacterModel characterModel = CircusCharacterManager.FindCharacterModel(buildingStable.AnimalViewId);
       if (characterModel == null)
@@ -55,7 +55,7 @@ namespace Circus.Tutorials
         case AnimalCondition.ConditionType.HasAnimal:
           // The building is already known to be non-null at this point, so only the construction
           // flag decides.
-          return (UnityEngine.Object) building != (UnityEngine.Object) null && !building.UnderConstruction;
+          return building != null && !building.UnderConstruction;
         case AnimalCondition.ConditionType.CanTrainAnimal:
           return characterModel.TrainingValue >= characterModel.TrainingValueRequired;
         case AnimalCondition.ConditionType.InTraining:
