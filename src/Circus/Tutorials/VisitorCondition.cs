@@ -18,7 +18,7 @@ namespace Circus.Tutorials
     /// </summary>
     internal override bool CheckCondition()
     {
-      bool flag;
+      bool isActive;
       switch (this.Condition)
       {
         case VisitorCondition.ConditionType.HasVisitors:
@@ -30,18 +30,18 @@ namespace Circus.Tutorials
           // counts as false rather than throwing.
           try
           {
-            flag = VisitorManager.activeCharacter[this.Value].gameObject.activeSelf;
+            isActive = VisitorManager.activeCharacter[this.Value].gameObject.activeSelf;
             break;
           }
           catch
           {
-            flag = false;
+            isActive = false;
             break;
           }
         default:
           throw new ArgumentOutOfRangeException();
       }
-      return flag;
+      return isActive;
     }
 
     internal enum ConditionType
