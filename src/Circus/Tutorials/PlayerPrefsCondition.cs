@@ -52,7 +52,7 @@ namespace Circus.Tutorials
           switch (this.VariableType)
           {
             case PlayerPrefsCondition.PlayerPrefType.Float:
-              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) < (double) float.Parse(this.ExpectedValue);
+              return PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) < float.Parse(this.ExpectedValue);
             case PlayerPrefsCondition.PlayerPrefType.String:
               throw new NotSupportedException();
             case PlayerPrefsCondition.PlayerPrefType.Int:
@@ -63,7 +63,7 @@ namespace Circus.Tutorials
           switch (this.VariableType)
           {
             case PlayerPrefsCondition.PlayerPrefType.Float:
-              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) > (double) float.Parse(this.ExpectedValue);
+              return PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) > float.Parse(this.ExpectedValue);
             case PlayerPrefsCondition.PlayerPrefType.String:
               throw new NotSupportedException();
             case PlayerPrefsCondition.PlayerPrefType.Int:
@@ -87,7 +87,7 @@ namespace Circus.Tutorials
           switch (this.VariableType)
           {
             case PlayerPrefsCondition.PlayerPrefType.Float:
-              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) <= (double) float.Parse(this.ExpectedValue);
+              return PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) <= float.Parse(this.ExpectedValue);
             case PlayerPrefsCondition.PlayerPrefType.String:
               throw new NotSupportedException();
             case PlayerPrefsCondition.PlayerPrefType.Int:
@@ -99,7 +99,7 @@ namespace Circus.Tutorials
           {
             case PlayerPrefsCondition.PlayerPrefType.Float:
               // A missing key falls back to DefaultValue, as in the other comparisons.
-              return (double) PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) >= (double) float.Parse(this.ExpectedValue);
+              return PlayerPrefs.GetFloat(key, float.Parse(this.DefaultValue)) >= float.Parse(this.ExpectedValue);
             case PlayerPrefsCondition.PlayerPrefType.String:
               throw new NotSupportedException();
             case PlayerPrefsCondition.PlayerPrefType.Int:
