@@ -133,13 +133,13 @@ public class GUICircusOverview : GUIBase {
 		}
 
 		var actorsOfThisTypeIndex = actorsOfThisTypeIndexCounter;
-		var not = 0;
+		var notOwnedCount = 0;
 		var tabTwoNotification = false;
 		// Remaining slots show the selected actor as not yet owned; each slot's returned flag
 		// becomes the next slot's "last entry was available" input.
 		for (int i = actorsOfThisTypeIndex; i < this.actorSlots.Count; i++)
 		{
-			tabTwoNotification = this.actorSlots[i].Initialize(selectedActor, false, actorsOfThisTypeIndexCounter, not++, tabTwoNotification);
+			tabTwoNotification = this.actorSlots[i].Initialize(selectedActor, false, actorsOfThisTypeIndexCounter, notOwnedCount++, tabTwoNotification);
             actorsOfThisTypeIndexCounter++;
 		}
     }
