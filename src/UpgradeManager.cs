@@ -153,11 +153,11 @@ public class UpgradeManager : MonoBehaviour
 	{
 		// Replaces the entry for the same building, or adds a new one, so there is at most one
 		// upgrade per building.
-		int temp = instance.upgrades.FindIndex(obj => obj.BuildingID == upgrade.BuildingID);
+		int existingIndex = instance.upgrades.FindIndex(obj => obj.BuildingID == upgrade.BuildingID);
 
-		if (temp >= 0 && temp < instance.upgrades.Count)
+		if (existingIndex >= 0 && existingIndex < instance.upgrades.Count)
 		{
-			instance.upgrades[temp] = upgrade;
+			instance.upgrades[existingIndex] = upgrade;
 		}
 		else
 		{
