@@ -54,9 +54,7 @@ namespace Characters.Balloons
         {
             // The building with buildingId must exist, or .transform is read on a missing result.
             GameManager.LastSelectedTransform = BuildingManager.GetBuilding(buildingId).transform;
-            IEnumerator instanceSpawnBalloons = _instance.InstanceSpawnBalloons(position, balloonData, buildingId);
-
-            _instance.StartCoroutine(instanceSpawnBalloons);
+            _instance.StartCoroutine(_instance.InstanceSpawnBalloons(position, balloonData, buildingId));
         }
 
         private static void SubscribeView(BalloonView view)
@@ -120,7 +118,7 @@ namespace Characters.Balloons
             MinigameActive = true;
 
             //spawn extra particles...
-            _happyParticleSystem = (ParticleSystem)Instantiate(
+            _happyParticleSystem = Instantiate(
                 _instance._heartParticleSystem,
                 position,
                 Quaternion.Euler(new Vector3(270, 0, 0))
@@ -141,48 +139,48 @@ namespace Characters.Balloons
             _viewModelDic = new System.Collections.Generic.Dictionary<BalloonView, BalloonModel>();
 
             var firstBalloon = UnityEngine.Random.Range(0, _instance._balloonViewPrefabs.Length);
-            var i = 0;
+            var offset = 0;
             _balloonsleft = 0;
-            foreach (JsonObject b in balloonData)
+            foreach (JsonObject balloon in balloonData)
             {
                 // Instantiate a Balloon
-                var v = _instance._balloonViewPrefabs;
-                // i stays 0, so each balloon takes the next prefab in order from a random start.
+                var prefabs = _instance._balloonViewPrefabs;
+                // offset stays 0, so each balloon takes the next prefab in order from a random start.
                 // For example, with 3 prefabs and a start of 2, the order is 2, 0, 1, 2. The
                 // prefab array must not be empty, or the modulo divides by zero.
-                var c = Instantiate(v[(firstBalloon++ + i) % _instance._balloonViewPrefabs.Length], position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), 0.2f, UnityEngine.Random.Range(-0.5f, 0.5f)), Quaternion.identity);
+                var view = Instantiate(prefabs[(firstBalloon++ + offset) % _instance._balloonViewPrefabs.Length], position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), 0.2f, UnityEngine.Random.Range(-0.5f, 0.5f)), Quaternion.identity);
 
                 // Set the parameters for the view
-                if (c == null)
+                if (view == null)
                     continue;
                 
                 // Balloons fly for five seconds less than the server's timelimit, so a timelimit
                 // of 30 gives 25 seconds. A missing "timelimit" makes .Value throw.
-                c.StartBalloon((float) b.GetDouble("timelimit").Value - 5);
-                c.CanClick = false;
+                view.StartBalloon((float) balloon.GetDouble("timelimit").Value - 5);
+                view.CanClick = false;
 
-                SubscribeView(c);
+                SubscribeView(view);
 
                 // Create the corresponding model and store it
                 BalloonModel balloonModel = null;
 
                 // A type other than money, item or points leaves the model null. The view is still
                 // stored and counted, and the hint handlers only unpause it.
-                if (String.Equals(b.GetString("type"), "money"))
+                if (String.Equals(balloon.GetString("type"), "money"))
                 {
-                    balloonModel = new MoneyBalloonModel(b.GetInt("amount").Value, b.GetInt("bonusID").Value, buildingId);
+                    balloonModel = new MoneyBalloonModel(balloon.GetInt("amount").Value, balloon.GetInt("bonusID").Value, buildingId);
                 }
-                else if (String.Equals(b.GetString("type"), "item"))
+                else if (String.Equals(balloon.GetString("type"), "item"))
                 {
-                    balloonModel = new ItemBalloonModel(b.GetInt("typeID").Value, b.GetInt("bonusID").Value, buildingId, b.GetInt("amount").Value);
+                    balloonModel = new ItemBalloonModel(balloon.GetInt("typeID").Value, balloon.GetInt("bonusID").Value, buildingId, balloon.GetInt("amount").Value);
                 }
-                else if (String.Equals(b.GetString("type"), "points"))
+                else if (String.Equals(balloon.GetString("type"), "points"))
                 {
-                    balloonModel = new PointBalloonModel(b.GetInt("bonusID").Value, buildingId, b.GetInt("amount").Value);
+                    balloonModel = new PointBalloonModel(balloon.GetInt("bonusID").Value, buildingId, balloon.GetInt("amount").Value);
                 }
                 
 
-                _viewModelDic.Add(c, balloonModel);
+                _viewModelDic.Add(view, balloonModel);
                 _balloonsleft++;
             }
 
