@@ -159,7 +159,7 @@ public class WholesaleCustomerManager : MonoBehaviour
         ProductionManager.Item lastAgricultureItem = RequestedItems.Find(ProductionManager.IsLastAgricultureItem);
         if(lastAgricultureItem != null)
         {
-            GameManager.GetGUIElement<GUILastItem>().Initialize(lastAgricultureItem, BuildingManager.Buildings.Find(obj => obj is BuildingField && ProductionManager.Productions.FindAll(obj2 => obj2.BuildingID == obj.Data.ID.Value).Count < 4));
+            GameManager.GetGUIElement<GUILastItem>().Initialize(lastAgricultureItem, BuildingManager.Buildings.Find(obj => obj is BuildingField && ProductionManager.Productions.FindAll(production => production.BuildingID == obj.Data.ID.Value).Count < 4));
         }
         else
         {
