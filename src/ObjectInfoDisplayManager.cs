@@ -299,12 +299,11 @@ public class ObjectInfoDisplayManager : MonoBehaviour
     // targets the confetti fountain.
     if (amount >= 9)
     {
-      int amount1 = amount / 3;
-      int num1 = amount % 3;
-      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, amount1, "particle_circle", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
-      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, amount1, "particle_star", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
-      int num2 = amount1 + num1;
-      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, num2, "particle_trapezium", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
+      int perShape = amount / 3;
+      int remainder = amount % 3;
+      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, perShape, "particle_circle", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
+      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, perShape, "particle_star", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
+      ObjectInfoDisplayManager.CreateFlyingDisplay(fromTransform ?? GameManager.CameraFrontObject, perShape + remainder, "particle_trapezium", ObjectInfoDisplayManager.FlyingDisplayType.Confetti, spriteSize);
     }
     else
     {
@@ -339,7 +338,7 @@ public class ObjectInfoDisplayManager : MonoBehaviour
       amount /= 2;
     else if (amount > 25)
       amount = 25;
-    float num = initialDelay;
+    float baseDelay = initialDelay;
     for (int index = 0; index < amount; ++index)
     {
       UIObjectInfoDisplay infoDisplay = UIObjectInfoDisplay.CreateNewInfoDisplay(ObjectInfoDisplayManager.instance.flyingDisplayPrefab, transformObjectStart, fromTransformIsUIElement);
@@ -358,7 +357,7 @@ public class ObjectInfoDisplayManager : MonoBehaviour
       // Each icon first moves by a random offset: x and z in [-1.5, 1.5], y in [-0.5, 1.0]. Its
       // start time is the initial delay plus up to 0.5 seconds, which scatters the icons before
       // they fly to the target.
-      infoDisplay.SetMoveAction(new Vector3(-1.5f + UnityEngine.Random.value * 3f, -0.5f + UnityEngine.Random.value * 1.5f, -1.5f + UnityEngine.Random.value * 3f), num + UnityEngine.Random.value * 0.5f);
+      infoDisplay.SetMoveAction(new Vector3(-1.5f + UnityEngine.Random.value * 3f, -0.5f + UnityEngine.Random.value * 1.5f, -1.5f + UnityEngine.Random.value * 3f), baseDelay + UnityEngine.Random.value * 0.5f);
       if (afterEventDelegate != null)
         component.AddOnFinished(afterEventDelegate);
     }
@@ -383,47 +382,47 @@ public class ObjectInfoDisplayManager : MonoBehaviour
       amount = 25;
     // Exp is the fallback target. With Other and no emptyDisplay, icons fly to the experience
     // counter.
-    Transform transform1 = ObjectInfoDisplayManager.instance.expFlyingTo;
-    float num1 = 0.0f;
+    Transform target = ObjectInfoDisplayManager.instance.expFlyingTo;
+    float baseDelay = 0.0f;
     // Each type sets a base start delay in seconds, before the random 0 to 0.5 seconds is added.
     // Exp starts first at 0.1, then Money at 0.4, then Confetti at 0.5, then products, visitors
     // and Other at 0.7, and Diamonds last at 1.0.
     switch (flyingDisplayType)
     {
       case ObjectInfoDisplayManager.FlyingDisplayType.Exp:
-        transform1 = ObjectInfoDisplayManager.instance.expFlyingTo;
-        num1 = 0.1f;
+        target = ObjectInfoDisplayManager.instance.expFlyingTo;
+        baseDelay = 0.1f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.Money:
-        transform1 = ObjectInfoDisplayManager.instance.moneyFlyingTo;
-        num1 = 0.4f;
+        target = ObjectInfoDisplayManager.instance.moneyFlyingTo;
+        baseDelay = 0.4f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.Diamonds:
-        transform1 = ObjectInfoDisplayManager.instance.diamondFlyingTo;
-        num1 = 1f;
+        target = ObjectInfoDisplayManager.instance.diamondFlyingTo;
+        baseDelay = 1f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.SiloProduct:
         // The silo, shelter and confetti fountain cases need those buildings to exist. Their
         // static references are read without a check.
-        transform1 = BuildingStorage.Silo.InterfacePositionInfoDisplay.transform;
-        num1 = 0.7f;
+        target = BuildingStorage.Silo.InterfacePositionInfoDisplay.transform;
+        baseDelay = 0.7f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.ShelterProduct:
-        transform1 = BuildingStorage.Shelter.InterfacePositionInfoDisplay.transform;
-        num1 = 0.7f;
+        target = BuildingStorage.Shelter.InterfacePositionInfoDisplay.transform;
+        baseDelay = 0.7f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.Visitor:
-        transform1 = ObjectInfoDisplayManager.instance.visitorFlyingTo;
-        num1 = 0.7f;
+        target = ObjectInfoDisplayManager.instance.visitorFlyingTo;
+        baseDelay = 0.7f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.Confetti:
-        transform1 = BuildingConfettiFountain.Instance.InterfacePositionInfoDisplay.transform;
-        num1 = 0.5f;
+        target = BuildingConfettiFountain.Instance.InterfacePositionInfoDisplay.transform;
+        baseDelay = 0.5f;
         break;
       case ObjectInfoDisplayManager.FlyingDisplayType.Other:
-        if ((bool) (UnityEngine.Object) emptyDisplay)
-          transform1 = emptyDisplay.transform;
-        num1 = 0.7f;
+        if (emptyDisplay)
+          target = emptyDisplay.transform;
+        baseDelay = 0.7f;
         break;
       default:
         // Any value outside the enum throws. New FlyingDisplayType members need a case here.
@@ -438,8 +437,8 @@ public class ObjectInfoDisplayManager : MonoBehaviour
       infoDisplay.InfoDisplaySprite.height = (int) spriteSize.y;
       infoDisplay.InfoDisplaySprite.depth = -20;
       TweenTransform component = infoDisplay.GetComponent<TweenTransform>();
-      component.to = transform1;
-      infoDisplay.SetMoveAction(new Vector3(-1.5f + UnityEngine.Random.value * 3f, -0.5f + UnityEngine.Random.value * 1.5f, -1.5f + UnityEngine.Random.value * 3f), num1 + UnityEngine.Random.value * 0.5f);
+      component.to = target;
+      infoDisplay.SetMoveAction(new Vector3(-1.5f + UnityEngine.Random.value * 3f, -0.5f + UnityEngine.Random.value * 1.5f, -1.5f + UnityEngine.Random.value * 3f), baseDelay + UnityEngine.Random.value * 0.5f);
       // When each icon arrives, the target building's "PlayTween" is called through NGUI's
       // EventDelegate by method name, once per icon. For the Other type, goToBuilding is used as
       // given, with no null check.
@@ -453,8 +452,8 @@ public class ObjectInfoDisplayManager : MonoBehaviour
       {
         // Each confetti icon is tinted with one of three random colours, chosen separately from
         // its shape.
-        int num3 = UnityEngine.Random.Range(0, 3);
-        infoDisplay.InfoDisplaySprite.color = num3 == 0 ? ColorConverter.HexToColor("#d61751") : (num3 == 1 ? ColorConverter.HexToColor("#14e1ee") : ColorConverter.HexToColor("#f6c43a"));
+        int colorIndex = UnityEngine.Random.Range(0, 3);
+        infoDisplay.InfoDisplaySprite.color = colorIndex == 0 ? ColorConverter.HexToColor("#d61751") : (colorIndex == 1 ? ColorConverter.HexToColor("#14e1ee") : ColorConverter.HexToColor("#f6c43a"));
         component.AddOnFinished(new EventDelegate((MonoBehaviour) BuildingConfettiFountain.Instance, "PlayTween"));
       }
     }
@@ -515,7 +514,7 @@ public class ObjectInfoDisplayManager : MonoBehaviour
     // A child named "PINTransform" gives the pin a custom anchor. In that case the pin is
     // bottom-pivoted and nailed to that anchor. Callers that pass ignorePINTransform (sleep and
     // dolphin show) always anchor to the object itself.
-    if (!ignorePINTransform && (UnityEngine.Object) transformObject.Find("PINTransform") != (UnityEngine.Object) null)
+    if (!ignorePINTransform && transformObject.Find("PINTransform") != null)
     {
       uiObjectInfoDisplay = UIObjectInfoDisplay.CreateNewInfoDisplay(display, transformObject.Find("PINTransform"), prio: prio);
       uiObjectInfoDisplay.GetComponent<UIWidget>().pivot = UIWidget.Pivot.Bottom;
