@@ -282,32 +282,32 @@ public class GUIDolphinShow : GUIBase
         {
             // The delivered fill spans 2 to 266 pixels. With 3 of 10 delivered, 2 + 264 × 0.3 =
             // 81.
-            float num = (float)DolphinShowManager.Instance.ItemNeededADeliverCount / (float)DolphinShowManager.Instance.ItemNeededA.Amount;
-            this.barA_FillC.rightAnchor.absolute = (int)(2f + 264f * num);
+            float deliveredShareA = (float)DolphinShowManager.Instance.ItemNeededADeliverCount / (float)DolphinShowManager.Instance.ItemNeededA.Amount;
+            this.barA_FillC.rightAnchor.absolute = (int)(2f + 264f * deliveredShareA);
             // Stock fill is stock divided by what is still needed, capped at 1, scaled to the
             // width left after the delivered fill. With stock 4, 7 still needed and a delivered
             // edge at 81, 183 × 4/7 gives 104.
-            float num2 = (float)this.itemA_InStock / (float)(DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount);
-            num2 = ((num2 <= 1f) ? num2 : 1f);
+            float stockFillA = (float)this.itemA_InStock / (float)(DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount);
+            stockFillA = ((stockFillA <= 1f) ? stockFillA : 1f);
             this.barA_FillA.leftAnchor.absolute = -1;
-            this.barA_FillA.rightAnchor.absolute = (int)((float)(264 - this.barA_FillC.rightAnchor.absolute) * num2);
+            this.barA_FillA.rightAnchor.absolute = (int)((float)(264 - this.barA_FillC.rightAnchor.absolute) * stockFillA);
             // The most that can be queued is the smaller of the remaining need and the stock.
-            int num3 = (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount >= this.itemA_InStock) ? this.itemA_InStock : (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount);
+            int maxQueueA = (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount >= this.itemA_InStock) ? this.itemA_InStock : (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount);
             // With nothing to queue, for example zero or negative stock, both fills collapse and
             // the label reads "+ 0/0".
-            if (num3 > 0)
+            if (maxQueueA > 0)
             {
                 // The queued fill is a share of the stock fill. Queuing 2 of 4 covers half of it.
-                float num4 = (float)this.itemA_AddedAmount / (float)num3;
-                num4 = ((num4 <= 1f) ? num4 : 1f);
+                float queuedFillA = (float)this.itemA_AddedAmount / (float)maxQueueA;
+                queuedFillA = ((queuedFillA <= 1f) ? queuedFillA : 1f);
                 this.barA_FillB.leftAnchor.absolute = -1;
-                this.barA_FillB.rightAnchor.absolute = (int)((float)this.barA_FillA.rightAnchor.absolute * num4);
+                this.barA_FillB.rightAnchor.absolute = (int)((float)this.barA_FillA.rightAnchor.absolute * queuedFillA);
                 this.labelTooltipA.text = string.Concat(new object[]
                 {
                     "+",
                     this.itemA_AddedAmount,
                     "/",
-                    num3,
+                    maxQueueA,
                     " ",
                     TranslationManager.GetTranslation("popup_dolphinShowInStock")
                 });
@@ -333,25 +333,25 @@ public class GUIDolphinShow : GUIBase
         }
         else
         {
-            float num5 = (float)DolphinShowManager.Instance.ItemNeededBDeliverCount / (float)DolphinShowManager.Instance.ItemNeededB.Amount;
-            this.barB_FillC.rightAnchor.absolute = (int)(2f + 264f * num5);
-            float num6 = (float)this.itemB_InStock / (float)(DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount);
-            num6 = ((num6 <= 1f) ? num6 : 1f);
+            float deliveredShareB = (float)DolphinShowManager.Instance.ItemNeededBDeliverCount / (float)DolphinShowManager.Instance.ItemNeededB.Amount;
+            this.barB_FillC.rightAnchor.absolute = (int)(2f + 264f * deliveredShareB);
+            float stockFillB = (float)this.itemB_InStock / (float)(DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount);
+            stockFillB = ((stockFillB <= 1f) ? stockFillB : 1f);
             this.barB_FillA.leftAnchor.absolute = -1;
-            this.barB_FillA.rightAnchor.absolute = (int)((float)(264 - this.barB_FillC.rightAnchor.absolute) * num6);
-            int num7 = (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount >= this.itemB_InStock) ? this.itemB_InStock : (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount);
-            if (num7 > 0)
+            this.barB_FillA.rightAnchor.absolute = (int)((float)(264 - this.barB_FillC.rightAnchor.absolute) * stockFillB);
+            int maxQueueB = (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount >= this.itemB_InStock) ? this.itemB_InStock : (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount);
+            if (maxQueueB > 0)
             {
-                float num8 = (float)this.itemB_AddedAmount / (float)num7;
-                num8 = ((num8 <= 1f) ? num8 : 1f);
+                float queuedFillB = (float)this.itemB_AddedAmount / (float)maxQueueB;
+                queuedFillB = ((queuedFillB <= 1f) ? queuedFillB : 1f);
                 this.barB_FillB.leftAnchor.absolute = -1;
-                this.barB_FillB.rightAnchor.absolute = (int)((float)this.barB_FillA.rightAnchor.absolute * num8);
+                this.barB_FillB.rightAnchor.absolute = (int)((float)this.barB_FillA.rightAnchor.absolute * queuedFillB);
                 this.labelTooltipB.text = string.Concat(new object[]
                 {
                     "+",
                     this.itemB_AddedAmount,
                     "/",
-                    num7,
+                    maxQueueB,
                     " ",
                     TranslationManager.GetTranslation("popup_dolphinShowInStock")
                 });
@@ -492,12 +492,12 @@ public class GUIDolphinShow : GUIBase
         {
             this.tooltipA.transform.position = new UnityEngine.Vector3(this.toolTipALimitRight.position.x, this.tooltipA.transform.position.y, this.tooltipA.transform.position.z);
         }
-        float num = this.toolTipALimitRight.position.x - this.toolTipALimitLeft.position.x;
-        float num2 = this.toolTipALimitRight.position.x - this.tooltipA.transform.position.x;
-        float num3 = 1f - num2 / num;
-        num3 = ((num3 <= 1f) ? num3 : 1f);
-        float num4 = (float)((DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount >= this.itemA_InStock) ? this.itemA_InStock : (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount));
-        this.itemA_AddedAmount = Mathf.CeilToInt(num4 * num3);
+        float trackWidth = this.toolTipALimitRight.position.x - this.toolTipALimitLeft.position.x;
+        float distanceFromRight = this.toolTipALimitRight.position.x - this.tooltipA.transform.position.x;
+        float dragShare = 1f - distanceFromRight / trackWidth;
+        dragShare = ((dragShare <= 1f) ? dragShare : 1f);
+        float maxQueue = (float)((DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount >= this.itemA_InStock) ? this.itemA_InStock : (DolphinShowManager.Instance.ItemNeededA.Amount - DolphinShowManager.Instance.ItemNeededADeliverCount));
+        this.itemA_AddedAmount = Mathf.CeilToInt(maxQueue * dragShare);
         this.ComputeFillBars();
     }
 
@@ -546,12 +546,12 @@ public class GUIDolphinShow : GUIBase
         {
             this.tooltipB.transform.position = new UnityEngine.Vector3(this.toolTipBLimitRight.position.x, this.tooltipB.transform.position.y, this.tooltipB.transform.position.z);
         }
-        float num = this.toolTipBLimitRight.position.x - this.toolTipBLimitLeft.position.x;
-        float num2 = this.toolTipBLimitRight.position.x - this.tooltipB.transform.position.x;
-        float num3 = 1f - num2 / num;
-        num3 = ((num3 <= 1f) ? num3 : 1f);
-        float num4 = (float)((DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount >= this.itemB_InStock) ? this.itemB_InStock : (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount));
-        this.itemB_AddedAmount = Mathf.CeilToInt(num4 * num3);
+        float trackWidth = this.toolTipBLimitRight.position.x - this.toolTipBLimitLeft.position.x;
+        float distanceFromRight = this.toolTipBLimitRight.position.x - this.tooltipB.transform.position.x;
+        float dragShare = 1f - distanceFromRight / trackWidth;
+        dragShare = ((dragShare <= 1f) ? dragShare : 1f);
+        float maxQueue = (float)((DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount >= this.itemB_InStock) ? this.itemB_InStock : (DolphinShowManager.Instance.ItemNeededB.Amount - DolphinShowManager.Instance.ItemNeededBDeliverCount));
+        this.itemB_AddedAmount = Mathf.CeilToInt(maxQueue * dragShare);
         this.ComputeFillBars();
     }
 
