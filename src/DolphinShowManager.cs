@@ -207,12 +207,12 @@ public class DolphinShowManager : MonoBehaviour
         {
             if (i < showVisitors.Count && showVisitors[i] != null)
             {
-                BuildingCharacter v = showVisitors[i];
+                BuildingCharacter visitor = showVisitors[i];
 
-                if (v.CollectPIN != null)
-                    ObjectInfoDisplayManager.DestroyDisplay(v.CollectPIN);
+                if (visitor.CollectPIN != null)
+                    ObjectInfoDisplayManager.DestroyDisplay(visitor.CollectPIN);
 
-                Destroy(v.gameObject, 1f);
+                Destroy(visitor.gameObject, 1f);
             }
         }
 
@@ -265,8 +265,8 @@ public class DolphinShowManager : MonoBehaviour
             PlayShowSequence(1);
             yield return new WaitForSeconds(3f);
 
-            foreach (BuildingCharacter v in showVisitors)
-                v.CheerAnimation();
+            foreach (BuildingCharacter visitor in showVisitors)
+                visitor.CheerAnimation();
 
             yield return new WaitForSeconds(5.5f);
         }
@@ -281,10 +281,10 @@ public class DolphinShowManager : MonoBehaviour
         {
             PlayShowSequence(3);
             yield return new WaitForSeconds(1.5f);
-            foreach (BuildingCharacter v in showVisitors)
+            foreach (BuildingCharacter visitor in showVisitors)
             {
                 if (UnityEngine.Random.Range(0, 2) == 1)
-                    v.CheerAnimation();
+                    visitor.CheerAnimation();
             }
 
             yield return new WaitForSeconds(1.5f);
@@ -294,8 +294,8 @@ public class DolphinShowManager : MonoBehaviour
         {
             PlayShowSequence(4);
             yield return new WaitForSeconds(2.7f);
-            foreach (BuildingCharacter v in showVisitors)
-                v.CheerAnimation();
+            foreach (BuildingCharacter visitor in showVisitors)
+                visitor.CheerAnimation();
 
             yield return new WaitForSeconds(4.2f);
         }
@@ -317,8 +317,8 @@ public class DolphinShowManager : MonoBehaviour
             PlayShowSequence(5);
             yield return new WaitForSeconds(2.2f);
 
-            foreach (BuildingCharacter v in showVisitors)
-                v.CheerAnimation();
+            foreach (BuildingCharacter visitor in showVisitors)
+                visitor.CheerAnimation();
 
             yield return new WaitForSeconds(5.1f);
         }
@@ -337,10 +337,10 @@ public class DolphinShowManager : MonoBehaviour
 
         AudioManager.PlaySound(SoundShowEnded, 1f, false);
 
-        foreach (BuildingCharacter v in showVisitors)
+        foreach (BuildingCharacter visitor in showVisitors)
         {
-            v.CheerAnimation();
-            v.ShowDolphinShowCollectPIN();
+            visitor.CheerAnimation();
+            visitor.ShowDolphinShowCollectPIN();
         }
 
         yield return new WaitForSeconds(1);
@@ -445,26 +445,26 @@ public class DolphinShowManager : MonoBehaviour
         if (!data.ContainsKey("dolphinStatus") || GameManager.ActualVisitedFriendID.HasValue)
             return;
 
-        var d = data.GetObject("dolphinStatus");
+        var dolphinStatus = data.GetObject("dolphinStatus");
 
-        if (d.ContainsKey("unlocked"))
-            Unlocked = d.GetBool("unlocked").Value;
+        if (dolphinStatus.ContainsKey("unlocked"))
+            Unlocked = dolphinStatus.GetBool("unlocked").Value;
         else
             Unlocked = false;
 
-        if (d.ContainsKey("renovation"))
+        if (dolphinStatus.ContainsKey("renovation"))
         {
-            RenovationStarted = d.GetBool("renovation").Value;
+            RenovationStarted = dolphinStatus.GetBool("renovation").Value;
 
             if (RenovationStarted)
             {
-                RenovationTime = d.GetInt("renovationEnd").Value;
+                RenovationTime = dolphinStatus.GetInt("renovationEnd").Value;
 
                 // Show data is read only once the renovation time has run out.
-                if (RenovationTime <= 0 && d.ContainsKey("showData"))
-                    Instance.SetupShow(d.GetObject("showData"));
+                if (RenovationTime <= 0 && dolphinStatus.ContainsKey("showData"))
+                    Instance.SetupShow(dolphinStatus.GetObject("showData"));
 
-                RenovationFinished = d.GetInt("renovation_done").Value == 1;
+                RenovationFinished = dolphinStatus.GetInt("renovation_done").Value == 1;
             }
         }
 
