@@ -767,7 +767,7 @@ namespace Characters
                 // there is none.
                 if (ProductionManager.IsLastAgricultureItem(agriItem))
                 {
-                    Building agriculture = BuildingManager.Buildings.Find(obj => obj is BuildingField && ProductionManager.Productions.FindAll(obj2 => obj2.BuildingID == obj.Data.ID).Count < 4);
+                    Building agriculture = BuildingManager.Buildings.Find(obj => obj is BuildingField && ProductionManager.Productions.FindAll(production => production.BuildingID == obj.Data.ID).Count < 4);
 
                     GameManager.GetGUIElement<GUILastItem>().Initialize(action.Item, agriculture, CircusCharacterNetworkRequests.DoCharacterAction, action, BuildingUID);
                 }
@@ -1082,11 +1082,11 @@ namespace Characters
         {
             // Reads Building.Data for every model, so every entry in AllModels needs its building
             // to be set.
-            List<CircusCharacterModel> temp = AllModels.FindAll(obj => obj.TrainingTimer <= 0)
+            List<CircusCharacterModel> sortedModels = AllModels.FindAll(obj => obj.TrainingTimer <= 0)
                                                         .OrderBy(obj => ModelPriority.IndexOf(obj.Building.Data.Type))
                                                         .ThenBy(obj => obj.Level).ToList();
             SortedViews = new List<CircusCharacterView>();
-            temp.ForEach(m => SortedViews.Add(FindCharacterView(m.Id)));
+            sortedModels.ForEach(m => SortedViews.Add(FindCharacterView(m.Id)));
 
             // Returns -1 when the selected model is currently training. The first arrow press then
             // wraps from there.
