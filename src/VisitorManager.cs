@@ -107,8 +107,8 @@ public class VisitorManager : MonoBehaviour
         // get it.
         if (characterModelID == 4 && modelVariant == 3)
             modelVariant = 0;
-        // Visitors spawned before Initialized or during a tutorial start in the tutorial-locked
-        // state.
+        // Visitors spawned before Initialized or during a tutorial start already in the circus
+        // (alreadyInCircus).
         visitor.Initialize(characterID, itemNeed, toppingItemNeed, !Initialized || Circus.Tutorials.TutorialManager.InTutorial, textureIndex: modelVariant);
 
         activeCharacter.Add(visitor);
