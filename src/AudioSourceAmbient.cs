@@ -39,7 +39,7 @@ public class AudioSourceAmbient : MonoBehaviour
             // At zero sound volume the clip is skipped, but the timer still restarts.
             if (AudioManager.GetSoundVolume() > 0f)
             {
-                audioSource.Play();
+                audioSource.PlayOneShot(audioSource.clip);
             }
             SetNewPlayCounter();
         }

@@ -623,9 +623,9 @@ public class CameraController : MonoBehaviour
         while (target != null)
         {
             yield return new WaitForEndOfFrame();
-            // The target point sits `distance` back along the camera's forward and `distance` up
+            // The target point sits `distance` back along the camera's forward and `height` up
             // from the target. The camera keeps its current rotation.
-            Vector3 dest = target.position - (CameraTransform.forward* distance) + new Vector3(0, distance, 0);
+            Vector3 dest = target.position - (CameraTransform.forward* distance) + new Vector3(0, height, 0);
             // The lerp factor is scaled by 2 over the length of dest, so catch-up slows as the
             // target lies farther from the world origin.
             transform.position = lerping ? Vector3.Lerp(transform.position, dest, (2 / dest.magnitude) * speed * Time.deltaTime) : dest;

@@ -152,6 +152,8 @@ public class GUIShopInfo : GUIBase
     }
     public void InitializeCircusCharacter(int visitorGain)
     {
+        _guiShop = GameManager.GetGUIElement<GUIShop>();
+
         //Update First Panel
         UpdateOuterWindow();
 
@@ -181,6 +183,8 @@ public class GUIShopInfo : GUIBase
     /// <param name="items">Items.</param>
     public void Initialize(List<ProductionManager.Item> items)
     {
+        _guiShop = GameManager.GetGUIElement<GUIShop>();
+
         //Update First Panel
         UpdateOuterWindow();
 

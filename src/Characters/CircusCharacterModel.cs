@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Characters
@@ -91,7 +92,9 @@ namespace Characters
             if (Id != copy.Id)
                 throw new Exception("Cannot clone object: Wrong Id!");
 
-            copy.CopyTo(this);
+            // Every field, those behind the properties among them, is copied into copy.
+            foreach (FieldInfo field in typeof(CircusCharacterModel).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                field.SetValue(copy, field.GetValue(this));
         }
 
         public static CharacterAction GetCharacterAction(int actionId)

@@ -72,9 +72,8 @@ namespace Characters
                     }
                 }
 
-                // Reads "points" with .Value even when the key is absent; the resulting exception
-                // is caught and logged below.
-                CircusCharacterManager.OnCharacterAction(character, data.GetInt("points").Value, data.GetInt("visitors"));
+                // A reply without "points" gave no experience, so the player's own total is passed.
+                CircusCharacterManager.OnCharacterAction(character, data.GetInt("points") ?? GameManager.Player.Experience, data.GetInt("visitors"));
 
                 NetworkCallbacks.HandleItemChanges(data);
                 // Popup updates are off here, unlike the training and bonus replies.

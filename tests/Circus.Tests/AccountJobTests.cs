@@ -412,6 +412,8 @@ public class AccountCrossPromotionTests
 			{
 				game.Server.PromoNews.Add(new PromoArticle { Date = "2024-04-" + (20 - i) + " 10:00:00", Title = "From the archive " + i, Teaser = "An older article.", Html = "<article><p>Page " + i + ".</p></article>" });
 			}
+			// An address that cannot be read adds nothing; an embedded video with options shows its thumbnail.
+			game.Server.PromoNews[2].Html = "<article><p>Page 1.</p><iframe src=\"https://www.you tube.com/embed/x\"></iframe><iframe src=\"https://www.youtube.com/embed/abc?rel=0\"></iframe></article>";
 			Assert.True(game.Load());
 			Assert.Equal(7, GameManager.Player.Level);
 			GUIActionBar bar = GameManager.GetGUIElement<GUIActionBar>();
@@ -447,10 +449,11 @@ public class AccountCrossPromotionTests
 			Assert.Equal(game.Server.PromoWelcome, AccountScreen.Widget<TextMeshProUGUI>(promo, "welcomeTextCom").text);
 			Assert.False(AccountScreen.Widget<TextMeshProUGUI>(promo, "emptyTextCom").gameObject.activeSelf);
 
-			// The news come a page of ten at a time; pulling past the end and holding brings one more.
+			// The news come a page of ten at a time; pulling past the end and holding there, still dragging, brings one more.
 			popUp._MenuButtonPressed(news);
 			Assert.True(game.Until(() => news.IsSetupRoutineComplete && !news.Refreshing, 5f));
 			Assert.Equal(game.Server.PromoNews.Take(10).Select(a => "<b>" + a.Title + "</b>"), Titles(news));
+			Assert.Equal(new[] { "https://img.youtube.com/vi/abc/maxresdefault.jpg" }, news.GridGO.GetComponentsInChildren<NewsContainer>()[2].BodyPanelGO.GetComponentsInChildren<NewsImage>(true).Select(image => image.ImageUrl));
 			NewsContainer jugglers = news.GridGO.GetComponentsInChildren<NewsContainer>()[1];
 			jugglers._FoldButtonPressed();
 			Assert.True(jugglers.BodyPanelGO.activeInHierarchy);
@@ -459,6 +462,8 @@ public class AccountCrossPromotionTests
 			news.OnBeginDrag(new PointerEventData());
 			news.OnDrag(new PointerEventData());
 			Engine.Run(10);
+			news.OnDrag(new PointerEventData());
+			news.OnDrag(new PointerEventData());
 			news.OnEndDrag(new PointerEventData());
 			Assert.True(game.Until(() => news.GridGO.transform.childCount == 11, 5f));
 			Assert.Equal(game.Server.PromoNews.Select(a => "<b>" + a.Title + "</b>"), Titles(news));

@@ -31,6 +31,7 @@ public class BuildingsJobTests : IDisposable
 			Assert.True(game.Load());
 			AimAtTheFloor(game);
 			OpenShopInfo(game, "b_4");
+			Assert.Same(GameManager.GetGUIElement<GUIShop>().AtlasIconsOriginal, Field<UISprite>(GameManager.GetGUIElement<GUIShopInfo>(), "spriteIcon").atlas);
 			GameManager.GetGUIElement<GUIShopInfo>().OnClickBuy();
 
 			Assert.True(game.Until(() => game.Server.Player.Buildings.Any(b => b.Type == 4 && b.ID > 20 && b.Placed), 5f));

@@ -19,7 +19,7 @@ namespace Characters.Artists
             {
                 throw new Exception("Cannot clone object: Wrong UniqueBuildingId!");
             }
-            copy.CopyTo(this);
+            ((CircusCharacterModel) copy).CopyTo(this);
             // This only clears the local parameter; the caller's reference is unchanged.
             copy = null;
         }

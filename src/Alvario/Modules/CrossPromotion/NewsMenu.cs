@@ -159,14 +159,14 @@ namespace Alvario.Modules.CrossPromotion
         public void OnDrag(PointerEventData eventData)
         {
             scrollRect.OnDrag(eventData);
-            // The hold timer restarts whenever the bottom is reached while the indicator flag is
-            // off.
+            // The hold timer starts when the bottom is reached while the indicator flag is off,
+            // and the flag is only cleared once the list leaves the bottom.
             if (scrollRect.verticalNormalizedPosition <= 0.0f && !showLoadMoreIndicator)
             {
                 beginHoldTime = Time.time;
                 showLoadMoreIndicator = true;
             }
-            else
+            else if (scrollRect.verticalNormalizedPosition > 0.0f)
             {
                 showLoadMoreIndicator = false;
             }
@@ -508,9 +508,9 @@ namespace Alvario.Modules.CrossPromotion
                             url = "https://www." + url;
                     }
                 }
-                // The Uri constructor throws on a string it cannot parse.
-                Uri uri = new Uri(url);
-                if (!string.IsNullOrEmpty(uri.Host))
+                // A src that is no valid address adds no image.
+                Uri uri;
+                if (Uri.TryCreate(url, UriKind.Absolute, out uri) && !string.IsNullOrEmpty(uri.Host))
                 {
                     string[] domainNames = uri.Host.Split('.');
                     Array.Reverse(domainNames);
@@ -528,16 +528,13 @@ namespace Alvario.Modules.CrossPromotion
                                 if (querykeyValue.Length == 2 && querykeyValue[0] == "v")
                                 {
                                     AddImage("https://img.youtube.com/vi/" + querykeyValue[1] + "/maxresdefault.jpg", node.Attributes["src"].Value, true);
-                                    break;
+                                    return;
                                 }
                             }
                         }
-                        else
-                        {
-                            // Without a query, the last path segment is taken as the id, as in
-                            // /embed/ID.
-                            AddImage("https://img.youtube.com/vi/" + uri.Segments[uri.Segments.Length - 1] + "/maxresdefault.jpg", node.Attributes["src"].Value, true);
-                        }
+                        // Without a v query value, the last path segment is taken as the id, as
+                        // in /embed/ID.
+                        AddImage("https://img.youtube.com/vi/" + uri.Segments[uri.Segments.Length - 1] + "/maxresdefault.jpg", node.Attributes["src"].Value, true);
                     }
                 }
             }

@@ -97,8 +97,8 @@ namespace Alvario.Modules.Notifications
 					notification.ActionButtonText, 
 					notification.NotificationText, 
 					Color.white, 
-					notification.Vibrate, 
 					!string.IsNullOrEmpty(notification.SoundPath), 
+					notification.Vibrate, 
 					notification.ShowLight, 
 					"", 
 					LocalNotificationAndroid.NotificationExecuteMode.Exact);
